@@ -753,3 +753,13 @@ public class AIbase : MonoBehaviour
 		return camera.ScreenCamera.ViewportToWorldPoint(point);
 	}
 }
+
+public enum aiSkillType { Primary, Secondary, Tertiary }
+
+[Serializable]
+public class aiskillCard
+{
+	public aiSkillType skillType;
+	public int skillIndex;
+	public int skillRefreshCounter;
+}

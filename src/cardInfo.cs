@@ -700,3 +700,12 @@ public class cardInfo {
 	}
 
 }
+
+public enum cardType { Skill, Weapon, Armor_Belt, Armor_Chest, Armor_Feet, Armor_Hands, Armor_Head, Armor_Pants, Loot, CharacterBonus, CharacterFlaw }
+
+public enum skillType { Melee, Range, Magic, Potion }
+
+public enum teleportWhereType { Nowhere, TargetTile, RandomTile, SwapPlacesWithTarget }
+
+// An unset field (None) shakes nothing and shows the plain hit.
+public enum cameraShakeSize { None, Small, Medium, Large, SuperSized }

@@ -981,3 +981,5 @@ public class charStatus : MonoBehaviour
 	}
 	
 }
+
+public enum AllegianceType { Evil, Good, Swedish, Skittish, MoleShark, Merchant }

@@ -289,7 +289,7 @@ public partial class playerScript : MonoBehaviour
             yield return new WaitForSeconds(0.75f);
         else
             yield return new WaitForSeconds(0.25f);
-        this.StartCoroutine(doAI());
+        this.StartCoroutine(enemyTurn());
     }
 
     /// <summary>
@@ -308,7 +308,7 @@ public partial class playerScript : MonoBehaviour
             yield return this.StartCoroutine(castCard(loc, playerToken, playerToken, 0));
             yield return new WaitForSeconds(1);
             ((userInterface)this.GetComponent(typeof(userInterface))).resetNoCardsSelected();
-            this.StartCoroutine(doAI());
+            this.StartCoroutine(enemyTurn());
         }
         else
         {
@@ -402,7 +402,7 @@ public partial class playerScript : MonoBehaviour
             yield return this.StartCoroutine(castCard(loc, thisT, playerToken, 0));
             yield return new WaitForSeconds(1);
             ((userInterface)this.GetComponent(typeof(userInterface))).resetNoCardsSelected();
-            this.StartCoroutine(doAI());
+            this.StartCoroutine(enemyTurn());
         }
         else
         {

@@ -391,7 +391,7 @@ public partial class playerScript : MonoBehaviour {
 				Everyplay.StartRecording();
 			}
 			
-			StartCoroutine(doAI());
+			StartCoroutine(enemyTurn());
 		}
 
 	}
@@ -433,7 +433,7 @@ public partial class playerScript : MonoBehaviour {
 		yield return new WaitForSeconds(0.5f);
 		
 		
-		StartCoroutine(doAI());
+		StartCoroutine(enemyTurn());
 		
 		
 	}

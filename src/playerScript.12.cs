@@ -3,7 +3,7 @@ using UnityEngine;
 
 public partial class playerScript : MonoBehaviour {
 	
-	public IEnumerator execute(Vector3 lastClearedPos, GameObject target, GameObject skillActive, int enemyActionChoice)
+	public IEnumerator castCard(Vector3 lastClearedPos, GameObject target, GameObject skillActive, int enemyActionChoice)
 	{
 		GameObject obj = null;
 		
@@ -12,7 +12,7 @@ public partial class playerScript : MonoBehaviour {
 		if (target) mousePos = new Vector2(Mathf.RoundToInt(target.transform.position.x), Mathf.RoundToInt(target.transform.position.z));
 		else if (skillActive) mousePos = new Vector2(Mathf.RoundToInt(skillActive.transform.position.x), Mathf.RoundToInt(skillActive.transform.position.z));
 		
-		skillCardDescription skillCard = null;
+		cardInfo skillCard = null;
 		if(skillActive == playerToken) {
 			skillCard = this.GetComponent<cardScript>().uiCard[currentCard].card;
 			this.GetComponent<cardScript>().uiCard[currentCard].applyWear();

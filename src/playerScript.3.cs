@@ -412,9 +412,7 @@ public partial class playerScript : MonoBehaviour
 			;
 			yield return new WaitForSeconds ( 3 );
 			StartCoroutine ( setBanner ( lootScript.deathBannerGUI ,   1 ) );
-			// Yielding on the nested coroutine waits until the death tutorial has finished before
-			// the 5 second pause.
-			yield return StartCoroutine ( checkTutorial2D ( "tutorial_death" ,   deathTutorialParent2D ,   new Vector3 ( 482 ,   1692 ,   - 7.5f ) ,   1.5f ) );
+			yield return checkTutorial2D ( "tutorial_death" ,   deathTutorialParent2D ,   new Vector3 ( 482 ,   1692 ,   - 7.5f ) ,   1.5f );
 			yield return new WaitForSeconds ( 5 );
 			if ( Everyplay.IsSupported (  ) )
 			{

@@ -132,7 +132,7 @@ public partial class playerScript : MonoBehaviour
 		else //Faster with no ememies
 			yield return new WaitForSeconds(0.25f);
 
-		StartCoroutine(doAI());
+		StartCoroutine(enemyTurn());
 	}
 
 	public virtual IEnumerator selfMarkerClicked(Vector3 loc)
@@ -156,7 +156,7 @@ public partial class playerScript : MonoBehaviour
 			yield return new WaitForSeconds(1); //Wait for animations
 			gameObject.GetComponent<userInterface>().resetNoCardsSelected();
 
-			StartCoroutine(doAI());
+			StartCoroutine(enemyTurn());
 			yield break;
 		}
 		else
@@ -252,7 +252,7 @@ public partial class playerScript : MonoBehaviour
 			yield return new WaitForSeconds(1); //Wait for animations
 			gameObject.GetComponent<userInterface>().resetNoCardsSelected();
 
-			StartCoroutine(doAI());
+			StartCoroutine(enemyTurn());
 			yield break;
 		}
 		else
@@ -525,7 +525,7 @@ public partial class playerScript : MonoBehaviour
 				Everyplay.StartRecording();
 			}
 
-			StartCoroutine(doAI());
+			StartCoroutine(enemyTurn());
 		}
 	}
 
@@ -563,7 +563,7 @@ public partial class playerScript : MonoBehaviour
 
 		yield return new WaitForSeconds(0.5f);
 
-		StartCoroutine(doAI());
+		StartCoroutine(enemyTurn());
 	}
 
 	public virtual void checkRefreshMana()

@@ -4,53 +4,6 @@ using UnityScript.Lang;
 
 public partial class playerScript : MonoBehaviour
 {
-	internal sealed partial class cf : Boo.Lang.GenericGenerator<WaitForSeconds>
-	{
-		internal sealed partial class cg : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
-		{
-			public override bool MoveNext()
-			{
-				switch (_state)
-				{
-				case 1:
-					return false;
-				case 2:
-					if (!kr)
-					{
-						// Bubbles for the player token are stored on its charStatus; others are
-						// stored on this script.
-						if ((UnityEngine.Object)ko == (UnityEngine.Object)ks.playerToken.transform)
-						{
-							((charStatus)ks.playerToken.GetComponent(typeof(charStatus))).currentSpeechBubble = UnityEngine.Resources.Load("bubbles/" + kn, typeof(GameObject)) as GameObject;
-							((charStatus)ks.playerToken.GetComponent(typeof(charStatus))).currentSpeechBubble = (GameObject)UnityEngine.Object.Instantiate(((charStatus)ks.playerToken.GetComponent(typeof(charStatus))).currentSpeechBubble, new Vector3(0f, 100f, 0f), ((charStatus)ks.playerToken.GetComponent(typeof(charStatus))).currentSpeechBubble.transform.rotation);
-							((speechBubbleScript)((charStatus)ks.playerToken.GetComponent(typeof(charStatus))).currentSpeechBubble.GetComponent(typeof(speechBubbleScript))).startup(true, ko, kp, 10);
-						}
-						else
-						{
-							ks.currentSpeechBubble = UnityEngine.Resources.Load("bubbles/" + kn, typeof(GameObject)) as GameObject;
-							ks.currentSpeechBubble = (GameObject)UnityEngine.Object.Instantiate(ks.currentSpeechBubble, new Vector3(0f, 100f, 0f), ks.currentSpeechBubble.transform.rotation);
-							((speechBubbleScript)ks.currentSpeechBubble.GetComponent(typeof(speechBubbleScript))).startup(ko, kp, 10);
-						}
-					}
-					else
-					{
-						ks.currentSpeechBubble = UnityEngine.Resources.Load("bubbles/" + kn, typeof(GameObject)) as GameObject;
-						ks.currentSpeechBubble = (GameObject)UnityEngine.Object.Instantiate(ks.currentSpeechBubble, new Vector3(0f, 100f, 0f), ks.currentSpeechBubble.transform.rotation);
-						((speechBubbleScript)ks.currentSpeechBubble.GetComponent(typeof(speechBubbleScript))).startup(ko, kp, true, 10);
-					}
-					// The bubble is created once, after the delay; the enumerator then finishes.
-					YieldDefault(1);
-					return false;
-				default:
-					// Set before the wait so other code sees a tutorial as showing during the
-					// delay.
-					PlayerPrefs.SetInt("showingTutorial", 1);
-					return Yield(2, new WaitForSeconds(kq));
-				}
-			}
-		}
-	}
-
 	[Serializable]
 	internal sealed class ch : Boo.Lang.GenericGenerator<bool>
 	{
@@ -227,7 +180,7 @@ public partial class playerScript : MonoBehaviour
 					moveDistance = ((owner.currentCard <= -1 || ((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType != skillType.Magic) ? owner.setQuickMoveDistance() : 1);
 					return placeMarkers();
 				}
-				owner.StartCoroutine_Auto(owner.doAI());
+				owner.StartCoroutine_Auto(owner.enemyTurn());
 				YieldDefault(1);
 				return false;
 			}
@@ -563,85 +516,6 @@ public partial class playerScript : MonoBehaviour
 						}
 					}
 				}
-			}
-		}
-	}
-
-	[Serializable]
-	internal sealed partial class cn : Boo.Lang.GenericGenerator<object>
-	{
-		internal playerScript mj;
-
-		public cn(playerScript self_)
-		{
-			mj = self_;
-		}
-
-		public override System.Collections.Generic.IEnumerator<object> GetEnumerator()
-		{
-			return new co(mj);
-		}
-
-		[Serializable]
-		internal sealed partial class co : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
-		{
-			internal Transform mk;
-
-			internal System.Collections.IEnumerator ml;
-
-			internal Transform mm;
-
-			internal System.Collections.IEnumerator mn;
-
-			internal Transform mo;
-
-			internal System.Collections.IEnumerator mp;
-
-			internal int mq;
-
-			internal int mr;
-
-			internal int ms;
-
-			internal int mt;
-
-			internal int mu;
-
-			internal int mv;
-
-			internal GameObject mw;
-
-			internal bool mx;
-
-			internal Transform[] my;
-
-			internal int mz;
-
-			internal Transform na;
-
-			internal System.Collections.IEnumerator nb;
-
-			internal Transform nc;
-
-			internal Transform nd;
-
-			internal System.Collections.IEnumerator ne;
-
-			internal Transform nf;
-
-			internal System.Collections.IEnumerator ng;
-
-			internal int nh;
-
-			internal Transform[] ni;
-
-			internal int nj;
-
-			internal playerScript nk;
-
-			public co(playerScript self_)
-			{
-				nk = self_;
 			}
 		}
 	}
