@@ -21,6 +21,63 @@ public static partial class Scenes
 		return new GameObject(name).AddComponent<T>();
 	}
 
+	// ---- building blocks of the scene setups ----
+
+	static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0, float z = 0)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = new Vector3(x, y, z);
+		return go;
+	}
+
+	// An object that can be touched: a box collider of the given size.
+	static GameObject Touchable(string name, Transform parent, float x, float y, float z, float w, float h, float d = 1)
+	{
+		GameObject go = Obj(name, parent, x, y, z);
+		go.AddComponent<BoxCollider>().size = new Vector3(w, h, d);
+		return go;
+	}
+
+	// A prefab: kept out of the scene, copied by Instantiate.
+	static GameObject Prefab(string name)
+	{
+		return Engine.MakePrefab(new GameObject(name));
+	}
+
+	static Camera Cam(string name, string tag, bool orthographic, float size, Vector3 position, Quaternion rotation)
+	{
+		GameObject go = new GameObject(name);
+		go.tag = tag;
+		go.transform.position = position;
+		go.transform.rotation = rotation;
+		Camera c = go.AddComponent<Camera>();
+		c.orthographic = orthographic;
+		c.orthographicSize = size;
+		return c;
+	}
+
+	// An orthographic camera at the origin whose world units are screen pixels around the centre.
+	static Camera PixelCamera(string name, string tag)
+	{
+		return Cam(name, tag, true, Screen.height / 2f, Vector3.zero, Quaternion.identity);
+	}
+
+	static Animation Anim(GameObject go, params string[] clips)
+	{
+		Animation a = go.AddComponent<Animation>();
+		a.clips = Array.ConvertAll(clips, c => new AnimationClip(c, 0.5f));
+		if (clips.Length > 0) a.clip = a.clips[0];
+		return a;
+	}
+
+	static T Art<T>(string name) where T : UnityEngine.Object, new()
+	{
+		T art = new T();
+		art.name = name;
+		return art;
+	}
+
 	// What "state" shows beyond the scene's name.
 	public static void State(Action<string> show)
 	{
