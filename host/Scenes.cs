@@ -78,8 +78,29 @@ public static partial class Scenes
 		return art;
 	}
 
-	// What "state" shows beyond the scene's name.
+	// What "state" shows beyond the scene's name: in a level, the turn, the player, the hand and
+	// the enemies.
 	public static void State(Action<string> show)
 	{
+		GameObject code = GameObject.Find("Code");
+		playerScript p = code == null ? null : code.GetComponent<playerScript>();
+		if (p == null) return;
+		charStatus me = p.playerToken == null ? null : p.playerToken.GetComponent<charStatus>();
+		show("level: " + code.GetComponent<setupLvl>().currentLevel);
+		show("turn: " + (p.isPlayersTurn || p.isExtraMoveTurn ? "player" : "enemy"));
+		show("player: " + playerScript.playerPos.x + " " + playerScript.playerPos.y);
+		if (me != null)
+		{
+			show("health: " + me.health + "/" + me.maxHealth);
+			show("mana: " + me.mana + "/" + me.maxMana);
+		}
+		show("gold: " + p.gold);
+		show("hand: " + string.Join(", ", Array.ConvertAll(code.GetComponent<cardScript>().uiCard, c => c.card == null ? "-" : c.card.title)));
+		foreach (Transform e in code.GetComponent<setupLvl>().EnemyGroup)
+		{
+			charStatus s = e.GetComponent<charStatus>();
+			if (s != null && s.health > 0 && e.position.y < 80)
+				show("enemy: " + e.name + " " + Mathf.RoundToInt(e.position.x) + " " + Mathf.RoundToInt(e.position.z) + " " + s.health);
+		}
 	}
 }
