@@ -76,12 +76,14 @@ namespace UnityEngine
 			Awaken(list);
 		}
 
-		/// <summary>True while something moves on the clock: a tween, a timed wait, a delayed call or destruction, an animation, a scene load.</summary>
+		/// <summary>True while something moves on the clock: a tween, a timed wait, a delayed call or destruction, an animation, a scene load, a Start still to run.</summary>
 		public static bool Busy
 		{
 			get
 			{
 				if (pendingLoad != null || iTween.tweens.Count > 0 || invokes.Count > 0 || destroys.Count > 0) return true;
+				foreach (Behaviour b in behaviours)
+					if (!b.started && b.awoken && b.isActiveAndEnabled) return true;
 				foreach (Coroutine co in coroutines)
 					if (!co.done && co.waitKind == 1) return true;
 				foreach (AnimationState s in Animation.playing)
