@@ -177,6 +177,7 @@ public class Session
 			if (tkText != null) line += " text \"" + tkText.text.Replace("\n", "\\n") + "\"";
 			tk2dBaseSprite sprite = go.GetComponent<tk2dBaseSprite>();
 			if (sprite != null) line += " sprite " + sprite.spriteName;
+			if (sprite != null && sprite.collection != null) line += " of " + sprite.collection.name;
 			SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
 			if (sr != null && sr.sprite != null) line += " sprite " + sr.sprite.name;
 			Show(line);
