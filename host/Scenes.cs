@@ -13,6 +13,8 @@ public static partial class Scenes
 		Engine.RegisterScene("CreditsLoader", delegate { Holder<creditsLoader>("creditsLoader"); });
 		Engine.RegisterScene("levelLoading_Loader", delegate { Holder<scenePreLoader>("scenePreLoader").loadScene = "loadLevel"; });
 		Engine.RegisterScene("BetweenLevelLoading_Loader", delegate { Holder<scenePreLoader>("scenePreLoader").loadScene = "levelStartScreen"; });
+		Engine.RegisterScene("loadLevel", MapScene);
+		Engine.RegisterScene("levelStartScreen", ChapterScene);
 	}
 
 	// An object that carries one script.
