@@ -1,6 +1,5 @@
 // The scenes between levels: the map (loadLevel) and the chapter page (levelStartScreen). Both are
 // seen by a pixel camera; their objects sit on a page 10 units in front of it.
-using System;
 using UnityEngine;
 
 public static partial class Scenes
