@@ -394,14 +394,16 @@ namespace UnityEngine
 
 		static void Contacts()
 		{
-			List<Collider> live = new List<Collider>();
-			foreach (Collider c in LiveColliders)
-				if (c.isTrigger || c.attachedRigidbody) live.Add(c);
+			// A trigger meets any collider, static ones too: every live collider counts, and a pair needs a
+			// trigger and a Rigidbody between its two.
+			List<Collider> live = new List<Collider>(LiveColliders);
+			List<bool> can = live.ConvertAll(c => c.isTrigger || c.attachedRigidbody);
 			HashSet<KeyValuePair<Collider, Collider>> seen = new HashSet<KeyValuePair<Collider, Collider>>();
 			for (int i = 0; i < live.Count; i++)
 				for (int j = i + 1; j < live.Count; j++)
 				{
 					Collider a = live[i], b = live[j];
+					if (!can[i] && !can[j]) continue;
 					if (a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger) || !(a.attachedRigidbody || b.attachedRigidbody)) continue;
 					if (!a.WorldBounds.Intersects(b.WorldBounds)) continue;
 					var key = new KeyValuePair<Collider, Collider>(a, b);
