@@ -8,6 +8,7 @@ public static partial class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("splash", delegate { Holder<splashScreen>("splashScreen"); });
+		Engine.RegisterScene("gameStartMenu", Menu);
 		Engine.RegisterScene("levelLoader", delegate { Holder<levelLoader>("levelLoader"); });
 		Engine.RegisterScene("BackToMenuLoader", delegate { Holder<backToMenuLoader>("backToMenuLoader"); });
 		Engine.RegisterScene("CreditsLoader", delegate { Holder<creditsLoader>("creditsLoader"); });
