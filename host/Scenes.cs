@@ -16,6 +16,7 @@ public static partial class Scenes
 		Engine.RegisterScene("BetweenLevelLoading_Loader", delegate { Holder<scenePreLoader>("scenePreLoader").loadScene = "levelStartScreen"; });
 		Engine.RegisterScene("loadLevel", MapScene);
 		Engine.RegisterScene("levelStartScreen", ChapterScene);
+		Engine.RegisterScene("Level", LevelScene);
 	}
 
 	// An object that carries one script.

@@ -33,13 +33,15 @@ public class Session
 		Settle();
 	}
 
-	// Runs frames until nothing moves on the clock any more, or ten simulated seconds pass.
+	// Runs frames until nothing has moved on the clock for half a second (what scripts move frame
+	// by frame comes to rest in that time), or ten simulated seconds pass.
 	void Settle()
 	{
-		for (int n = 0; n < SettleLimit / Engine.FrameTime; n++)
+		int quiet = 0;
+		for (int n = 0; n < SettleLimit / Engine.FrameTime && quiet < 15; n++)
 		{
 			Engine.Step();
-			if (n >= 1 && !Engine.Busy) break;
+			quiet = Engine.Busy ? 0 : quiet + 1;
 		}
 	}
 
