@@ -376,7 +376,7 @@ public partial class playerScript : MonoBehaviour {
 				Everyplay.StopRecording();
 			}
 			
-			yield return StartCoroutine(doRoomReveal(x,z));
+			yield return StartCoroutine(new RevealNextAreaRoutine(x, z, this).GetEnumerator());
 			
 			// A value of -1 means there is no room waiting to be destroyed.
 			if (destroyRoomID > -1){

@@ -509,7 +509,7 @@ public partial class playerScript : MonoBehaviour
 			if (optionsBtn.activeSelf && Everyplay.IsSupported())
 				Everyplay.StopRecording();
 
-			yield return StartCoroutine(doRoomReveal(x, y));
+			yield return StartCoroutine(new RevealNextAreaRoutine(x, y, this).GetEnumerator());
 
 			if (destroyRoomID > -1)
 			{
