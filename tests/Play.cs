@@ -18,6 +18,14 @@ static class Play
 		return s;
 	}
 
+	// The program started again on the same saved game.
+	public static Session Again(string scene)
+	{
+		Session s = new Session(PlayerPrefs.FilePath, 1);
+		s.Start(scene);
+		return s;
+	}
+
 	public static string[] Type(this Session s, params string[] commands)
 	{
 		int from = s.Lines.Count;

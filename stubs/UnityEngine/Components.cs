@@ -363,9 +363,8 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		[NonSerialized] bool isPlaying;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void Clear() { }
 		// No particles are simulated, so none is ever alive.
 		public bool IsAlive() { return false; }
