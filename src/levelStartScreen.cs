@@ -32,8 +32,7 @@ public class levelStartScreen : MonoBehaviour {
 			curLvl				= PlayerPrefs.GetInt("currentLevel");
 		else
 		{
-			// With no saved level, 8 is shown while 1 is saved.
-			curLvl				= 8;
+			curLvl				= 1;
 			PlayerPrefs.SetInt("currentLevel", 1);
 		}
 		

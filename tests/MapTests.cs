@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -35,5 +36,13 @@ public class MapTests
 		Assert.Equal(new[] { "found /chapterPage/bg at (0, 0, 10) sprite adventureBook of src/GUI/adventureBook_Monovis" }, s.Type("find bg"));
 		Assert.Equal(new[] { "found /chapterPage/textDesc5 at (0, 0, 10)" }, s.Type("find textDesc5"));
 		Assert.Equal(new[] { "scene levelLoader", "scene Level" }, Play.Loads(s.Type("tap goButton")));
+	}
+
+	[Fact]
+	public void ChapterPageWithoutASavedLevelShowsTheFirst()
+	{
+		Session s = Play.Start("levelStartScreen");
+		Assert.Equal(new[] { "found /chapterPage/textDesc1 at (0, 0, 10)" }, s.Type("find textDesc1"));
+		Assert.EndsWith("adventureBook_Isle", s.Type("find bg")[0]);
 	}
 }
