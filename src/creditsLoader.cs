@@ -20,18 +20,20 @@ public class creditsLoader : MonoBehaviour {
 		if(PlayerPrefs.HasKey("health"))
 			PlayerPrefs.SetInt("healthHolder",PlayerPrefs.GetInt("health"));
 		else
-			PlayerPrefs.SetInt("healthHolder",0);
+			PlayerPrefs.DeleteKey("healthHolder");
 		
-		// Health and mana are reset to 25 for the credits run; a missing value is saved as 0.
-		PlayerPrefs.SetInt("health", 25);	
+		// Health and mana are reset to 25 for the credits run; a missing value stays missing.
+		if(PlayerPrefs.HasKey("health"))
+			PlayerPrefs.SetInt("health", 25);	
 		
 		
 		//Player's mana
 		if(PlayerPrefs.HasKey("mana"))
 			PlayerPrefs.SetInt("manaHolder",PlayerPrefs.GetInt("mana"));
 		else
-			PlayerPrefs.SetInt("manaHolder",0);
-		PlayerPrefs.SetInt("mana", 25);	
+			PlayerPrefs.DeleteKey("manaHolder");
+		if(PlayerPrefs.HasKey("mana"))
+			PlayerPrefs.SetInt("mana", 25);	
 	//Equipment with durability
 		//belt
 		if(PlayerPrefs.HasKey("belt_durability"))

@@ -45,4 +45,46 @@ public class MapTests
 		Assert.Equal(new[] { "found /chapterPage/textDesc1 at (0, 0, 10)" }, s.Type("find textDesc1"));
 		Assert.EndsWith("adventureBook_Isle", s.Type("find bg")[0]);
 	}
+
+	[Fact]
+	public void ANewGameGoesOverTheMapAndTheChapterPageIntoLevelOne()
+	{
+		Session s = Play.Start("gameStartMenu");
+		string[] lines = s.Type("tap btn_NewGame", "drag posTrait0 posCardPlace", "drag negTrait0 negCardPlace", "tap NewCharGoBtn", "tap goButton", "tap goButton");
+		Assert.Equal(new[] { "scene levelLoading_Loader", "scene loadLevel", "scene BetweenLevelLoading_Loader", "scene levelStartScreen", "scene levelLoader", "scene Level" }, Play.Loads(lines));
+		Assert.Equal(new[] { "1", "player", "SLASH, ARROW, HEALING POTION" }, new[] { "level", "turn", "hand" }.Select(k => s.State(k)));
+	}
+
+	[Fact]
+	public void TheCreditsParkTheRunAndContinueBringsItBack()
+	{
+		string[] left = Play.Start("Level", "currentLevel=1").Type("state");
+		Session s = Play.Again("gameStartMenu");
+		Assert.Equal(new[] { "scene CreditsLoader", "scene Level" }, Play.Loads(s.Type("tap btn_Credits")));
+		Assert.Equal("22", s.State("level"));
+		Assert.Equal(new[] { 1, 1 }, new[] { "currentLevelHolder", "isCredits" }.Select(k => PlayerPrefs.GetInt(k)));
+		Assert.Equal(new[] { "scene BackToMenuLoader", "scene gameStartMenu" }, Play.Loads(s.Type("tap Options", "tap btnRestart", "tap btnRestart")));
+		Assert.Equal(new[] { "scene levelLoader", "scene Level" }, Play.Loads(s.Type("tap btn_Continue")));
+		Assert.Equal(left, s.Type("state"));
+	}
+
+	[Fact]
+	public void DeathAndTheCreditsPortalLeadBackToTheMenuWithContinueAsSaved()
+	{
+		string[] back = { "scene BackToMenuLoader", "scene gameStartMenu" };
+		Session s = Play.Start("Level", "currentLevel=1");
+		Assert.Equal(back, Play.Loads(s.Type("tap Options", "tap btnRestart", "tap btnRestart")));
+		Assert.EndsWith("sprite Logo_Continue_disabled", s.Type("find btn_Continue")[0]);
+		// A level 22 left with its portal open beside the player, while a run is parked at level 5.
+		Play.Start("Level", "currentLevel=22");
+		int[] tokens = PlayerPrefsX.GetIntArray("tokenObj");
+		tokens[8 * randomLvl.maxWidth + 3] = 94;
+		PlayerPrefsX.SetIntArray("tokenObj", tokens);
+		PlayerPrefs.SetInt("continueGame", 1);
+		PlayerPrefs.SetInt("currentLevelHolder", 5);
+		PlayerPrefs.Save();
+		s = Play.Again("Level");
+		Assert.Equal(back, Play.Loads(s.Type("cell 3 8")));
+		Assert.EndsWith("sprite Logo_Continue", s.Type("find btn_Continue")[0]);
+	}
 }
