@@ -91,7 +91,7 @@ public static partial class Scenes
 		if (p == null) return;
 		charStatus me = p.playerToken == null ? null : p.playerToken.GetComponent<charStatus>();
 		show("level: " + code.GetComponent<setupLvl>().currentLevel);
-		show("turn: " + (p.isPlayersTurn || p.isExtraMoveTurn ? "player" : "enemy"));
+		show("turn: " + (p.isPlayersTurn ? "player" : "enemy"));
 		show("player: " + playerScript.playerPos.x + " " + playerScript.playerPos.y);
 		if (me != null)
 		{

@@ -295,7 +295,7 @@ public class userInterface : MonoBehaviour
     	// The tutorial flag is cleared a quarter second after any tap instead of at once. Input
     	// handled in the meantime still sees the tutorial as showing.
     	if(PlayerPrefs.GetInt("showingTutorial") != 0)	StartCoroutine(resetShowTutorial());
-        if(pScript.isPlayersTurn || pScript.isExtraMoveTurn){
+        if(pScript.isPlayersTurn){
 			GameObject obj = PickObject(fingerPos);
 			
 			// While a card is zoomed, any tap only starts the unzoom, and no other action runs. An
