@@ -69,13 +69,13 @@ public class Session
 				case "tap": Tap(Point(w.Skip(1).ToArray())); break;
 				case "cell": Tap(Cell(F(w[1]), F(w[2]))); break;
 				case "drag": Drag(w); break;
-				case "pinch": FingerGestures.Pinch(Center(-100), Center(100), F(w[1])); Settle(); break;
-				case "rotate": FingerGestures.Rotate(Center(-100), Center(100), F(w[1])); Settle(); break;
+				case "pinch": float d = F(w[1]); Touch(() => FingerGestures.Pinch(Center(-100), Center(100), d)); Settle(); break;
+				case "rotate": float r = F(w[1]); Touch(() => FingerGestures.Rotate(Center(-100), Center(100), r)); Settle(); break;
 				case "pan":
 					Vector2 delta = new Vector2(F(w[1]), F(w[2]));
-					FingerGestures.TwoFingerDragMove(Center(0), delta);
+					Touch(() => FingerGestures.TwoFingerDragMove(Center(0), delta));
 					Engine.Step();
-					FingerGestures.TwoFingerDragEnd(Center(0) + delta);
+					Touch(() => FingerGestures.TwoFingerDragEnd(Center(0) + delta));
 					Settle();
 					break;
 				default: Show("unknown command " + w[0]); break;
@@ -91,9 +91,17 @@ public class Session
 
 	static Vector2 Center(float dx) { return new Vector2(Screen.width / 2f + dx, Screen.height / 2f); }
 
+	// A touch reaches the scripts as the engine's gesture events do: a script's exception is shown
+	// and the program goes on.
+	void Touch(Action raise)
+	{
+		try { raise(); }
+		catch (Exception e) { Show("error " + e.GetType().Name + ": " + e.Message + " at " + e.StackTrace.Split('\n')[0].Trim()); }
+	}
+
 	void Tap(Vector2 p)
 	{
-		FingerGestures.Tap(p);
+		Touch(() => FingerGestures.Tap(p));
 		Settle();
 	}
 
@@ -103,19 +111,20 @@ public class Session
 		string[] rest = w.Skip(1).ToArray();
 		int split = rest.Length == 4 ? 2 : (rest.Length == 3 ? (IsNumber(rest[0]) ? 2 : 1) : 1);
 		Vector2 from = Point(rest.Take(split).ToArray()), to = Point(rest.Skip(split).ToArray());
-		FingerGestures.DragBegin(from);
+		Touch(() => FingerGestures.DragBegin(from));
 		Engine.Step();
 		Vector2 last = from;
 		const int steps = 10;
 		for (int i = 1; i <= steps; i++)
 		{
 			Vector2 p = new Vector2(from.x + (to.x - from.x) * i / steps, from.y + (to.y - from.y) * i / steps);
-			FingerGestures.DragMove(p, p - last);
+			Vector2 step = p - last;
+			Touch(() => FingerGestures.DragMove(p, step));
 			last = p;
 			Engine.Step();
 		}
 		Engine.Step();
-		FingerGestures.DragEnd(to);
+		Touch(() => FingerGestures.DragEnd(to));
 		Settle();
 	}
 
