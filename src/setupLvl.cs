@@ -124,6 +124,7 @@ public class setupLvl : MonoBehaviour {
 						// setEnemies always writes the boss before the minibosses, so this
 						// reproduces the flag a fresh level gave.
 						if(hasBossRS <= 0) ((AIbase)setEnemy.GetComponent(typeof(AIbase))).isMiniboss = true;
+						miniBossCount++;
 						
 					}else if(tileArrayIndexRS == 90){
 						setEnemy = levelTemplates[currentLevel].Boss;
