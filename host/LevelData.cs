@@ -52,8 +52,8 @@ public static partial class Scenes
 			Card("GRAPPLE", "s_grapple", cardType.Skill, skillType.Range, 3, c => c.pull = 2),
 			Card("CHARM", "s_charm", cardType.Skill, skillType.Magic, 8, c => c.convertEnemy = 3),
 			Card("RAISE DEAD", "s_raise", cardType.Skill, skillType.Magic, 8, c => c.spawnAlly = ally),
-			Card("STUNNING BLOW", "s_stun", cardType.Skill, skillType.Melee, 3, c => { c.directDamage = 2; c.conditionStun = 1; c.skipTurn = 1; }),
-			Card("BEAR TRAP", "s_trap", cardType.Skill, skillType.Range, 3, c => { c.spawnTrap.graphic = trapGraphic; c.spawnTrap.directDamage = 3; c.spawnTrap.noMoves = 1; c.spawnTrap.expiration = 5; }),
+			Card("STUNNING BLOW", "s_stun", cardType.Skill, skillType.Melee, 3, c => { c.directDamage = 2; c.conditionStun = 1; c.skipTurn = 2; }),
+			Card("BEAR TRAP", "s_trap", cardType.Skill, skillType.Range, 3, c => { c.spawnTrap.graphic = trapGraphic; c.spawnTrap.directDamage = 3; c.spawnTrap.noMoves = 2; c.spawnTrap.expiration = 5; }),
 			Card("BLOODLETTING", "s_blood", cardType.Skill, skillType.Magic, 5, c => { c.areaOfEffect.burstSize = 1; c.areaOfEffect.directDamage = 2; c.areaOfEffect.conditionBleeding = 2; c.areaOfEffect.effectGraphic = blood; }),
 			Card("BATTLE FOCUS", "s_focus", cardType.Skill, skillType.Potion, 2, c => { c.conditionCombatAdvantage = 2; c.extraMoves = 1; }),
 			Card("SLEEP", "s_sleep", cardType.Skill, skillType.Magic, 4, c => c.noMoves = 2) };
