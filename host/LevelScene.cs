@@ -260,7 +260,7 @@ public static partial class Scenes
 		loot.goldText = Text("goldText", top.transform, 300, 3000);
 
 		loot.darkBG = Inactive(Touchable("darkBackGround", root, uiCentre.x, uiCentre.y, -0.5f, Screen.width, Screen.height, 0.1f));
-		Func<string, Transform> panel = n => Obj(n, root, uiCentre.x, uiCentre.y, -2).transform;
+		Func<string, Transform> panel = n => Obj(n, ui.centerScreenAnchor.transform, 0, 0, -2).transform;
 
 		Transform lootGUI = panel("lootGUI");
 		loot.lootGUI = lootGUI.gameObject;
