@@ -625,6 +625,6 @@ public partial class playerScript : MonoBehaviour
         }
         // Stores this pass's totals so the next call applies only the difference. For example, a
         // last maxHealthBonus of 5 and a new one of 8 raise maxHealth and health by 3 each.
-        myStatus.last_characterAttributes = myStatus.characterAttributes;
+        myStatus.last_characterAttributes = myStatus.characterAttributes.setClone(0);
     }
 }

@@ -133,7 +133,7 @@ public class setupLvl : MonoBehaviour {
 						
 					}else if(tileArrayIndexRS == 99){
 						setEnemy = shopKeep;
-						setEnemy = (GameObject) Instantiate(setEnemy, new Vector3(xcellRS, enemyHeightRS, ycellRS), setEnemy.transform.rotation);	
+						shopKeepObj = setEnemy = (GameObject) Instantiate(setEnemy, new Vector3(xcellRS, enemyHeightRS, ycellRS), setEnemy.transform.rotation);	
 					}
 					
 					//add enemy collider
@@ -248,7 +248,7 @@ public class setupLvl : MonoBehaviour {
 						
 						
 					//player death tokens
-					}else if(Mathf.Abs(randomLvl.tokenObj[tileArrayIndexRS]) == 93){
+					}else if(randomLvl.tokenObj[tileArrayIndexRS] == 93){
 						setToken = playerDeathToken;
 						setToken = (GameObject) Instantiate(setToken, new Vector3(i, enemyHeightRS, j), setToken.transform.rotation);	
 						// The placeTiles component is stripped from the tomb copy, in the same way
