@@ -17,8 +17,8 @@ public class OptionsTests
 		Assert.Equal(new[] { "found no active Options" }, s.Type("tap Options", "find Options"));
 		// A drag 300 to the left turns one page.
 		s.Type("drag OptionSliderCollider btnMuteMusic");
-		Assert.Equal(new[] { "found /UI/optionsGUI/OptionsContent at (-382, 1924, -1)",
-			"found /UI/optionsGUI/optionPages at (768, 1654, -2) text \". <color=white>.</color> . . .\"" }, s.Type("find OptionsContent", "find optionPages"));
+		Assert.Equal(new[] { "found /UI/centerScreenAnchor/optionsGUI/OptionsContent at (-382, 1924, -1)",
+			"found /UI/centerScreenAnchor/optionsGUI/optionPages at (768, 1654, -2) text \". <color=white>.</color> . . .\"" }, s.Type("find OptionsContent", "find optionPages"));
 		Assert.Equal(new[] { "found no active optionsGUI", "found /UI/topMenu/Options at (1400, 3000, 0)" }, s.Type("tap optionsBtn", "find optionsGUI", "find Options"));
 	}
 
