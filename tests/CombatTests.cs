@@ -7,16 +7,6 @@ using Xunit;
 // and traps. Level 1 with seed 1 puts the player at 2 8 and a spider beside it at 3 8.
 public class CombatTests
 {
-	// A level started, left and continued, with what its save holds changed in between.
-	static Session Continued(Action change, params string[] saved)
-	{
-		Play.Start("Level", saved);
-		change();
-		PlayerPrefs.SetInt("continueGame", 1);
-		PlayerPrefs.Save();
-		return Play.Again("Level");
-	}
-
 	// A saved enemy: its cell, its kind (a minion index, 70 + a miniboss index, 90 the boss) and
 	// its health (0: gone).
 	static void Npc(int i, float x, float z, float kind, float health)
@@ -77,7 +67,7 @@ public class CombatTests
 	public void APotionAndSelfSkillsApplyToThePlayer()
 	{
 		// SHIELD, BATTLE FOCUS, HEALING POTION, at 30 health.
-		Session s = Continued(() => PlayerPrefs.SetInt("health", 30), "currentLevel=1", "skill1=25", "skill2=70");
+		Session s = Play.Continued(s => PlayerPrefs.SetInt("health", 30), "currentLevel=1", "skill1=25", "skill2=70");
 		s.Type("tap card0", "cell 2 8");
 		Assert.True(Has(s, "tag_Block(Clone)", "crusader(Clone)"));
 		Assert.Equal("30/40", s.State("health"));
@@ -93,7 +83,7 @@ public class CombatTests
 	public void CardsSetConditionsOnAnEnemy()
 	{
 		// STUNNING BLOW, POISON DART, FIREBALL on the ogre.
-		Session s = Continued(Ogre, "currentLevel=1", "skill1=55", "skill2=20", "skill3=15");
+		Session s = Play.Continued(s => Ogre(), "currentLevel=1", "skill1=55", "skill2=20", "skill3=15");
 		s.Type("tap card0", "cell 3 8");
 		Assert.Equal("40/40", s.State("health"));
 		Assert.True(Has(s, "tag_SkipTurn(Clone)", "EnemyGroup/ogre(Clone)"));
@@ -107,7 +97,7 @@ public class CombatTests
 	public void AnAreaAndASpawnedTrapHitWhoStandsInThem()
 	{
 		// BLOODLETTING on the empty cell 4 7 beside the ogre, then BEAR TRAP under it.
-		Session s = Continued(Ogre, "currentLevel=1", "skill1=65", "skill2=60");
+		Session s = Play.Continued(s => Ogre(), "currentLevel=1", "skill1=65", "skill2=60");
 		s.Type("tap card0", "cell 4 7");
 		Assert.True(Has(s, "tag_Bleed(Clone)", "EnemyGroup/ogre(Clone)"));
 		Assert.Contains("enemy: ogre(Clone) 3 8 27", s.Type("state"));
@@ -120,7 +110,7 @@ public class CombatTests
 	public void CardsPushAndPullTheEnemyAndTeleportThePlayer()
 	{
 		// BLINK, SHOVE, GRAPPLE; the spider north of the player.
-		Session s = Continued(() => Npc(2, 2, 9, 1, 100), "currentLevel=1", "skill1=30", "skill2=35", "skill3=40");
+		Session s = Play.Continued(s => Npc(2, 2, 9, 1, 100), "currentLevel=1", "skill1=30", "skill2=35", "skill3=40");
 		s.Type("tap card1", "cell 2 9");
 		Assert.Contains("enemy: spider(Clone) 2 11 5", s.Type("state"));
 		s.Type("tap card2", "cell 2 11");
@@ -149,7 +139,7 @@ public class CombatTests
 	public void KillingTheLastMinibossOfAContinuedLevelOpensThePortal()
 	{
 		// Level 2's two orc chiefs beside the player, low on health.
-		Session s = Continued(() => { Npc(1, 3, 8, 70, 2); Npc(2, 2, 9, 71, 2); Npc(3, 1, 8, 0, 0); }, "currentLevel=2", "weapon=0");
+		Session s = Play.Continued(s => { Npc(1, 3, 8, 70, 2); Npc(2, 2, 9, 71, 2); Npc(3, 1, 8, 0, 0); }, "currentLevel=2", "weapon=0");
 		s.Type("tap card0", "cell 3 8");
 		Assert.Equal(0, PlayerPrefsX.GetQuaternionArray("npcObj")[1].w);
 		Assert.Equal(new[] { "found /TreasureGroup/lootBag(Clone) at (3, 0, 8)" }, Shown(s, "lootBag(Clone)"));
@@ -163,7 +153,7 @@ public class CombatTests
 	[Fact]
 	public void ThePortalTakesTheNextLevelToItsScene()
 	{
-		Session s = Continued(() => {
+		Session s = Play.Continued(s => {
 			int[] tokens = PlayerPrefsX.GetIntArray("tokenObj");
 			tokens[9 * randomLvl.maxWidth + 2] = 94;
 			PlayerPrefsX.SetIntArray("tokenObj", tokens);
@@ -175,7 +165,7 @@ public class CombatTests
 	[Fact]
 	public void DyingWipesTheRunKeepsTheTombAndGoesBackToTheMenu()
 	{
-		Session s = Continued(() => PlayerPrefs.SetInt("health", 1), "currentLevel=1", "weapon=0");
+		Session s = Play.Continued(s => PlayerPrefs.SetInt("health", 1), "currentLevel=1", "weapon=0");
 		Assert.Equal(new[] { "scene BackToMenuLoader", "scene gameStartMenu" }, Play.Loads(s.Type("tap card1", "cell 3 8", "wait 10")));
 		Assert.False(PlayerPrefs.HasKey("currentLevel") || PlayerPrefs.HasKey("weapon"));
 		Assert.Equal(1, PlayerPrefs.GetInt("tombLevel"));
@@ -186,7 +176,7 @@ public class CombatTests
 	public void SteppingOnATrapAppliesIt()
 	{
 		// The poison trap of level 1 at 4 9, the spider gone.
-		Session s = Continued(() => Npc(2, 3, 8, 1, 0), "currentLevel=1");
+		Session s = Play.Continued(s => Npc(2, 3, 8, 1, 0), "currentLevel=1");
 		s.Type("cell 3 8", "cell 4 9");
 		Assert.Equal("4 9", s.State("player"));
 		Assert.Equal(2, PlayerPrefs.GetInt("hasPoison"));

@@ -13,15 +13,15 @@ public class LootTests
 	// changed first: what stands far away is put beside the player.
 	static Session Continued(Action<int[], Quaternion[]> change, params string[] saved)
 	{
-		Play.Start("Level", saved).Type("tap btnRest");
-		int[] tokens = PlayerPrefsX.GetIntArray("tokenObj");
-		Quaternion[] npcs = PlayerPrefsX.GetQuaternionArray("npcObj");
-		change(tokens, npcs);
-		PlayerPrefsX.SetIntArray("tokenObj", tokens);
-		PlayerPrefsX.SetQuaternionArray("npcObj", npcs);
-		PlayerPrefs.SetInt("continueGame", 1);
-		PlayerPrefs.Save();
-		return Play.Again("Level");
+		return Play.Continued(s =>
+		{
+			s.Type("tap btnRest");
+			int[] tokens = PlayerPrefsX.GetIntArray("tokenObj");
+			Quaternion[] npcs = PlayerPrefsX.GetQuaternionArray("npcObj");
+			change(tokens, npcs);
+			PlayerPrefsX.SetIntArray("tokenObj", tokens);
+			PlayerPrefsX.SetQuaternionArray("npcObj", npcs);
+		}, saved);
 	}
 
 	// The tomb that the level named by tombLevel got, moved beside the player (onto the chest at 2 7).

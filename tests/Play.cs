@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -16,6 +17,16 @@ static class Play
 		}
 		s.Start(scene);
 		return s;
+	}
+
+	// A level started and played as PLAY plays it (which may also change what the save holds), then
+	// left and continued as the menu's Continue starts it.
+	public static Session Continued(Action<Session> play, params string[] saved)
+	{
+		play(Start("Level", saved));
+		PlayerPrefs.SetInt("continueGame", 1);
+		PlayerPrefs.Save();
+		return Again("Level");
 	}
 
 	// The program started again on the same saved game.
