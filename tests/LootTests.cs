@@ -97,6 +97,14 @@ public class LootTests
 		Assert.Equal("41/44", s.State("health"));
 		s.Type("tap lootBtn");
 		Assert.Equal("44/44", s.State("health"));
+
+		// With seed 307 the chest beside the start of level 1, at 1 3, holds a trait gem.
+		s = new Session(System.IO.Path.GetTempFileName(), 307);
+		PlayerPrefs.SetInt("currentLevel", 1);
+		s.Start("Level");
+		s.Type("cell 1 3");
+		Assert.Equal("GEM", Text(s, "lootCard", "title"));
+		Assert.Equal(new[] { "traitGem = 1", "traitGemTotal = 1" }, s.Type("tap lootBtn", "prefs traitGem", "prefs traitGemTotal"));
 	}
 
 	[Fact]
