@@ -281,14 +281,13 @@ namespace UnityEngine
 		}
 		void AddState(AnimationClip c, string n)
 		{
-			if (!states.ContainsKey(n)) order.Add(n);
+			if (!States.ContainsKey(n)) order.Add(n);
 			states[n] = new AnimationState { name = n, length = c.length };
 		}
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			if (clip == null) return;
-			if (States != null) AddState(clip, newName);
+			if (clip != null) AddState(clip, newName);
 		}
 
 		public AnimationState this[string name]
