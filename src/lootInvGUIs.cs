@@ -784,6 +784,7 @@ public class lootInvGUIs : MonoBehaviour
 				// Slot keys are 1-based ("skill1".."skill3") while the array index a is 0-based.
 				PlayerPrefs.SetInt("skill" + (a + 1), this.lootIndex);
 				PlayerPrefs.SetInt("skill" + (a + 1) + "_durability", this.cScript.uiLootCard.card.durability);
+				this.cScript.playerStartingSkills[a] = this.lootIndex;
 			}
 			else
 			{

@@ -448,21 +448,6 @@ public partial class playerScript : MonoBehaviour
             }
         }
 
-        // Level 22's state is never written to the saved player stats.
-        if (setupScript.currentLevel != 22)
-        {
-            PlayerPrefs.SetInt("health", myStatus.health);
-            PlayerPrefs.SetInt("mana", myStatus.mana);
-            PlayerPrefs.SetInt("hasExtraMoves", myStatus.hasExtraMoves);
-            PlayerPrefs.SetInt("hasBleeding", myStatus.hasBleeding);
-            PlayerPrefs.SetInt("hasBlocking", myStatus.hasBlocking);
-            PlayerPrefs.SetInt("hasBurning", myStatus.hasBurning);
-            PlayerPrefs.SetInt("hasCombatAdvantage", myStatus.hasCombatAdvantage);
-            PlayerPrefs.SetInt("hasPoison", myStatus.hasPoison);
-            PlayerPrefs.SetInt("hasSkipTurn", myStatus.hasSkipTurn);
-            PlayerPrefs.SetInt("hasStunned", myStatus.hasStunned);
-            PlayerPrefs.SetInt("hasNoMoves", myStatus.hasNoMoves);
-        }
         // A player already dead after the enemies' turn gets no condition damage and no turn back.
         if (myStatus.health <= 0)
         {
@@ -487,6 +472,21 @@ public partial class playerScript : MonoBehaviour
         {
             setPlayerTurn();
             myStatus.endTurn();
+            // Level 22's state is never written to the saved player stats.
+            if (setupScript.currentLevel != 22)
+            {
+                PlayerPrefs.SetInt("health", myStatus.health);
+                PlayerPrefs.SetInt("mana", myStatus.mana);
+                PlayerPrefs.SetInt("hasExtraMoves", myStatus.hasExtraMoves);
+                PlayerPrefs.SetInt("hasBleeding", myStatus.hasBleeding);
+                PlayerPrefs.SetInt("hasBlocking", myStatus.hasBlocking);
+                PlayerPrefs.SetInt("hasBurning", myStatus.hasBurning);
+                PlayerPrefs.SetInt("hasCombatAdvantage", myStatus.hasCombatAdvantage);
+                PlayerPrefs.SetInt("hasPoison", myStatus.hasPoison);
+                PlayerPrefs.SetInt("hasSkipTurn", myStatus.hasSkipTurn);
+                PlayerPrefs.SetInt("hasStunned", myStatus.hasStunned);
+                PlayerPrefs.SetInt("hasNoMoves", myStatus.hasNoMoves);
+            }
         }
     }
 }

@@ -179,7 +179,7 @@ public class CombatTests
 		Session s = Play.Continued(s => Npc(2, 3, 8, 1, 0), "currentLevel=1");
 		s.Type("cell 3 8", "cell 4 9");
 		Assert.Equal("4 9", s.State("player"));
-		Assert.Equal(2, PlayerPrefs.GetInt("hasPoison"));
+		Assert.Equal(1, PlayerPrefs.GetInt("hasPoison"));
 		Assert.True(Has(s, "tag_Poison(Clone)", "crusader(Clone)"));
 	}
 }

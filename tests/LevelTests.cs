@@ -45,6 +45,20 @@ public class LevelTests
 		Assert.Equal(left, Where(again.Type("state", "find door(Clone)")));
 	}
 
+	[Fact]
+	public void AContinuedLevelHasTheHealthAndManaOfTheTurnLeft()
+	{
+		// Poisoned by the spider, the player opens the door at 6 7 and throws an arrow (2 mana): the
+		// turn comes back after the poison's tick and with the turn's regen.
+		Session s = Play.Start("Level", "currentLevel=1");
+		s.Type("cell 3 7", "cell 4 7", "cell 5 7", "cell 6 7", "tap card1", "cell 9 6");
+		string[] left = { s.State("health"), s.State("mana") };
+		Assert.Equal("27/40", left[0]);
+		Session again = Play.Again("gameStartMenu");
+		again.Type("tap btn_Continue");
+		Assert.Equal(left, new[] { again.State("health"), again.State("mana") });
+	}
+
 	// Where the player, the enemies and the doors are.
 	static string[] Where(string[] lines)
 	{

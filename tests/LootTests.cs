@@ -79,7 +79,7 @@ public class LootTests
 	{
 		// The old run's tomb offers a better belt than the one worn, and a skill.
 		Session s = BesideTheTomb("belt=0", "tombBelt=2", "tombSkill1=15");
-		Assert.Equal("42/42", s.State("health"));
+		Assert.Equal("41/42", s.State("health"));
 		s.Type("cell 2 7");
 		Assert.Equal("1 OF 2", Text(s, "lootGUI", "lootCardCounter"));
 		Assert.Equal("LEATHER BELT", Text(s, "lootCard", "title"));
@@ -105,6 +105,21 @@ public class LootTests
 		s.Type("cell 1 3");
 		Assert.Equal("GEM", Text(s, "lootCard", "title"));
 		Assert.Equal(new[] { "traitGem = 1", "traitGemTotal = 1" }, s.Type("tap lootBtn", "prefs traitGem", "prefs traitGemTotal"));
+	}
+
+	[Fact]
+	public void ABurnAfterAPlacedSkillDealsThePlacedSkillAgain()
+	{
+		// With seed 230 the chest at 1 1 of level 1 holds POISON DART and the one at 2 3 a BURN card.
+		Session s = new Session(System.IO.Path.GetTempFileName(), 230);
+		PlayerPrefs.SetInt("currentLevel", 1);
+		s.Start("Level");
+		s.Type("cell 1 1", "tap lootBtn", "tap _card1Btn");
+		Assert.Equal("POISON DART, ARROW, HEALING POTION", s.State("hand"));
+		s.Type("cell 2 3");
+		Assert.Equal("BURN", Text(s, "lootCard", "title"));
+		s.Type("tap lootBtn", "tap _card1Btn");
+		Assert.Equal("POISON DART, ARROW, HEALING POTION", s.State("hand"));
 	}
 
 	[Fact]

@@ -56,7 +56,7 @@ public class MoveTests
 		Session s = Play.Start("Level", "currentLevel=1", "continueGame=1", "mana=30");
 		Assert.Equal("30/40", s.State("mana"));
 		s.Type("tap btnRest");
-		Assert.Equal(35, PlayerPrefs.GetInt("mana"));
+		Assert.Equal(37, PlayerPrefs.GetInt("mana"));
 		Assert.Equal("37/40", s.State("mana"));
 		Assert.Equal("37/40", s.State("health"));
 		Assert.Equal("player", s.State("turn"));
@@ -69,7 +69,7 @@ public class MoveTests
 		s.Type("cell 2 9");
 		Assert.Contains(s.Type("find title"), l => l.StartsWith("found /AICardList/enemyCard(Clone)/title") && l.EndsWith("\"SPIT\""));
 		Assert.Equal("37/40", s.State("health"));
-		Assert.Equal(2, PlayerPrefs.GetInt("hasPoison"));
+		Assert.Equal(1, PlayerPrefs.GetInt("hasPoison"));
 		s.Type("cell 2 10");
 		Assert.Contains("enemy: spider(Clone) 2 9 6", s.Type("state"));
 		Assert.Equal("35/40", s.State("health"));
