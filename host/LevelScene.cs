@@ -191,6 +191,7 @@ public static partial class Scenes
 		ps.enemyMarker = Marker("enemyMarker");
 		ps.pickupMarker = Marker("pickupMarker");
 		ps.pullCollider = Marker("pullCollider");
+		ps.pullCollider.GetComponent<BoxCollider>().size = new Vector3(0.9f, 1, 0.9f);
 		ps.pullCollider.layer = 8;
 		ps.pullLayerMask = 1 << 8;
 		ps.doorMarker = new GameObject[8];
@@ -257,7 +258,6 @@ public static partial class Scenes
 		Button("bg_char", top.transform, 130, 3000);
 		loot.showInvIcon = Obj("showInvIcon", top.transform, 130, 3000);
 		loot.levelText = Text("levelText", top.transform, 768, 3050);
-		loot.goldText = Text("goldText", top.transform, 300, 3000);
 
 		loot.darkBG = Inactive(Touchable("darkBackGround", root, uiCentre.x, uiCentre.y, -0.5f, Screen.width, Screen.height, 0.1f));
 		Func<string, Transform> panel = n => Obj(n, ui.centerScreenAnchor.transform, 0, 0, -2).transform;
@@ -278,6 +278,7 @@ public static partial class Scenes
 		loot.invCard = Button("EquipmentCard", invGUI, 0, 200, 0, 400, 560);
 		cs.uiEquipmentCard = CardFace(loot.invCard);
 		loot.invIcon = Sprite("invIcon", invGUI, 0, 520);
+		loot.goldText = Text("goldText", invGUI, 0, 470);
 		string[] slots = { "btnBelt", "btnChest", "btnFeet", "btnHands", "btnHead", "btnPants", "btnWeapon", "btnPosTrait", "btnNegTrait" };
 		loot.invHighlights = new GameObject[slots.Length];
 		for (int i = 0; i < slots.Length; i++)

@@ -120,6 +120,19 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void APullStopsBeforeWhatStandsOnItsLine()
+	{
+		// GRAPPLE level 2 (pull 3) from 1 9 on the spider at 5 11: the level's bones at 4 11 stand
+		// between, so it stays; from 2 8 its line passes beside them and it lands next to the player.
+		Session s = Play.Continued(s => { Npc(2, 5, 11, 1, 100); PlayerPrefsX.SetVector2("playerPos", new Vector2(1, 9)); }, "currentLevel=1", "skill1=41");
+		s.Type("tap card0", "cell 5 11");
+		Assert.Contains("enemy: spider(Clone) 5 11 6", s.Type("state"));
+		s = Play.Continued(s => Npc(2, 5, 11, 1, 100), "currentLevel=1", "skill1=41");
+		s.Type("tap card0", "cell 5 11");
+		Assert.Contains("enemy: spider(Clone) 3 9 6", s.Type("state"));
+	}
+
+	[Fact]
 	public void CardsCharmAnEnemyAndRaiseAnAlly()
 	{
 		// CHARM, RAISE DEAD.

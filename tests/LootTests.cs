@@ -170,10 +170,11 @@ public class LootTests
 	[Fact]
 	public void TheInventoryShowsTheWornGearThatCountsInCombat()
 	{
-		Session s = Play.Start("Level", "currentLevel=1", "weapon=0", "belt=0");
+		Session s = Play.Start("Level", "currentLevel=1", "weapon=0", "belt=0", "gold=12");
 		Assert.Equal("42/42", s.State("health"));
 		s.Type("tap bg_char");
 		Assert.Equal("SWORD", Text(s, "EquipmentCard", "title"));
+		Assert.Equal("12", Text(s, "invGUI", "goldText"));
 		s.Type("tap btnBelt");
 		Assert.Equal("LEATHER BELT", Text(s, "EquipmentCard", "title"));
 		s.Type("tap invBtn", "tap card0", "cell 3 8");

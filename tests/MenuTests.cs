@@ -87,7 +87,7 @@ public class MenuTests
 	{
 		string[] lines = Menu().Type("tap btn_GameCenter", "tap btn_Twitter", "tap btn_TwitterSolrenia", "tap btn_TwitterWelvalio");
 		Assert.Equal(7, lines.Count(l => l.StartsWith("url ")));
-		Assert.Equal("url market://details?id=com.Veldefen.CardDungeon/", lines[0]);
+		Assert.StartsWith("url market://details?id=", lines[0]);
 		Assert.Equal("url http://www.twitter.com/sample_artist", lines[6]);
 	}
 

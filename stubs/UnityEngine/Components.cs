@@ -151,8 +151,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public bool isKinematic = true;
-		public bool useGravity;
 	}
 
 	public struct RaycastHit
@@ -227,7 +225,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; ownMaterial = true; }
 		}
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer

@@ -41,7 +41,6 @@ namespace UnityEngine
 		/// <summary>Each line the engine shows: scene loads, log lines, opened addresses, script errors.</summary>
 		public static Action<string> Output = Console.WriteLine;
 		public static string LoadedScene { get; private set; }
-		public static readonly List<string> OpenedUrls = new List<string>();
 
 		public static void RegisterScene(string name, Action setup) { scenes[name] = setup; sceneNames[name] = name; }
 

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static int width = 1536;
 		public static int height = 2048;
 		public static float dpi = 264f;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 	}
 
 	public static class PlayerPrefs
@@ -55,7 +54,6 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteKey(string key) { dirty |= values.Remove(key); }
-		public static void DeleteAll() { values.Clear(); dirty = true; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
@@ -109,7 +107,6 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static void OpenURL(string url)
 		{
-			Engine.OpenedUrls.Add(url);
 			Engine.Output("url " + url);
 		}
 	}
