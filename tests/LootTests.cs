@@ -99,9 +99,7 @@ public class LootTests
 		Assert.Equal("44/44", s.State("health"));
 
 		// With seed 307 the chest beside the start of level 1, at 1 3, holds a trait gem.
-		s = new Session(System.IO.Path.GetTempFileName(), 307);
-		PlayerPrefs.SetInt("currentLevel", 1);
-		s.Start("Level");
+		s = Play.Start(307, "Level", "currentLevel=1");
 		s.Type("cell 1 3");
 		Assert.Equal("GEM", Text(s, "lootCard", "title"));
 		Assert.Equal(new[] { "traitGem = 1", "traitGemTotal = 1" }, s.Type("tap lootBtn", "prefs traitGem", "prefs traitGemTotal"));
@@ -111,9 +109,7 @@ public class LootTests
 	public void ABurnAfterAPlacedSkillDealsThePlacedSkillAgain()
 	{
 		// With seed 230 the chest at 1 1 of level 1 holds POISON DART and the one at 2 3 a BURN card.
-		Session s = new Session(System.IO.Path.GetTempFileName(), 230);
-		PlayerPrefs.SetInt("currentLevel", 1);
-		s.Start("Level");
+		Session s = Play.Start(230, "Level", "currentLevel=1");
 		s.Type("cell 1 1", "tap lootBtn", "tap _card1Btn");
 		Assert.Equal("POISON DART, ARROW, HEALING POTION", s.State("hand"));
 		s.Type("cell 2 3");

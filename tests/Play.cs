@@ -7,9 +7,12 @@ using UnityEngine;
 // earlier runs left saved ("KEY=VALUE"), and the lines that typed commands bring.
 static class Play
 {
-	public static Session Start(string scene, params string[] saved)
+	public static Session Start(string scene, params string[] saved) { return Start(1, scene, saved); }
+
+	// The same, on the level that SEED builds.
+	public static Session Start(int seed, string scene, params string[] saved)
 	{
-		Session s = new Session(Path.GetTempFileName(), 1);
+		Session s = new Session(Path.GetTempFileName(), seed);
 		foreach (string[] kv in saved.Select(p => p.Split('=')))
 		{
 			int n;
