@@ -93,10 +93,9 @@ public partial class playerScript : MonoBehaviour
                     if (rend.gameObject.GetComponent(typeof(FS_ShadowSimple))) ((FS_ShadowSimple)rend.gameObject.GetComponent(typeof(FS_ShadowSimple))).enabled = false;
                 }
                 cs.doWait = true;
-                // The teleport starts from the transform position, not playerPos, even for the
-                // player.
-                int mptx = Mathf.RoundToInt(playerToken.transform.position.x);
-                int mpty = Mathf.RoundToInt(playerToken.transform.position.z);
+                // The teleport starts from the trap's cell, which for the player is playerPos.
+                int mptx = px;
+                int mpty = py;
                 int maxAttempts = 0;
                 int fx = 0;
                 int fy = 0;
@@ -118,8 +117,8 @@ public partial class playerScript : MonoBehaviour
                     else
                     {
                         // The offset is 1..5 on each axis with a random sign, so the destination
-                        // is never on the token's own row or column. There is no bounds check on
-                        // fx/fy.
+                        // is never on the token's own row or column. A draw off the map is a
+                        // failed try.
                         fx = Random.Range(1, 6);
                         if (Random.Range(0, 2) == 0) fx *= -1;
                         fx += Mathf.RoundToInt(playerToken.transform.position.x);
@@ -128,7 +127,7 @@ public partial class playerScript : MonoBehaviour
                         fy += Mathf.RoundToInt(playerToken.transform.position.z);
                     }
                     // The target must be empty, free of AI, revealed and not on the perimeter.
-                    if (!randomLvl.map[fx, fy].isOccupied && !randomLvl.map[fx, fy].hasAI && randomLvl.map[fx, fy].isRevealed && !randomLvl.map[fx, fy].isPerimeter)
+                    if (fx >= 0 && fy >= 0 && fx < randomLvl.maxWidth && fy < randomLvl.maxHeight && !randomLvl.map[fx, fy].isOccupied && !randomLvl.map[fx, fy].hasAI && randomLvl.map[fx, fy].isRevealed && !randomLvl.map[fx, fy].isPerimeter)
                     {
                         randomLvl.map[mptx, mpty].isOccupied = false;
                         randomLvl.map[mptx, mpty].hasAI = false;
@@ -349,9 +348,8 @@ public partial class playerScript : MonoBehaviour
                     break;
                 }
         }
-        // Loot and chest handling runs only when there is no enemy and the player has enough mana.
-        // It does not check durability, so these can change even if the cast below is refused.
-        if (thisT == null && ((charStatus)this.playerToken.GetComponent(typeof(charStatus))).mana >= ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.mana)
+        // Loot and chest handling runs only when there is no enemy and the cast below can be made.
+        if (thisT == null && ((charStatus)this.playerToken.GetComponent(typeof(charStatus))).mana >= ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.mana && ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.durability > 0)
         {
             bool tx = false;
             GameObject[] tList = GameObject.FindGameObjectsWithTag("deathToken");

@@ -21,12 +21,12 @@ public partial class playerScript : MonoBehaviour {
 		
 		var endTurn = true;
 		
-		// The shopkeeper test comes first; once the shopkeeper exists, every other tile branch is
-		// skipped, even when the hero is not on the shopkeeper's tile.
-		if (setupScript.shopKeepObj != null){ if (Mathf.RoundToInt(setupScript.shopKeepObj.transform.position.x) == x ) { if (Mathf.RoundToInt(setupScript.shopKeepObj.transform.position.z) == z){
+		// The shopkeeper test comes first; the other tile branches run when the hero is not on the
+		// shopkeeper's tile.
+		if (setupScript.shopKeepObj != null && Mathf.RoundToInt(setupScript.shopKeepObj.transform.position.x) == x && Mathf.RoundToInt(setupScript.shopKeepObj.transform.position.z) == z){
 			lootScript.shopOpen();
 			endTurn = false;
-		} }  }
+		}
 		
 		else if (randomLvl.map[x,z].tokenObj.layer == 12){ // If it is deathbag
 		

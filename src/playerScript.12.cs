@@ -392,10 +392,9 @@ public partial class playerScript : MonoBehaviour {
 				yield return new WaitForSeconds(0.55f);
 				
 				Vector3 snappedPos = target.transform.position;
-				// The snap uses lastClearedPos rather than the swapped position, so this relies on
-				// lastClearedPos being the caster's tile for swap skills.
-				snappedPos.x = lastClearedPos.x;
-				snappedPos.z = lastClearedPos.z;
+				// The target is snapped onto the caster's old tile.
+				snappedPos.x = tempVectorPos.x;
+				snappedPos.z = tempVectorPos.z;
 				target.transform.position = snappedPos;
 				
 				//Reassign
@@ -570,10 +569,9 @@ public partial class playerScript : MonoBehaviour {
 				{
 					for(int newPullColliderBoundaryZ = vBoundaryZ1; newPullColliderBoundaryZ < vBoundaryZ2 + 1; newPullColliderBoundaryZ++)
 					{
-						// This caps placement at maxPullCollider+1 entries, so pullColliderArray
-						// must hold at least that many. The reset loop below returns only the
-						// first maxPullCollider.
-						if(tempPullArrayPos < maxPullCollider + 1)
+						// This caps placement at the maxPullCollider entries of pullColliderArray,
+						// all of which the reset loop below returns.
+						if(tempPullArrayPos < maxPullCollider)
 						{
 							// The target's own tile gets no collider so the ray does not report it
 							// as a blocker.
@@ -590,9 +588,9 @@ public partial class playerScript : MonoBehaviour {
 				yield return new WaitForSeconds(0.1f);
 				
 				// RaycastAll gives no ordering guarantee, while the loop treats index 0 as the
-				// nearest hit and index-1 as the previous tile, so hit order decides where the
-				// target stops.
+				// nearest hit and index-1 as the previous tile, so the hits are sorted by distance.
 				RaycastHit[] rayCastChecker = Physics.RaycastAll(target.transform.position, (new Vector3(newVectorPosX, 0, newVectorPosZ) - target.transform.position).normalized, 10.0f, pullLayerMask.value);
+				System.Array.Sort(rayCastChecker, (a, b) => a.distance.CompareTo(b.distance));
 				
 				Debug.DrawLine(target.transform.position, new Vector3(newVectorPosX, 0, newVectorPosZ), Color.cyan, 100);
 				
@@ -747,7 +745,7 @@ public partial class playerScript : MonoBehaviour {
 							if(distanceCheckX <= 25 && distanceCheckZ <= 25)
 							{
 								//if go is closer, change
-								if(Mathf.Abs(lastClearedPos.x - AIenum.GetComponent<AIbase>().target.transform.position.x) + Mathf.Abs(lastClearedPos.z - AIenum.GetComponent<AIbase>().target.transform.position.z) <= distanceCheckX + distanceCheckZ)
+								if(Mathf.Abs(lastClearedPos.x - AIenum.position.x) + Mathf.Abs(lastClearedPos.z - AIenum.position.z) <= distanceCheckX + distanceCheckZ)
 								{
 									AIenum.GetComponent<AIbase>().target = obj;
 								}
@@ -897,9 +895,7 @@ public partial class playerScript : MonoBehaviour {
 															target2.tag = "Good";
 														target2.GetComponent<AIbase>().target = null;
 														
-														// The conversion timer is set on the cast's main
-														// target, if any, not on target2.
-														if(target) target.GetComponent<charStatus>().hasConverted = 10;
+														target2.GetComponent<charStatus>().hasConverted = 10;
 													}
 													
 													StartCoroutine(applyAOE(target2));
@@ -945,10 +941,9 @@ public partial class playerScript : MonoBehaviour {
 						AOEZCoord = UnityEngine.Random.Range(Mathf.RoundToInt(lastClearedPos.z) - skillCard.areaOfEffect.burstSize, Mathf.RoundToInt(lastClearedPos.z) + skillCard.areaOfEffect.burstSize + 1);
 						tempBloodCheck++;
 						
-						// The shark spawns only when it is parked above y 50. This check excludes
-						// the player's whole row and column, not just the player's tile. Four
-						// tries are made, then it gives up.
-						if(!randomLvl.map[AOEXCoord, AOEZCoord].isOccupied && !randomLvl.map[AOEXCoord, AOEZCoord].tokenObj && !randomLvl.map[AOEXCoord, AOEZCoord].isPerimeter && AOEXCoord != playerPos.x && AOEZCoord != playerPos.y)
+						// The shark spawns only when it is parked above y 50, never on the player's
+						// tile. Four tries are made, then it gives up.
+						if(!randomLvl.map[AOEXCoord, AOEZCoord].isOccupied && !randomLvl.map[AOEXCoord, AOEZCoord].tokenObj && !randomLvl.map[AOEXCoord, AOEZCoord].isPerimeter && (AOEXCoord != playerPos.x || AOEZCoord != playerPos.y))
 						{
 							setupScript.moleShark.transform.position = new Vector3(AOEXCoord, -1.25f, AOEZCoord);
 							randomLvl.map[AOEXCoord, AOEZCoord].isOccupied = true;
@@ -1021,7 +1016,7 @@ public partial class playerScript : MonoBehaviour {
 				obj = (GameObject)Instantiate(obj, new Vector3(lastClearedPos.x, lastClearedPos.y - 0.001f, lastClearedPos.z), obj.transform.rotation);
 				
 				//randomizeRotation
-				int randomTrapTileRotation = 90 * UnityEngine.Random.Range(0, 3);
+				int randomTrapTileRotation = 90 * UnityEngine.Random.Range(0, 4);
 				Vector3 trapAngles = obj.transform.eulerAngles;
 				trapAngles.y = randomTrapTileRotation;
 				obj.transform.eulerAngles = trapAngles;

@@ -82,6 +82,7 @@ public partial class playerScript : MonoBehaviour
 		for (int i = 0; i < randomLvl.roomId-1; i++) {
 			
 			j = 0;
+			l = 0;
 			
 			while (j < num) {
 				
@@ -482,6 +483,7 @@ public partial class playerScript : MonoBehaviour
 			if (g) Destroy(g, 0);
 			
 		}
+		else if (g) Destroy(g, 0);
 		
 	}
 	

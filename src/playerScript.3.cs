@@ -88,11 +88,17 @@ public partial class playerScript : MonoBehaviour
 					// enemy spawned in.
 					int roomId = randomLvl.map [ Mathf.RoundToInt ( c.position.x ) ,   Mathf.RoundToInt ( c.position.z ) ].RoomID - 1;
 					randomLvl.portalRoom = roomId + 1;
-					// This loop has no attempt limit. It keeps drawing random cells in the room
-					// until one is neither occupied nor holding a token and is not the player's
-					// cell.
+					int portalTries = 0;
+					// This loop keeps drawing random cells in the room until one is neither
+					// occupied nor holding a token and is not the player's cell. Every 100 failed
+					// draws it waits a frame, so the game goes on until such a cell is free.
 					while ( doPortal )
 					{
+						if ( ++ portalTries % 100 == 0 )
+						{
+							yield return null;
+						}
+						;
 						if ( roomId < 0 )
 						{
 							roomId = ( c.GetComponent ( typeof(AIbase) ) as AIbase ).spawnedRoom;
@@ -595,8 +601,8 @@ public partial class playerScript : MonoBehaviour
 				}
 				;
 				status.doWait = true;
-				int newX = Mathf.RoundToInt ( c.position.x );
-				int newY = Mathf.RoundToInt ( c.position.z );
+				int newX = x;
+				int newY = y;
 				int crashCounter = 0;
 				int randX = 0;
 				int randY = 0;
@@ -614,6 +620,7 @@ public partial class playerScript : MonoBehaviour
 					{
 						// Outside a room, the target is 1 to 5 cells away on each axis, with a
 						// random sign. For example, at (10,10) a draw of 3 and -2 gives (13,8).
+						// A draw off the map is a failed try.
 						randX = Random.Range ( 1 ,   6 );
 						if ( Random.Range ( 0 ,   2 ) == 0 )
 						{
@@ -631,7 +638,7 @@ public partial class playerScript : MonoBehaviour
 					}
 					;
 					// A target cell must be free, without AI, revealed and not on the perimeter.
-					if ( ! randomLvl.map [ randX ,   randY ].isOccupied && ! randomLvl.map [ randX ,   randY ].hasAI && randomLvl.map [ randX ,   randY ].isRevealed && ! randomLvl.map [ randX ,   randY ].isPerimeter )
+					if ( randX >= 0 && randY >= 0 && randX < randomLvl.maxWidth && randY < randomLvl.maxHeight && ! randomLvl.map [ randX ,   randY ].isOccupied && ! randomLvl.map [ randX ,   randY ].hasAI && randomLvl.map [ randX ,   randY ].isRevealed && ! randomLvl.map [ randX ,   randY ].isPerimeter )
 					{
 						randomLvl.map [ newX ,   newY ].isOccupied = false;
 						randomLvl.map [ newX ,   newY ].hasAI = false;

@@ -90,10 +90,12 @@ public partial class playerScript : MonoBehaviour
         }
         for (int i = x; i >= 0; i--)
         {
-            // Second pass: the column is i + playerPos.x -/+ z and is checked against maxWidth.
-            // The row z + playerPos.y - i is not bounds-checked here.
+            // Second pass: the column is i + playerPos.x -/+ z and is checked against maxWidth,
+            // and the row z + playerPos.y - i against maxHeight.
             if ((float) i + playerPos.x - (float) z >= 0f &&
                 (float) i + playerPos.x - (float) z <= (float) randomLvl.maxWidth - 1f &&
+                (float) z + playerPos.y - (float) i >= 0f &&
+                (float) z + playerPos.y - (float) i <= (float) randomLvl.maxHeight - 1f &&
                 !randomLvl.map[(int) ((float) i + playerPos.x - (float) z), (int) ((float) z + playerPos.y - (float) i)].
                     isRevealed)
                 yield return
@@ -101,6 +103,8 @@ public partial class playerScript : MonoBehaviour
                         placeTile((int) ((float) i + playerPos.x - (float) z), (int) ((float) z + playerPos.y - (float) i)));
             if ((float) i + playerPos.x + (float) z >= 0f &&
                 (float) i + playerPos.x + (float) z <= (float) randomLvl.maxWidth - 1f &&
+                (float) z + playerPos.y - (float) i >= 0f &&
+                (float) z + playerPos.y - (float) i <= (float) randomLvl.maxHeight - 1f &&
                 !randomLvl.map[(int) ((float) i + playerPos.x + (float) z), (int) ((float) z + playerPos.y - (float) i)].
                     isRevealed)
                 yield return

@@ -91,6 +91,7 @@ public partial class playerScript : MonoBehaviour
                     {
                         PlaySoundAt(blockerObjRemovalAudio, aoeObj.gameObject);
                     }
+                    randomLvl.map[Mathf.RoundToInt(aoeObj.position.x), Mathf.RoundToInt(aoeObj.position.z)].aoe = null;
                     UnityEngine.Object.Destroy(aoeObj.gameObject, 0);
                 }
                 else

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -157,8 +158,16 @@ public class CombatTests
 		Assert.Equal(0, PlayerPrefsX.GetQuaternionArray("npcObj")[1].w);
 		Assert.Equal(new[] { "found /TreasureGroup/lootBag(Clone) at (3, 0, 8)" }, Shown(s, "lootBag(Clone)"));
 		Assert.Empty(Shown(s, "portal(Clone)"));
-		s.Type("tap card0", "cell 2 9", "tap card0", "cell 2 9");
+
+		// With every cell of the room taken the portal waits, and the game goes on, until one is free.
+		roomInfo room = randomLvl.rooms[randomLvl.map[2, 9].RoomID - 1];
+		tileInfo[] taken = Enumerable.Range(room.x, room.width).SelectMany(x => Enumerable.Range(room.y, room.height).Select(z => randomLvl.map[x, z])).Where(t => !t.isOccupied).ToArray();
+		foreach (tileInfo t in taken) t.isOccupied = true;
+		Assert.True(Task.Run(() => s.Type("tap card0", "cell 2 9", "tap card0", "cell 2 9")).Wait(TimeSpan.FromSeconds(60)));
 		Assert.DoesNotContain(s.Type("state"), l => l.StartsWith("enemy: orcChief"));
+		Assert.Empty(Shown(s, "portal(Clone)"));
+		foreach (tileInfo t in taken) t.isOccupied = false;
+		s.Type("wait 1");
 		Assert.Single(Shown(s, "portal(Clone)"));
 		Assert.True(GameObject.Find("Code").GetComponent<playerScript>().doneDestroyLevel);
 	}
