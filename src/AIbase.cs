@@ -360,7 +360,7 @@ public class AIbase : MonoBehaviour
 
 					if (myStatus.hasNoMoves < 1)
 					{
-						if (myStatus.onTrap < 1)
+						if (myStatus.onTrap < 1 && range < 1)
 							range = 1;
 						// Ranges compare each axis separately, so a diagonal neighbour counts as
 						// distance 1. With range 1, a unit already adjacent and in line of sight
@@ -683,10 +683,8 @@ public class AIbase : MonoBehaviour
 			else
 			{
 				randomLvl.map[Mathf.RoundToInt(check.x), Mathf.RoundToInt(check.y)].parentNode = current;
-				// A tile entering the open list adds the step cost to whatever g_movementCost it
-				// already holds, so the value must be reset between searches; the clearAI pass
-				// after each move is what the next search depends on.
-				randomLvl.map[Mathf.RoundToInt(check.x), Mathf.RoundToInt(check.y)].g_movementCost = randomLvl.map[Mathf.RoundToInt(check.x), Mathf.RoundToInt(check.y)].g_movementCost + cost;
+				// A tile entering the open list costs its parent's movement cost plus the step.
+				randomLvl.map[Mathf.RoundToInt(check.x), Mathf.RoundToInt(check.y)].g_movementCost = randomLvl.map[Mathf.RoundToInt(current.x), Mathf.RoundToInt(current.y)].g_movementCost + cost;
 				randomLvl.map[Mathf.RoundToInt(check.x), Mathf.RoundToInt(check.y)].CalculateFValue();
 				openList.Add(check);
 			}

@@ -139,10 +139,9 @@ public class cardScript : MonoBehaviour {
 
 
 	public void setCardFromLoot(int cardIndex) {
-		// lootIndex is read as a deck position here, while the pick methods store a level-array or
-		// bonus index in it. The two only agree when the deck maps each position to itself.
-		uiCard[cardIndex].cardIndexNum = deck[lootScript.lootIndex];
-		uiCard[cardIndex].setCard(skillCardLevels[deck[lootScript.lootIndex]]);
+		// lootIndex holds the skill's index in skillCardLevels, as pickSkillCard stores it.
+		uiCard[cardIndex].cardIndexNum = lootScript.lootIndex;
+		uiCard[cardIndex].setCard(skillCardLevels[lootScript.lootIndex]);
 	}
 
 
@@ -371,17 +370,17 @@ public class cardScript : MonoBehaviour {
 		
 		// The highlight and recording tag fire only when the draw hits the top level of the
 		// current band.
-		if ( currentLevel < 8 && a == 3 ) {
+		if ( currentLevel > 0 && currentLevel < 8 && a == 3 ) {
 			StartCoroutine(GetComponent<playerScript>().doMoment());
 			
 			if ( Everyplay.IsSupported() )
 				Everyplay.SetMetadata("event", "找到了稀有卡牌");
-		} else if ( currentLevel < 15 && a == 4 ) {
+		} else if ( currentLevel > 0 && currentLevel < 15 && a == 4 ) {
 			StartCoroutine(GetComponent<playerScript>().doMoment());
 		
 			if ( Everyplay.IsSupported() )
 				Everyplay.SetMetadata("event", "找到了稀有卡牌");
-		} else if ( currentLevel > 14 && a == 5 ) {
+		} else if ( ( currentLevel > 14 || currentLevel < 1 ) && a == 5 ) {
 			StartCoroutine(GetComponent<playerScript>().doMoment());
 		
 			if ( Everyplay.IsSupported() )

@@ -971,6 +971,7 @@ public class charStatus : MonoBehaviour
 		// hold 10 entries.
 		for(int x = 0; x < 9; x++){
 			fountainArray[x] = fountainArray[x + 1];
+			fountainTypeArray[x] = fountainTypeArray[x + 1];
 			fountainTagArray[x] = fountainTagArray[x + 1];
 		}
 		

@@ -104,10 +104,10 @@ public class loadLevel : MonoBehaviour {
 		if(curLvl > 16)			pathMask[4].SetActive(false);
 		if(curLvl > 19)			pathMask[5].SetActive(false);
 		
-		if(playAnim > -1)
+		if(curLvl > 3)
 		{
-			// Marks every region up to playAnim as done.
-			for(var i = 0; i < playAnim+1;i++)
+			// Marks every region before the current level's as done.
+			for(var i = 0; i < (curLvl-1)/3;i++)
 			{
 				loc[i].SetActive(false);
 				locDone[i].SetActive(true);
@@ -119,9 +119,10 @@ public class loadLevel : MonoBehaviour {
 	
 	public IEnumerator doDelay()
 	{
-		if(curLvl < 4){
-			loc[0].animation.Play();
-			highlight[0].SetActive(true);
+		// Inside a region, or before the first level, its area is highlighted at once.
+		if(playAnim < 0){
+			loc[(curLvl-1)/3].animation.Play();
+			highlight[(curLvl-1)/3].SetActive(true);
 		}
 		
 		yield return new WaitForSeconds(1);

@@ -242,11 +242,11 @@ public class randomLvl : MonoBehaviour
                 // indexing drawMap uses when it saves.
                 map[i, j].isRoom = isRoom[j * maxWidth + i];
                 map[i, j].RoomID = roomID[j * maxWidth + i];
-                // Raises the roomId counter to the highest room ID found, so it reflects the rooms
-                // of the loaded level.
-                if (map[i, j].RoomID > roomId)
+                // Raises the roomId counter to one past the highest room ID found, as a fresh build
+                // leaves it.
+                if (map[i, j].RoomID >= roomId)
                 {
-                    roomId = map[i, j].RoomID;
+                    roomId = map[i, j].RoomID + 1;
                 }
                 map[i, j].CorridorID = corridorID[j * maxWidth + i];
                 map[i, j].isCorridor = isCorridor[j * maxWidth + i];
@@ -353,6 +353,7 @@ public class randomLvl : MonoBehaviour
                 for (int i = 0; i < maxRoomCount; i++)
                 {
                     rooms[i] = new roomInfo();
+                    roomsX[i] = roomsY[i] = roomsWidth[i] = roomsHeight[i] = 0;
                 }
                 print("Bad World");
             }

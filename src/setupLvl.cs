@@ -472,6 +472,8 @@ public class setupLvl : MonoBehaviour {
 				// level is rebuilt.
 				shopKeepObj = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
 				randomLvl.npcObj[enemyCount] = new Quaternion(randomCellX, randomCellY, 99, 100);
+				if(PlayerPrefs.HasKey("isCredits") == false)
+					PlayerPrefsX.SetQuaternionArray("npcObj",  randomLvl.npcObj);
 				((AIbase)shopKeepObj.GetComponent(typeof(AIbase))).continueIndex = enemyCount;
 				enemyCount++;
 				if(randomLvl.map[randomCellX,randomCellY].RoomID != 1)

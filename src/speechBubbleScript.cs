@@ -37,7 +37,7 @@ public class speechBubbleScript : MonoBehaviour
 		if (!(this.mainCamera.transform.forward.z >= 0))
 		{
 			this.posOffset.x = this.posOffset.x * -1;
-			this.posOffsetL *= (float)-1;
+			this.posOffsetL.x = this.posOffsetL.x * -1;
 		}
 		// Flips to the left offset only when a distinct left offset exists and the right-side
 		// position would land past x 600 on the 2D camera.
@@ -80,7 +80,8 @@ public class speechBubbleScript : MonoBehaviour
 	
 	public virtual void Update()
 	{
-		// A destroyed caster stops position updates but leaves the bubble to its own lifetime.
+		// A destroyed caster stops position updates but leaves the bubble to its own lifetime, or a
+		// tutorial bubble to the tutorial flag.
 		if (this.casterTrans)
 		{
 			if (this.isOn2DCamera)
@@ -96,10 +97,10 @@ public class speechBubbleScript : MonoBehaviour
 				position3.z = num;
 				this.myTrans.position = position3;
 			}
-			if (this.isTut && PlayerPrefs.GetInt("showingTutorial") == 0)
-			{
-				this.destroyBubble();
-			}
+		}
+		if (this.isTut && PlayerPrefs.GetInt("showingTutorial") == 0)
+		{
+			this.destroyBubble();
 		}
 	}
 	

@@ -218,7 +218,6 @@ public class startMenu : MonoBehaviour
 	/// </summary>
 	public virtual void updateUnlockTraitSlot ()
 	{
-		PlayerPrefs.SetInt("traitGem", 20);
 		if ((PlayerPrefs.HasKey("traitGem") && (PlayerPrefs.GetInt("traitGem") > 0)) || (toLvl > 0))
 		{
 			newPosTrait.SetActive(true);	

@@ -50,12 +50,11 @@ public class traitCardSlot : MonoBehaviour {
 	}
 	
 	public virtual void OnTriggerExit( Collider other ) {		//called when an object leaves this object's trigger field
-		// isCorrectSlot holds the result of the last OnTriggerEnter, so only the marker for that
-		// result is hidden.
-		if ( isCorrectSlot ) {
+		// The marker for the leaving card's own tag is hidden.
+		if ( other.gameObject.tag == tagAccepted ) {
 			if ( traitCardCorrect.activeSelf ) { traitCardCorrect.SetActive( false ); }
 		} 
-		if ( ( !isCorrectSlot ) && ( traitCardIncorrect.activeSelf ) ) { traitCardIncorrect.SetActive( false ); }
+		if ( ( other.gameObject.tag != tagAccepted ) && ( traitCardIncorrect.activeSelf ) ) { traitCardIncorrect.SetActive( false ); }
 	}
 	
 }

@@ -302,7 +302,7 @@ public class userInterface : MonoBehaviour
 			// equipment icon goes back to scale 2 for the small card.
 			if(doScaleUp){
 				doScaleUp = false;
-				if(obj.GetComponent<AIcard>() && obj.GetComponent<AIcard>().equipIcon){
+				if(obj && obj.GetComponent<AIcard>() && obj.GetComponent<AIcard>().equipIcon){
 					GameObject item = obj.GetComponent<AIcard>().equipIcon;
 					iTween.ScaleTo(item, iTween.Hash("time", 0.2f, "scale", new Vector3(2, 2, 2), "easetype", "linear"));
 				}
@@ -515,7 +515,7 @@ public class userInterface : MonoBehaviour
 			// Outside the player's turn, only the Options button responds, and only while its menu
 			// is not already open.
 			GameObject obj2 = PickObject(fingerPos);
-			if(obj2.transform.name == "Options" && !pScript.optionsBtn.activeSelf)	StartCoroutine(lootScript.optionsPressed());
+			if(obj2 && obj2.transform.name == "Options" && !pScript.optionsBtn.activeSelf)	StartCoroutine(lootScript.optionsPressed());
 		}
 	}
 
@@ -527,7 +527,7 @@ public class userInterface : MonoBehaviour
 		if(pScript.isPlayersTurn && !pScript.isExtraMoveTurn && cardToScale == null && !isCardSelected){
 			
 			GameObject obj = PickObject(startPos);
-		    if(obj.name == "OptionSliderCollider")
+		    if(obj && obj.name == "OptionSliderCollider")
 		    {
 		    	// A slider drag may only start while the content rests exactly on a page stop.
 		    	// This stops a second swipe from grabbing it while the snap tween is still moving

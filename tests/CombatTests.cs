@@ -150,7 +150,7 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void KillingTheLastMinibossOfAContinuedLevelOpensThePortal()
+	public async Task KillingTheLastMinibossOfAContinuedLevelOpensThePortal()
 	{
 		// Level 2's two orc chiefs beside the player, low on health.
 		Session s = Play.Continued(s => { Npc(1, 3, 8, 70, 2); Npc(2, 2, 9, 71, 2); Npc(3, 1, 8, 0, 0); }, "currentLevel=2", "weapon=0");
@@ -163,7 +163,8 @@ public class CombatTests
 		roomInfo room = randomLvl.rooms[randomLvl.map[2, 9].RoomID - 1];
 		tileInfo[] taken = Enumerable.Range(room.x, room.width).SelectMany(x => Enumerable.Range(room.y, room.height).Select(z => randomLvl.map[x, z])).Where(t => !t.isOccupied).ToArray();
 		foreach (tileInfo t in taken) t.isOccupied = true;
-		Assert.True(Task.Run(() => s.Type("tap card0", "cell 2 9", "tap card0", "cell 2 9")).Wait(TimeSpan.FromSeconds(60)));
+		Task kill = Task.Run(() => s.Type("tap card0", "cell 2 9", "tap card0", "cell 2 9"));
+		Assert.Same(kill, await Task.WhenAny(kill, Task.Delay(TimeSpan.FromSeconds(60))));
 		Assert.DoesNotContain(s.Type("state"), l => l.StartsWith("enemy: orcChief"));
 		Assert.Empty(Shown(s, "portal(Clone)"));
 		foreach (tileInfo t in taken) t.isOccupied = false;

@@ -53,7 +53,7 @@ public class LevelTests
 		Session s = Play.Start("Level", "currentLevel=1");
 		s.Type("cell 3 7", "cell 4 7", "cell 5 7", "cell 6 7", "tap card1", "cell 9 6");
 		string[] left = { s.State("health"), s.State("mana") };
-		Assert.Equal("27/40", left[0]);
+		Assert.Equal("25/40", left[0]);
 		Session again = Play.Again("gameStartMenu");
 		again.Type("tap btn_Continue");
 		Assert.Equal(left, new[] { again.State("health"), again.State("mana") });

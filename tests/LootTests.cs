@@ -119,7 +119,7 @@ public class LootTests
 	}
 
 	[Fact]
-	public void TheAltarBlessesAsItsRollSays()
+	public void TheAltarBlessesOrCursesAsItsRollSays()
 	{
 		Session s = Continued((t, n) => t[7 * W + 2] = 91, "currentLevel=1");
 		s.Type("tap card0", "cell 3 8");
@@ -129,6 +129,15 @@ public class LootTests
 		Assert.Equal("40/40", s.State("health"));
 		Assert.Equal("skill1_durability = 100", s.Type("prefs skill1_durability")[0]);
 		Assert.Equal(-91, PlayerPrefsX.GetIntArray("tokenObj")[7 * W + 2]);
+
+		// After a rest the roll curses: health and mana are halved, and the mana lost, shown after
+		// the health lost, is shown in the blue of mana.
+		s = Continued((t, n) => t[7 * W + 2] = 91, "currentLevel=1");
+		s.Type("tap btnRest", "cell 2 7");
+		Assert.Equal("20/40", s.State("mana"));
+		TextMesh lost = Engine.SceneObjects.Select(g => g.GetComponent<textFountain>()).Single(f => f != null).number;
+		Assert.Equal("-20", lost.text);
+		Assert.Equal(new[] { 0f, 0f, 1f }, new[] { lost.renderer.material.color.r, lost.renderer.material.color.g, lost.renderer.material.color.b });
 	}
 
 	[Fact]
@@ -161,6 +170,12 @@ public class LootTests
 		Assert.Equal("10", s.State("gold"));
 		Assert.Equal("50/50", s.State("mana"));
 		Assert.Equal("maxmanabought = 10", s.Type("prefs maxmanabought")[0]);
+
+		// The shopkeeper of a level left before any turn is there when it is continued.
+		Play.Start("Level", "currentLevel=3");
+		PlayerPrefs.SetInt("continueGame", 1);
+		PlayerPrefs.Save();
+		Assert.StartsWith("found /EnemyGroup/merchant(Clone) at", Play.Again("Level").Type("find merchant(Clone)")[0]);
 	}
 
 	[Fact]

@@ -23,6 +23,12 @@ public class MapTests
 		Assert.Equal("missedClickArea", GameObject.Find("loadLevel").GetComponent<AudioSource>().lastPlayed.name);
 		Assert.Equal(new[] { "scene BetweenLevelLoading_Loader", "scene levelStartScreen" }, s.Type("tap goButton"));
 		Assert.Contains("scene Level", s.Type("tap goButton"));
+
+		// Inside a region (level 5) too, the regions before it are done and its area is highlighted.
+		s = At("loadLevel", 5);
+		Assert.Equal(new[] { "found no active loc0" }, s.Type("find loc0"));
+		Assert.Equal(new[] { "found /map/locDone0 at (-375, -711, 10)" }, s.Type("find locDone0"));
+		Assert.Equal(new[] { "found /map/highlight1 at (378, -711, 10)" }, s.Type("find highlight1"));
 	}
 
 	[Fact]

@@ -60,12 +60,15 @@ public class MenuTests
 	[Fact]
 	public void ALockedCardOnTheGemSlotUnlocksItsTrait()
 	{
-		Session s = Menu();
+		// Two gems found: each unlock spends one, and then the slot is locked.
+		Session s = Menu("traitGem=2");
 		string[] lines = s.Type("tap btn_NewGame", "drag posTrait4_empty gemUnlockPlace", "find posTrait4_empty", "find posTrait4");
 		Assert.Equal("found no active posTrait4_empty", lines[0]);
 		Assert.EndsWith("/posTraitCardsParent/posTrait4 at (-450, -250, 10) sprite posTrait4", lines[1]);
 		s.Type("drag posTrait0 posCardPlace", "drag negTrait5_empty gemUnlockPlace");
-		Assert.Equal(new[] { 1, 1 }, new[] { PlayerPrefs.GetInt("posTrait4"), PlayerPrefs.GetInt("negTrait5") });
+		Assert.Equal(new[] { 1, 1, 0 }, new[] { PlayerPrefs.GetInt("posTrait4"), PlayerPrefs.GetInt("negTrait5"), PlayerPrefs.GetInt("traitGem") });
+		Assert.Equal("found no active gemUnlockPlace", s.Type("find gemUnlockPlace")[0]);
+		Assert.StartsWith("found /", s.Type("find gemLockPlace")[0]);
 	}
 
 	[Fact]

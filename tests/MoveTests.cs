@@ -23,7 +23,10 @@ public class MoveTests
 	[Fact]
 	public void ATapOffTheMarkersOrOutsideThePlayersTurnDoesNothing()
 	{
-		Session s = Play.Start("Level", "currentLevel=1", "skill3=70");
+		// GREEDY, a trait that does nothing at a turn's start; the view turned up a little, so the
+		// top of the screen sees no board.
+		Session s = Play.Start("Level", "currentLevel=1", "skill3=70", "posTrait=4");
+		s.Type("rotate 4");
 		string[] before = s.Type("state");
 		s.Type("cell 5 8");
 		Assert.Equal(before, s.Type("state"));
@@ -31,9 +34,12 @@ public class MoveTests
 		s.Type("cell 2 9", "cell 2 10", "cell 2 11", "cell 2 12", "cell 2 13", "tap card2", "cell 2 13", "cell 3 14");
 		Assert.Equal("enemy", s.State("turn"));
 		string health = s.State("health");
+		FingerGestures.Tap(new Vector2(768, 2040));
 		s.Type("cell 1 14");
 		Assert.Contains(s.Type("find door(Clone)"), l => l.EndsWith("at (1, 0, 14)"));
 		Assert.Equal(health, s.State("health"));
+		// In the player's turn, a drag, and a tap that unzooms a card, where nothing is seen.
+		Assert.Empty(s.Type("drag 768 2040 768 1800", "tap card0", "tap card0", "tap 768 2040"));
 	}
 
 	[Fact]
