@@ -172,10 +172,7 @@ public class LootTests
 		Assert.Equal("maxmanabought = 10", s.Type("prefs maxmanabought")[0]);
 
 		// The shopkeeper of a level left before any turn is there when it is continued.
-		Play.Start("Level", "currentLevel=3");
-		PlayerPrefs.SetInt("continueGame", 1);
-		PlayerPrefs.Save();
-		Assert.StartsWith("found /EnemyGroup/merchant(Clone) at", Play.Again("Level").Type("find merchant(Clone)")[0]);
+		Assert.StartsWith("found /EnemyGroup/merchant(Clone) at", Play.Continued(s => { }, "currentLevel=3").Type("find merchant(Clone)")[0]);
 	}
 
 	[Fact]

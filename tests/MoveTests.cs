@@ -34,6 +34,7 @@ public class MoveTests
 		s.Type("cell 2 9", "cell 2 10", "cell 2 11", "cell 2 12", "cell 2 13", "tap card2", "cell 2 13", "cell 3 14");
 		Assert.Equal("enemy", s.State("turn"));
 		string health = s.State("health");
+		// A tap where nothing is seen, raised with no frames after it, so the enemy turn still runs.
 		FingerGestures.Tap(new Vector2(768, 2040));
 		s.Type("cell 1 14");
 		Assert.Contains(s.Type("find door(Clone)"), l => l.EndsWith("at (1, 0, 14)"));
