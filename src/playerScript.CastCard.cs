@@ -216,8 +216,8 @@ public partial class playerScript : MonoBehaviour {
 					// After this loop the hit animation object is the only direct child of the
 					// target and owns all the target's former children, so the shake moves the
 					// whole model.
-					for(int index9 = 0; index9 < skillParticleLocalTransform.Length; index9++) {
-						skillParticleLocalTransform[index9].parent = skillParticleObj.transform;
+					for(int childIndex = 0; childIndex < skillParticleLocalTransform.Length; childIndex++) {
+						skillParticleLocalTransform[childIndex].parent = skillParticleObj.transform;
 					}
 				}
 			}
@@ -291,13 +291,13 @@ public partial class playerScript : MonoBehaviour {
 				}
 				
 				//pick a free tile in the target's room, or the player's room, or next to the player
-				Vector3 wtf000 = target.transform.position;
-				int wtf001 = 0;
-				int wtf002 = 0;
+				Vector3 teleportPos = target.transform.position;
+				int teleportX = 0;
+				int teleportZ = 0;
 				// RoomID is 1-based, so 0 means the tile is outside any room and gives -1. The
 				// player's room is tried next, and failing that a 3x3 area around the player.
 				int roomIndex = randomLvl.map[Mathf.RoundToInt(target.transform.position.x), Mathf.RoundToInt(target.transform.position.z)].RoomID - 1;
-				// This makes at most 100 attempts. If none succeeds, wtf000 stays at the target's
+				// This makes at most 100 attempts. If none succeeds, teleportPos stays at the target's
 				// own position, so the target tweens in place and the map flags are left
 				// unchanged.
 				for (int index = 0; index < 100; index++) {
@@ -305,47 +305,47 @@ public partial class playerScript : MonoBehaviour {
 					if (roomIndex > -1) {
 						// Random.Range with ints excludes the upper bound, so the far edge row and
 						// column of the room are never picked. Example: x 5, width 4 gives 5 to 7.
-						wtf001 = UnityEngine.Random.Range(randomLvl.rooms[roomIndex].x, randomLvl.rooms[roomIndex].x + randomLvl.rooms[roomIndex].width - 1);
-						wtf002 = UnityEngine.Random.Range(randomLvl.rooms[roomIndex].y, randomLvl.rooms[roomIndex].y + randomLvl.rooms[roomIndex].height - 1);
+						teleportX = UnityEngine.Random.Range(randomLvl.rooms[roomIndex].x, randomLvl.rooms[roomIndex].x + randomLvl.rooms[roomIndex].width - 1);
+						teleportZ = UnityEngine.Random.Range(randomLvl.rooms[roomIndex].y, randomLvl.rooms[roomIndex].y + randomLvl.rooms[roomIndex].height - 1);
 					} else {
-						wtf001 = UnityEngine.Random.Range(Mathf.RoundToInt(playerToken.transform.position.x) - 1, Mathf.RoundToInt(playerToken.transform.position.x) + 2);
-						wtf002 = UnityEngine.Random.Range(Mathf.RoundToInt(playerToken.transform.position.z) - 1, Mathf.RoundToInt(playerToken.transform.position.z) + 2);
+						teleportX = UnityEngine.Random.Range(Mathf.RoundToInt(playerToken.transform.position.x) - 1, Mathf.RoundToInt(playerToken.transform.position.x) + 2);
+						teleportZ = UnityEngine.Random.Range(Mathf.RoundToInt(playerToken.transform.position.z) - 1, Mathf.RoundToInt(playerToken.transform.position.z) + 2);
 					}
-					if (!randomLvl.map[wtf001, wtf002].isOccupied && !randomLvl.map[wtf001, wtf002].hasAI && randomLvl.map[wtf001, wtf002].isRevealed && !randomLvl.map[wtf001, wtf002].isPerimeter) {
+					if (!randomLvl.map[teleportX, teleportZ].isOccupied && !randomLvl.map[teleportX, teleportZ].hasAI && randomLvl.map[teleportX, teleportZ].isRevealed && !randomLvl.map[teleportX, teleportZ].isPerimeter) {
 						// The player's tile is skipped explicitly because its isOccupied or hasAI
 						// flags alone are not relied on here to exclude it.
-						if (wtf001 == Mathf.RoundToInt(playerToken.transform.position.x) && wtf002 == Mathf.RoundToInt(playerToken.transform.position.z)) continue;
+						if (teleportX == Mathf.RoundToInt(playerToken.transform.position.x) && teleportZ == Mathf.RoundToInt(playerToken.transform.position.z)) continue;
 						
 						randomLvl.map[Mathf.RoundToInt(target.transform.position.x), Mathf.RoundToInt(target.transform.position.z)].isOccupied = false;
 						randomLvl.map[Mathf.RoundToInt(target.transform.position.x), Mathf.RoundToInt(target.transform.position.z)].hasAI = false;
-						if(target != playerToken) randomLvl.map[wtf001, wtf002].hasAI = true;
-						randomLvl.map[wtf001, wtf002].isOccupied = true;
+						if(target != playerToken) randomLvl.map[teleportX, teleportZ].hasAI = true;
+						randomLvl.map[teleportX, teleportZ].isOccupied = true;
 						
-						wtf000.x = wtf001;
-						wtf000.z = wtf002;
-						lastClearedPos = wtf000;
+						teleportPos.x = teleportX;
+						teleportPos.z = teleportZ;
+						lastClearedPos = teleportPos;
 						break;
 					}
 				}
 				// The map is read at the target's old position because the tween has not started
 				// yet; a token hidden on that tile is shown again once the target leaves.
 				if(randomLvl.map[Mathf.RoundToInt(target.transform.position.x), Mathf.RoundToInt(target.transform.position.z)].tokenObj) randomLvl.map[Mathf.RoundToInt(target.transform.position.x), Mathf.RoundToInt(target.transform.position.z)].tokenObj.SetActive(true);
-				iTween.MoveTo(target, new Vector3(wtf000.x, target.transform.position.y, wtf000.z), 0.55f);
+				iTween.MoveTo(target, new Vector3(teleportPos.x, target.transform.position.y, teleportPos.z), 0.55f);
 				
 				yield return new WaitForSeconds(0.55f);
 				
 				// The tween only gets close, so the position is snapped back to whole tile
 				// coordinates after the wait.
 				Vector3 snappedPos = target.transform.position;
-				snappedPos.x = wtf000.x;
-				snappedPos.z = wtf000.z;
+				snappedPos.x = teleportPos.x;
+				snappedPos.z = teleportPos.z;
 				target.transform.position = snappedPos;
 				
 				// Without grouping, && binds tighter than ||: the player position is updated when
 				// a player potion teleports anything, or whenever the player is the target.
 				if (skillCard.skillType == skillType.Potion && skillActive == playerToken || target == playerToken) {
-					playerPos.x = wtf000.x;
-					playerPos.y = wtf000.z;
+					playerPos.x = teleportPos.x;
+					playerPos.y = teleportPos.z;
 				}
 				
 				//reappear target
@@ -993,13 +993,13 @@ public partial class playerScript : MonoBehaviour {
 					// The old trap's graphic is removed and given 0.65 s to animate before the new
 					// one is placed on the same tile.
 					randomLvl.map[Mathf.RoundToInt(lastClearedPos.x), Mathf.RoundToInt(lastClearedPos.z)].trap = null;
-					foreach(Transform AOEenum in setupScript.TrapGroup)
+					foreach(Transform trapEnum in setupScript.TrapGroup)
 					{
-						if(AOEenum.position.x == lastClearedPos.x)
+						if(trapEnum.position.x == lastClearedPos.x)
 						{
-							if(AOEenum.position.z == lastClearedPos.z)
+							if(trapEnum.position.z == lastClearedPos.z)
 							{
-								destroyTrapWithAnim(AOEenum.gameObject);
+								destroyTrapWithAnim(trapEnum.gameObject);
 								break;
 							}
 						}

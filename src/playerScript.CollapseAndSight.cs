@@ -274,7 +274,7 @@ public partial class playerScript : MonoBehaviour
 	
 	public IEnumerator setMarkers(bool wait)
 	{
-		return new cj(wait, this).GetEnumerator();
+		return new SetMarkersRoutine(wait, this).GetEnumerator();
 	}
 	
 	/// <summary>
@@ -462,11 +462,11 @@ public partial class playerScript : MonoBehaviour
 		
 	}
 	
-	public IEnumerator destroyTrapWithAnim(GameObject g, float x)
+	public IEnumerator destroyTrapWithAnim(GameObject g, float delay)
 	{
 		
-		// A random 0–0.39 s delay on top of x staggers the animations when many traps go at once.
-		yield return new WaitForSeconds(Random.Range(0, 40) / 100f + x);
+		// A random 0–0.39 s delay added to the given delay staggers the animations when many traps go at once.
+		yield return new WaitForSeconds(Random.Range(0, 40) / 100f + delay);
 		
 		if (g && g.animation != null) {
 			

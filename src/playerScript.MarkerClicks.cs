@@ -92,11 +92,8 @@ public partial class playerScript : MonoBehaviour
 	{
 		if (myStatus.health < 1)
 			yield break;
-		// More than one extra move left keeps the counter as is; exactly zero sends -1 to
-		// updateExtraMoves; a value of exactly 1 is left untouched here.
-		if (myStatus.hasExtraMoves > 1)
-		{}
-		else if (myStatus.hasExtraMoves == 0)
+		// Only an extra-move count of exactly zero sends -1 to updateExtraMoves.
+		if (myStatus.hasExtraMoves == 0)
 			myStatus.updateExtraMoves(-1);
 
 		isPlayersTurn = false;
@@ -546,9 +543,9 @@ public partial class playerScript : MonoBehaviour
 					PlaySoundInterface(restAudio);
 				if (restFX)
 				{
-					GameObject mana = restFX;
-					mana = (GameObject)Instantiate(mana, playerToken.transform.position, mana.transform.rotation);
-					Destroy(mana, 6);
+					GameObject fx = restFX;
+					fx = (GameObject)Instantiate(fx, playerToken.transform.position, fx.transform.rotation);
+					Destroy(fx, 6);
 				}
 			}
 			else
@@ -592,9 +589,9 @@ public partial class playerScript : MonoBehaviour
 				PlaySoundInterface(endFightRefreshAudio);
 			if (endFightRefreshFX)
 			{
-				GameObject bleed = endFightRefreshFX;
-				bleed = (GameObject)Instantiate(bleed, playerToken.transform.position, bleed.transform.rotation);
-				Destroy(bleed, 6);
+				GameObject fx = endFightRefreshFX;
+				fx = (GameObject)Instantiate(fx, playerToken.transform.position, fx.transform.rotation);
+				Destroy(fx, 6);
 			}
 		}
 	}
@@ -609,7 +606,7 @@ public partial class playerScript : MonoBehaviour
 		}
 		else
 		{
-			charStatus hisStatus = casterObj.GetComponent<charStatus>();
+			charStatus casterStatus = casterObj.GetComponent<charStatus>();
 
 			// Self-casts and targets with combat advantage return before the block and evasion
 			// checks, so they never consume a block charge.
@@ -622,14 +619,14 @@ public partial class playerScript : MonoBehaviour
 			int evasion = 0;
 			if (targetObj)
 			{//Evasion adjusts toHit
-				charStatus hitsStatus = targetObj.GetComponent<charStatus>();
-				evasion = hitsStatus.characterAttributes.evasionBonus;
+				charStatus targetStatus = targetObj.GetComponent<charStatus>();
+				evasion = targetStatus.characterAttributes.evasionBonus;
 				// A remaining block consumes one charge and forces a miss before any roll, so
 				// blocks win even against a stunned or low-evasion caster. Combat advantage and
 				// self-targeting are checked above and bypass blocks.
-				if (hitsStatus.remainingBlockCount > 0) //Blocking someome fo free
+				if (targetStatus.remainingBlockCount > 0) //Blocking someome fo free
 				{
-					hitsStatus.remainingBlockCount = hitsStatus.remainingBlockCount - 1;
+					targetStatus.remainingBlockCount = targetStatus.remainingBlockCount - 1;
 					casterObj.GetComponent<charStatus>().castMiss(-40);
 					if (blockAudio)
 						PlaySoundAt(blockAudio, targetObj);
@@ -641,28 +638,28 @@ public partial class playerScript : MonoBehaviour
 			int maxToHit = 5;
 			// A stunned caster starts from 40 instead of 5, so with no bonuses a roll of 41-99
 			// hits, about 59 in 100.
-			if (hisStatus.hasStunned > 0)
+			if (casterStatus.hasStunned > 0)
 				maxToHit = 40;
 
 			// Hit when a roll of 0-99 exceeds the threshold. Base 5, so an unmodified attacker
 			// hits 94 times in 100. Each evasion point raises the threshold by 2 and each attack
 			// point lowers it by 2; e.g. evasion 3, attack 1 gives 5+6-2=9, so rolls 10-99 hit.
-			if (Random.Range(0, 100) > maxToHit + (evasion * 2) - (hisStatus.characterAttributes.attackBonus * 2))
+			if (Random.Range(0, 100) > maxToHit + (evasion * 2) - (casterStatus.characterAttributes.attackBonus * 2))
 			{//Attack hits
 				lastSkillHit = true;
 				return true;
 			}
 			else
 			{//Attack missed
-				if (hisStatus.hasStunned > 0)
+				if (casterStatus.hasStunned > 0)
 				{
-					hisStatus.castMiss(-50);
+					casterStatus.castMiss(-50);
 					if (stunnedAudio)
 						PlaySoundAt(stunnedAudio, casterObj);
 				}
 				else if (usedCard.skillType == skillType.Melee)
 				{
-					hisStatus.castMiss(-10);
+					casterStatus.castMiss(-10);
 					if (missAudio)
 						PlaySoundAt(missAudio, casterObj);
 				}
@@ -673,19 +670,19 @@ public partial class playerScript : MonoBehaviour
 					int missRand = Random.Range(0, 3);
 					if (missRand == 0) //Miss
 					{
-						hisStatus.castMiss(-10);
+						casterStatus.castMiss(-10);
 						if (missAudio)
 							PlaySoundAt(missAudio, casterObj);
 					}
 					else if (missRand == 1) //Fizzle
 					{
-						hisStatus.castMiss(-20);
+						casterStatus.castMiss(-20);
 						if (fizzleAudio)
 							PlaySoundAt(fizzleAudio, casterObj);
 					}
 					else //Poof
 					{
-						hisStatus.castMiss(-30);
+						casterStatus.castMiss(-30);
 						if (poofAudio)
 							PlaySoundAt(poofAudio, casterObj);
 					}

@@ -6,7 +6,7 @@ public partial class playerScript : MonoBehaviour {
 	/// <summary>
 	/// Nothing happens when the hero's health is zero or less.
 	/// </summary>
-	IEnumerator startTurn ( Vector3 loc ){
+	IEnumerator processPickup ( Vector3 loc ){
 
 	
 		if (myStatus.health > 0){

@@ -8,20 +8,20 @@ public partial class playerScript : MonoBehaviour
     /// teleport. Waits until the token's tag delay ends before finishing, so callers can yield on
     /// it.
     /// </summary>
-    public IEnumerator doMovement(Transform playerToken)
+    public IEnumerator trapCheck(Transform token)
     {
-        if (playerToken == null) print("Null");
+        if (token == null) print("Null");
         bool useTeleport = false;
         int px = 0;
         int py = 0;
-        if (playerToken)
+        if (token)
         {
-            px = Mathf.RoundToInt(playerToken.transform.position.x);
-            py = Mathf.RoundToInt(playerToken.transform.position.z);
+            px = Mathf.RoundToInt(token.transform.position.x);
+            py = Mathf.RoundToInt(token.transform.position.z);
         }
         // The player's grid cell comes from playerPos rather than the transform, since the token
         // may still be tweening toward its cell when this runs.
-        if (playerToken && playerToken == this.playerToken.transform)
+        if (token && token == this.playerToken.transform)
         {
             px = Mathf.RoundToInt(playerPos.x);
             py = Mathf.RoundToInt(playerPos.y);
@@ -32,24 +32,24 @@ public partial class playerScript : MonoBehaviour
         {
             // Side-restricted traps fire only on the opposing tag. Returning here skips the
             // tag-delay wait at the end as well.
-            if ((randomLvl.map[px, py].trap.onEvilOnly && playerToken.gameObject.tag == "Good") || (randomLvl.map[px, py].trap.onGoodOnly && playerToken.gameObject.tag == "Evil")) yield break;
+            if ((randomLvl.map[px, py].trap.onEvilOnly && token.gameObject.tag == "Good") || (randomLvl.map[px, py].trap.onGoodOnly && token.gameObject.tag == "Evil")) yield break;
             // Expiration -10 swaps the cell's token object for the trap graphic, which is removed
             // after 5 seconds.
             if (randomLvl.map[px, py].trap.expiration == -10)
             {
                 if (randomLvl.map[px, py].tokenObj) Destroy(randomLvl.map[px, py].tokenObj, 0);
-                GameObject tex1 = (GameObject)Instantiate(randomLvl.map[px, py].trap.graphic, new Vector3(px, 0.01f, py), randomLvl.map[px, py].trap.graphic.transform.rotation);
-                tex1.transform.parent = this.setupScript.TrapGroup;
-                Destroy(tex1, 5);
+                GameObject graphic = (GameObject)Instantiate(randomLvl.map[px, py].trap.graphic, new Vector3(px, 0.01f, py), randomLvl.map[px, py].trap.graphic.transform.rotation);
+                graphic.transform.parent = this.setupScript.TrapGroup;
+                Destroy(graphic, 5);
             }
             // Sound plays only when the trap also has a graphic.
             if (randomLvl.map[px, py].trap.soundFX && randomLvl.map[px, py].trap.graphic) PlaySoundAtLoc(randomLvl.map[px, py].trap.soundFX, new Vector3(px, 0, py));
-            charStatus cs = (charStatus)playerToken.GetComponent(typeof(charStatus));
+            charStatus cs = (charStatus)token.GetComponent(typeof(charStatus));
             trap tr = randomLvl.map[px, py].trap;
             if (tr.trapParticleEffect)
             {
                 GameObject pe = tr.trapParticleEffect;
-                pe = (GameObject)Instantiate(pe, new Vector3(playerToken.position.x, playerToken.position.y - 0.001f, playerToken.position.z), pe.transform.rotation);
+                pe = (GameObject)Instantiate(pe, new Vector3(token.position.x, token.position.y - 0.001f, token.position.z), pe.transform.rotation);
                 Destroy(pe, 6);
             }
             if (tr.directDamage != 0) cs.subHealth(tr.directDamage);
@@ -86,7 +86,7 @@ public partial class playerScript : MonoBehaviour
             {
                 useTeleport = true;
                 Renderer[] meshes = null;
-                meshes = playerToken.gameObject.GetComponentsInChildren<Renderer>();
+                meshes = token.gameObject.GetComponentsInChildren<Renderer>();
                 foreach (Renderer rend in meshes)
                 {
                     rend.enabled = false;
@@ -94,74 +94,73 @@ public partial class playerScript : MonoBehaviour
                 }
                 cs.doWait = true;
                 // The teleport starts from the trap's cell, which for the player is playerPos.
-                int mptx = px;
-                int mpty = py;
-                int maxAttempts = 0;
-                int fx = 0;
-                int fy = 0;
-                // RoomID 0 gives r = -1, meaning the token is outside a room, and the jump then
+                int newX = px;
+                int newY = py;
+                int attempts = 0;
+                int randX = 0;
+                int randY = 0;
+                // RoomID 0 gives randRoom = -1, meaning the token is outside a room, and the jump then
                 // lands near the token instead.
-                int r = randomLvl.map[mptx, mpty].RoomID - 1;
-                // Up to 100 random tries are made. If all of them fail, mptx/mpty keep the start
+                int randRoom = randomLvl.map[newX, newY].RoomID - 1;
+                // Up to 100 random tries are made. If all of them fail, newX/newY keep the start
                 // cell and the token tweens in place.
-                while (maxAttempts < 100)
+                while (attempts < 100)
                 {
-                    if (r > -1)
+                    if (randRoom > -1)
                     {
                         // Random.Range with ints excludes the max, so the rightmost column and
                         // bottom row of the room are never picked. For example, x=10 and width=5
                         // gives 10..13.
-                        fx = Random.Range(randomLvl.rooms[r].x, randomLvl.rooms[r].x + randomLvl.rooms[r].width - 1);
-                        fy = Random.Range(randomLvl.rooms[r].y, randomLvl.rooms[r].y + randomLvl.rooms[r].height - 1);
+                        randX = Random.Range(randomLvl.rooms[randRoom].x, randomLvl.rooms[randRoom].x + randomLvl.rooms[randRoom].width - 1);
+                        randY = Random.Range(randomLvl.rooms[randRoom].y, randomLvl.rooms[randRoom].y + randomLvl.rooms[randRoom].height - 1);
                     }
                     else
                     {
                         // The offset is 1..5 on each axis with a random sign, so the destination
                         // is never on the token's own row or column. A draw off the map is a
                         // failed try.
-                        fx = Random.Range(1, 6);
-                        if (Random.Range(0, 2) == 0) fx *= -1;
-                        fx += Mathf.RoundToInt(playerToken.transform.position.x);
-                        fy = Random.Range(1, 6);
-                        if (Random.Range(0, 2) == 0) fy *= -1;
-                        fy += Mathf.RoundToInt(playerToken.transform.position.z);
+                        randX = Random.Range(1, 6);
+                        if (Random.Range(0, 2) == 0) randX *= -1;
+                        randX += Mathf.RoundToInt(token.transform.position.x);
+                        randY = Random.Range(1, 6);
+                        if (Random.Range(0, 2) == 0) randY *= -1;
+                        randY += Mathf.RoundToInt(token.transform.position.z);
                     }
                     // The target must be empty, free of AI, revealed and not on the perimeter.
-                    if (fx >= 0 && fy >= 0 && fx < randomLvl.maxWidth && fy < randomLvl.maxHeight && !randomLvl.map[fx, fy].isOccupied && !randomLvl.map[fx, fy].hasAI && randomLvl.map[fx, fy].isRevealed && !randomLvl.map[fx, fy].isPerimeter)
+                    if (randX >= 0 && randY >= 0 && randX < randomLvl.maxWidth && randY < randomLvl.maxHeight && !randomLvl.map[randX, randY].isOccupied && !randomLvl.map[randX, randY].hasAI && randomLvl.map[randX, randY].isRevealed && !randomLvl.map[randX, randY].isPerimeter)
                     {
-                        randomLvl.map[mptx, mpty].isOccupied = false;
-                        randomLvl.map[mptx, mpty].hasAI = false;
-                        // This compares a Transform with a GameObject, which is never equal, so
-                        // hasAI is set for every teleported token, the player included.
-                        if (playerToken.gameObject != this.playerToken) randomLvl.map[fx, fy].hasAI = true;
-                        randomLvl.map[fx, fy].isOccupied = true;
-                        mptx = fx;
-                        mpty = fy;
+                        randomLvl.map[newX, newY].isOccupied = false;
+                        randomLvl.map[newX, newY].hasAI = false;
+                        // Only a token other than the player marks its new cell as holding AI.
+                        if (token.gameObject != this.playerToken) randomLvl.map[randX, randY].hasAI = true;
+                        randomLvl.map[randX, randY].isOccupied = true;
+                        newX = randX;
+                        newY = randY;
                         break;
                     }
-                    maxAttempts++;
+                    attempts++;
                 }
                 if (tr.trapParticleEffect)
                 {
                     GameObject pe = tr.trapParticleEffect;
-                    pe = (GameObject)Instantiate(pe, new Vector3(mptx, playerToken.position.y - 0.001f, mpty), pe.transform.rotation);
+                    pe = (GameObject)Instantiate(pe, new Vector3(newX, token.position.y - 0.001f, newY), pe.transform.rotation);
                     Destroy(pe, 6);
                 }
                 // Re-shows any token object left on the cell being vacated, in case it was hidden
                 // while occupied.
-                if (randomLvl.map[Mathf.RoundToInt(playerToken.gameObject.transform.position.x), Mathf.RoundToInt(playerToken.gameObject.transform.position.z)].tokenObj) randomLvl.map[Mathf.RoundToInt(playerToken.gameObject.transform.position.x), Mathf.RoundToInt(playerToken.gameObject.transform.position.z)].tokenObj.SetActive(true);
-                iTween.MoveTo(playerToken.gameObject, new Vector3(mptx, playerToken.position.y, mpty), 0.55f);
+                if (randomLvl.map[Mathf.RoundToInt(token.gameObject.transform.position.x), Mathf.RoundToInt(token.gameObject.transform.position.z)].tokenObj) randomLvl.map[Mathf.RoundToInt(token.gameObject.transform.position.x), Mathf.RoundToInt(token.gameObject.transform.position.z)].tokenObj.SetActive(true);
+                iTween.MoveTo(token.gameObject, new Vector3(newX, token.position.y, newY), 0.55f);
                 // The wait matches the 0.55s tween. The position is then snapped exactly to the
                 // grid to remove tween drift.
                 yield return new WaitForSeconds(0.55f);
-                Vector3 newPos = playerToken.position;
-                newPos.x = mptx;
-                newPos.z = mpty;
-                playerToken.position = newPos;
-                if (playerToken == this.playerToken.transform)
+                Vector3 newPos = token.position;
+                newPos.x = newX;
+                newPos.z = newY;
+                token.position = newPos;
+                if (token == this.playerToken.transform)
                 {
-                    playerPos.x = mptx;
-                    playerPos.y = mpty;
+                    playerPos.x = newX;
+                    playerPos.y = newY;
                 }
                 foreach (Renderer rend in meshes)
                 {
@@ -169,23 +168,23 @@ public partial class playerScript : MonoBehaviour
                     if (rend && rend.gameObject.GetComponent(typeof(FS_ShadowSimple))) ((FS_ShadowSimple)rend.gameObject.GetComponent(typeof(FS_ShadowSimple))).enabled = true;
                 }
             }
-            if (playerToken)
+            if (token)
             {
                 yield return new WaitForSeconds(0.2f);
             }
         }
         // Waits while charStatus runs its tag delay, stopping early if the token is destroyed or
         // reaches 0 health.
-        while (playerToken && ((charStatus)playerToken.GetComponent(typeof(charStatus))).doingTagDelay && (charStatus)playerToken.GetComponent(typeof(charStatus)) && ((charStatus)playerToken.GetComponent(typeof(charStatus))).health > 0)
+        while (token && ((charStatus)token.GetComponent(typeof(charStatus))).doingTagDelay && token.GetComponent(typeof(charStatus)) && ((charStatus)token.GetComponent(typeof(charStatus))).health > 0)
         {
             yield return new WaitForSeconds(0.25f);
         }
         // Extra pause after a teleport so the reveal settles before the caller continues.
-        if (useTeleport && playerToken != null) yield return new WaitForSeconds(0.5f);
+        if (useTeleport && token != null) yield return new WaitForSeconds(0.5f);
     }
 
     /// <summary>
-    /// Applies the area effect on the token's cell. It mirrors doMovement's trap handling but has
+    /// Applies the area effect on the token's cell. It mirrors trapCheck's trap handling but has
     /// no teleport, uses heal instead of healSelf, and has no -10 case.
     /// </summary>
     IEnumerator aoeCheck(Transform c)
@@ -247,7 +246,7 @@ public partial class playerScript : MonoBehaviour
         {
             yield break;
         }
-        while (c && ((charStatus)c.GetComponent(typeof(charStatus))).doingTagDelay && (charStatus)c.GetComponent(typeof(charStatus)) && ((charStatus)c.GetComponent(typeof(charStatus))).health > 0)
+        while (c && ((charStatus)c.GetComponent(typeof(charStatus))).doingTagDelay && c.GetComponent(typeof(charStatus)) && ((charStatus)c.GetComponent(typeof(charStatus))).health > 0)
         {
             yield return new WaitForSeconds(0.25f);
         }
@@ -295,7 +294,7 @@ public partial class playerScript : MonoBehaviour
     /// Casts the current card from the player onto loc. The turn continues if the card grants extra
     /// moves, unless negTrait is 4.
     /// </summary>
-    IEnumerator processMoveChase(Vector3 loc)
+    IEnumerator processMoveSelf(Vector3 loc)
     {
         if (myStatus.health < 1) yield break;
         if (((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.extraMoves < 1 || negTrait == 4) this.isPlayersTurn = false;
@@ -336,7 +335,7 @@ public partial class playerScript : MonoBehaviour
         if (myStatus.health < 1) yield break;
         if (((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.extraMoves < 1 || negTrait == 4) this.isPlayersTurn = false;
         clearMarkerGroups();
-        GameObject thisT = null;
+        GameObject enemy = null;
         Transform t = null;
         foreach (Transform child in this.setupScript.EnemyGroup)
         {
@@ -344,22 +343,22 @@ public partial class playerScript : MonoBehaviour
             if (Mathf.RoundToInt(t.position.x) == moveX)
                 if (Mathf.RoundToInt(t.position.z) == moveZ)
                 {
-                    thisT = t.gameObject;
+                    enemy = t.gameObject;
                     break;
                 }
         }
         // Loot and chest handling runs only when there is no enemy and the cast below can be made.
-        if (thisT == null && ((charStatus)this.playerToken.GetComponent(typeof(charStatus))).mana >= ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.mana && ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.durability > 0)
+        if (enemy == null && ((charStatus)this.playerToken.GetComponent(typeof(charStatus))).mana >= ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.mana && ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.durability > 0)
         {
-            bool tx = false;
-            GameObject[] tList = GameObject.FindGameObjectsWithTag("deathToken");
-            foreach (GameObject tk in tList)
+            bool foundToken = false;
+            GameObject[] deathTokens = GameObject.FindGameObjectsWithTag("deathToken");
+            foreach (GameObject token in deathTokens)
             {
-                t = tk.transform;
+                t = token.transform;
                 if (Mathf.RoundToInt(t.position.x) == moveX)
                     if (Mathf.RoundToInt(t.position.z) == moveZ)
                     {
-                        tx = true;
+                        foundToken = true;
                         // A cell with several loot items loses one per cast. The last one clears
                         // the cell and destroys the token.
                         if (randomLvl.map[moveX, moveZ].lootCount > 1)
@@ -374,30 +373,30 @@ public partial class playerScript : MonoBehaviour
                         break;
                     }
             }
-            if (!tx)
+            if (!foundToken)
             {
-                int i2 = 0;
-                GameObject[] tList2 = GameObject.FindGameObjectsWithTag("chest");
-                foreach (GameObject cs in tList2)
+                int chestIndex = 0;
+                GameObject[] chests = GameObject.FindGameObjectsWithTag("chest");
+                foreach (GameObject chest in chests)
                 {
-                    t = cs.transform;
+                    t = chest.transform;
                     if (Mathf.RoundToInt(t.position.x) == moveX)
                         if (Mathf.RoundToInt(t.position.z) == moveZ)
                         {
                             // trapSkill -1 disarms the chest. Clearing the tag keeps later chest
                             // searches from finding it again.
-                            if ((treasureChestTrap)tList2[i2].GetComponent(typeof(treasureChestTrap))) ((treasureChestTrap)tList2[i2].GetComponent(typeof(treasureChestTrap))).trapSkill = -1;
-                            tList2[i2].tag = "";
+                            if (chests[chestIndex].GetComponent(typeof(treasureChestTrap))) ((treasureChestTrap)chests[chestIndex].GetComponent(typeof(treasureChestTrap))).trapSkill = -1;
+                            chests[chestIndex].tag = "";
                             break;
                         }
-                    i2++;
+                    chestIndex++;
                 }
             }
         }
         if (((charStatus)this.playerToken.GetComponent(typeof(charStatus))).mana >= ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.mana && ((cardScript)this.GetComponent(typeof(cardScript))).uiCard[this.currentCard].card.durability > 0)
         {
-            // thisT is null when no enemy is on the cell, so the cast then has no target object.
-            yield return this.StartCoroutine(castCard(loc, thisT, playerToken, 0));
+            // enemy is null when no enemy is on the cell, so the cast then has no target object.
+            yield return this.StartCoroutine(castCard(loc, enemy, playerToken, 0));
             yield return new WaitForSeconds(1);
             ((userInterface)this.GetComponent(typeof(userInterface))).resetNoCardsSelected();
             this.StartCoroutine(enemyTurn());
