@@ -4,26 +4,26 @@ public partial class playerScript : MonoBehaviour
 {
     /// <summary>
     /// Enumerable for an enemy's death sequence: effects, saved state, loot, the exit portal and
-    /// removal. Each enumeration builds a fresh cq with the same arguments.
+    /// removal. Each enumeration builds a fresh Enumerator with the same arguments.
     /// </summary>
     [System.Serializable]
-    internal sealed class cp : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
+    internal sealed class KillEnemyRoutine : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
     {
         internal UnityEngine.Transform character;
         internal float wait;
         internal playerScript self;
 
-        public cp(UnityEngine.Transform c, float wait, playerScript self_)
+        public KillEnemyRoutine(UnityEngine.Transform c, float wait, playerScript self_)
         {
             this.character = c;
             this.wait = wait;
             this.self = self_;
         }
 
-        public override System.Collections.Generic.IEnumerator<UnityEngine.WaitForSeconds> GetEnumerator() => new cq(this.character, this.wait, this.self);
+        public override System.Collections.Generic.IEnumerator<UnityEngine.WaitForSeconds> GetEnumerator() => new Enumerator(this.character, this.wait, this.self);
 
         [System.Serializable]
-        internal sealed class cq : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WaitForSeconds>, System.Collections.IEnumerator
+        internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WaitForSeconds>, System.Collections.IEnumerator
         {
             internal UnityEngine.GameObject spawned;
             internal bool needsPortal;
@@ -37,7 +37,7 @@ public partial class playerScript : MonoBehaviour
             internal float wait;
             internal playerScript self;
 
-            public cq(UnityEngine.Transform c, float wait, playerScript self_)
+            public Enumerator(UnityEngine.Transform c, float wait, playerScript self_)
             {
                 character = c;
                 this.wait = wait;
@@ -78,7 +78,7 @@ public partial class playerScript : MonoBehaviour
                 // The death effects, loot and removal are skipped when the dead token is the hero.
                 // They are also skipped when its tile's tokenObj reference is set but points to a
                 // destroyed object, or to an object not on layer 12.
-                if (character.gameObject == self.playerToken || !(randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj == null) && (!(bool) randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj || randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj.layer != 12)) {
+                if (character.gameObject == self.playerToken || !(randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj == null) && (!randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj || randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj.layer != 12)) {
                     YieldDefault(1);
                     return false;
                 }
@@ -131,7 +131,7 @@ public partial class playerScript : MonoBehaviour
                         // 4..8.
                         portalX = Random.Range(randomLvl.rooms[roomIndex].x, randomLvl.rooms[roomIndex].x + randomLvl.rooms[roomIndex].width - 1);
                         portalY = Random.Range(randomLvl.rooms[roomIndex].y, randomLvl.rooms[roomIndex].y + randomLvl.rooms[roomIndex].height - 1);
-                        if (!randomLvl.map[portalX, portalY].isOccupied && !(bool) randomLvl.map[portalX, portalY].tokenObj) if (portalX != Mathf.RoundToInt(playerScript.playerPos.x) || portalY != Mathf.RoundToInt(playerScript.playerPos.y)) {
+                        if (!randomLvl.map[portalX, portalY].isOccupied && !randomLvl.map[portalX, portalY].tokenObj) if (portalX != Mathf.RoundToInt(playerScript.playerPos.x) || portalY != Mathf.RoundToInt(playerScript.playerPos.y)) {
                             self.portalObj = self.setupScript.exitPortal;
                             self.portalObj = (GameObject) Instantiate(self.portalObj, new Vector3(portalX, character.position.y + 100.001f, portalY), self.portalObj.transform.rotation);
                             needsPortal = false;
@@ -173,7 +173,7 @@ public partial class playerScript : MonoBehaviour
                 // A token already on the tile is destroyed and lootCount goes up by one, so the
                 // new pickup stands in for both. For example, a tile with one earlier drop ends
                 // with lootCount 1 more than before and a single token.
-                if ((bool) randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj) {
+                if (randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj) {
                     Destroy(randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].tokenObj);
                     randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].lootCount = randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].lootCount + 1;
                 }
@@ -184,7 +184,7 @@ public partial class playerScript : MonoBehaviour
 
             private bool RemoveCharacter()
             {
-                float abl = 3.1f;
+                float takeTime = 3.1f;
                 randomLvl.map[Mathf.RoundToInt(character.position.x), Mathf.RoundToInt(character.position.z)].hasAI = false;
                 // The active-AI marker is detached before the character is destroyed, so it is not
                 // destroyed with it. It is parked off-screen at z = -100.
@@ -195,7 +195,7 @@ public partial class playerScript : MonoBehaviour
                 if (((charStatus)character.GetComponent(typeof(charStatus))).allegiance == AllegianceType.Evil) self.checkRefreshMana();
                 // With a positive wait the token is hidden at once and destroyed later. With wait
                 // 0 or less it stays visible until Destroy takes effect.
-                if (!(wait <= 0)) character.gameObject.SetActive(false);
+                if (wait > 0) character.gameObject.SetActive(false);
                 Destroy(character.gameObject, wait);
                 // In the tutorial every non-minion kill reaching this point also spawns the first
                 // template's boss at tile (2, 10) and shakes the screen.
@@ -216,7 +216,7 @@ public partial class playerScript : MonoBehaviour
                     randomLvl.map[bossX, bossY].tokenObj.AddComponent(typeof(placeTiles));
                     ((placeTiles)spawned.GetComponent(typeof(placeTiles))).setReadyForPlacement(3f);
                     self.StartCoroutine_Auto(((placeTiles)spawned.GetComponent(typeof(placeTiles))).doPlacement());
-                    self.StartCoroutine_Auto(((userInterface)self.GetComponent(typeof(userInterface))).doShake((int) abl));
+                    self.StartCoroutine_Auto(((userInterface)self.GetComponent(typeof(userInterface))).doShake((int) takeTime));
                 }
                 // Only a cleared level goes on to state 4. There, after 5.1 s, doTutorialPortal is
                 // set.
@@ -234,21 +234,21 @@ public partial class playerScript : MonoBehaviour
     /// or saved.
     /// </summary>
     [System.Serializable]
-    internal sealed class cr : Boo.Lang.GenericGenerator<object>
+    internal sealed class KillPlayerRoutine : Boo.Lang.GenericGenerator<object>
     {
         internal bool isReset;
         internal playerScript self;
 
-        public cr(bool isReset, playerScript self_)
+        public KillPlayerRoutine(bool isReset, playerScript self_)
         {
             this.isReset = isReset;
             this.self = self_;
         }
 
-        public override System.Collections.Generic.IEnumerator<object> GetEnumerator() => new cs(isReset, self);
+        public override System.Collections.Generic.IEnumerator<object> GetEnumerator() => new Enumerator(isReset, self);
 
         [System.Serializable]
-        internal sealed class cs : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+        internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
         {
             internal UnityEngine.GameObject deathToken;
             internal Transform enemy;
@@ -256,7 +256,7 @@ public partial class playerScript : MonoBehaviour
             internal bool isReset;
             internal playerScript self;
 
-            public cs(bool isReset, playerScript self_)
+            public Enumerator(bool isReset, playerScript self_)
             {
                 this.isReset = isReset;
                 self = self_;
@@ -282,7 +282,7 @@ public partial class playerScript : MonoBehaviour
                     // run starts fresh.
                     PlayerPrefs.DeleteKey("currentLevel");
                     PlayerPrefs.DeleteKey("currentLevelHolder");
-                    if ((bool) self.playerDeathAudio) SoundManager.PlayImmediately(self.playerDeathAudio, false);
+                    if (self.playerDeathAudio) SoundManager.PlayImmediately(self.playerDeathAudio, false);
                     PlayerPrefs.SetInt("showingTutorial", 0);
                     PlayerPrefs.DeleteKey("health");
                     PlayerPrefs.DeleteKey("mana");

@@ -13,7 +13,6 @@ public partial class playerScript : MonoBehaviour
 		{
 			yield break;
 		}
-		;
 		// Setting w to 0 marks this NPC's saved entry. It is written before isDying is set, so a
 		// reload after this point already sees the change.
 		randomLvl.npcObj [ ( c.GetComponent ( typeof(AIbase) ) as AIbase ).continueIndex ].w = 0;
@@ -21,7 +20,6 @@ public partial class playerScript : MonoBehaviour
 		{
 			PlayerPrefsX.SetQuaternionArray ( "npcObj" ,   randomLvl.npcObj );
 		}
-		;
 		( c.GetComponent ( typeof(charStatus) ) as charStatus ).isDying = true;
 		if ( c.gameObject != playerToken )
 		{
@@ -40,7 +38,6 @@ public partial class playerScript : MonoBehaviour
 				{
 					PlaySoundAtLoc ( characterDeathAudio [ Random.Range ( 0 ,   characterDeathAudio.Length ) ] ,   c.gameObject.transform.position );
 				}
-				;
 				if ( ( c.GetComponent ( typeof(AIbase) ) as AIbase ).isBoss )
 				{
 					SoundManager.PlayConnection ( "levelAudio" + levelSound );
@@ -51,7 +48,6 @@ public partial class playerScript : MonoBehaviour
 					{
 						Everyplay.SetMetadata ( "event" ,   "Boss Fight With " + ( c.GetComponent ( typeof(charStatus) ) as charStatus ).charInfoCard.title );
 					}
-					;
 					StartCoroutine ( doMoment (  ) );
 				}
 				else
@@ -66,7 +62,6 @@ public partial class playerScript : MonoBehaviour
 						{
 							Everyplay.SetMetadata ( "event" ,   "Mini-Boss Fight With " + ( c.GetComponent ( typeof(charStatus) ) as charStatus ).charInfoCard.title );
 						}
-						;
 						StartCoroutine ( doMoment (  ) );
 						if ( setupScript.miniBossCount < 1 )
 						{
@@ -74,10 +69,8 @@ public partial class playerScript : MonoBehaviour
 							StartCoroutine ( playLevelVictory (  ) );
 							doPortal = true;
 						}
-						;
 					}
 				}
-				;
 				if ( doPortal )
 				{
 					doPortalPause = true;
@@ -98,13 +91,11 @@ public partial class playerScript : MonoBehaviour
 						{
 							yield return null;
 						}
-						;
 						if ( roomId < 0 )
 						{
 							roomId = ( c.GetComponent ( typeof(AIbase) ) as AIbase ).spawnedRoom;
 							randomLvl.portalRoom = roomId + 1;
 						}
-						;
 						// Random.Range with int arguments excludes the upper bound. For a room at
 						// x=4 with width 5, this picks 4..7, so the room's last column is never
 						// chosen.
@@ -129,7 +120,6 @@ public partial class playerScript : MonoBehaviour
 									portalObj.AddComponent ( typeof(placeItemAudio) );
 									( portalObj.GetComponent ( typeof(placeItemAudio) ) as placeItemAudio ).setAudio ( defaultItemPlacedAudio );
 								}
-								;
 								( portalObj.GetComponent ( typeof(placeTiles) ) as placeTiles ).setReadyForPlacement ( 5.0f );
 								StartCoroutine ( ( portalObj.GetComponent ( typeof(placeTiles) ) as placeTiles ).doPlacement (  ) );
 								// The flattened token array is indexed as row * maxWidth + column.
@@ -139,19 +129,14 @@ public partial class playerScript : MonoBehaviour
 								{
 									PlayerPrefsX.SetIntArray ( "tokenObj" ,   randomLvl.tokenObj );
 								}
-								;
 								// destroyLevel runs as soon as the portal is placed. This happens
 								// before the loot drop below.
 								destroyLevel (  );
 							}
-							;
 						}
-						;
 					}
-					;
 					yield return new WaitForSeconds ( 0.15f );
 				}
-				;
 				// Minions leave no loot and free their cell. All other characters drop a pickup,
 				// and if something already lies on the cell, the old token is destroyed and
 				// lootCount goes up by one.
@@ -165,7 +150,6 @@ public partial class playerScript : MonoBehaviour
 						Destroy ( randomLvl.map [ Mathf.RoundToInt ( c.position.x ) ,   Mathf.RoundToInt ( c.position.z ) ].tokenObj );
 						randomLvl.map [ Mathf.RoundToInt ( c.position.x ) ,   Mathf.RoundToInt ( c.position.z ) ].lootCount += 1;
 					}
-					;
 					randomLvl.map [ Mathf.RoundToInt ( c.position.x ) ,   Mathf.RoundToInt ( c.position.z ) ].tokenObj = tmp;
 					yield return new WaitForSeconds ( 0.15f );
 				}
@@ -174,7 +158,6 @@ public partial class playerScript : MonoBehaviour
 					randomLvl.map [ Mathf.RoundToInt ( c.position.x ) ,   Mathf.RoundToInt ( c.position.z ) ].isOccupied = false;
 					randomLvl.map [ Mathf.RoundToInt ( c.position.x ) ,   Mathf.RoundToInt ( c.position.z ) ].tokenObj = null;
 				}
-				;
 				randomLvl.map [ Mathf.RoundToInt ( c.position.x ) ,   Mathf.RoundToInt ( c.position.z ) ].hasAI = false;
 				// Detach the active AI marker before the character is destroyed so it is not
 				// destroyed along with it. The marker is then parked off the board.
@@ -183,12 +166,10 @@ public partial class playerScript : MonoBehaviour
 					activeAiMarker.transform.parent = null;
 					activeAiMarker.transform.position = new Vector3 ( 0 ,   0 ,   - 100 );
 				}
-				;
 				if ( ( c.GetComponent ( typeof(charStatus) ) as charStatus ).allegiance == AllegianceType.Evil )
 				{
 					checkRefreshMana (  );
 				}
-				;
 				// With a delay, hide the character at once so it disappears now while Destroy
 				// finishes later. With zero delay, Destroy alone removes it at the end of this
 				// frame.
@@ -196,7 +177,6 @@ public partial class playerScript : MonoBehaviour
 				{
 					c.gameObject.SetActive ( false );
 				}
-				;
 				Destroy ( c.gameObject ,   wait );
 				// In the tutorial, each kill spawns the first template's boss at the fixed cell
 				// (2,10) and marks the map for it. The cell's tokenObj is overwritten without
@@ -217,24 +197,20 @@ public partial class playerScript : MonoBehaviour
 						tmp.AddComponent ( typeof(placeItemAudio) );
 						( tmp.GetComponent ( typeof(placeItemAudio) ) as placeItemAudio ).setAudio ( defaultItemPlacedAudio );
 					}
-					;
 					randomLvl.map [ pX ,   pY ].tokenObj.AddComponent ( typeof(placeTiles) );
 					( tmp.GetComponent ( typeof(placeTiles) ) as placeTiles ).setReadyForPlacement ( 3.0f );
 					StartCoroutine ( ( tmp.GetComponent ( typeof(placeTiles) ) as placeTiles ).doPlacement (  ) );
 					// The cast to int truncates 3.1 to a shake of 3.
 					StartCoroutine ( ( this.GetComponent ( typeof(userInterface) ) as userInterface ).doShake ( ( int ) ( takeTime ) ) );
 				}
-				;
 				// The portal flag is raised only after the 5.1 second wait.
 				if ( doPortalPause )
 				{
 					yield return new WaitForSeconds ( 5.1f );
 					doTutorialPortal = true;
 				}
-				;
 			}
 		}
-		;
 	}
 
 	public virtual  void killPlayer (  )
@@ -253,7 +229,6 @@ public partial class playerScript : MonoBehaviour
 		{
 			yield break;
 		}
-		;
 		playerKilled = true;
 		// On level 22 the run is left intact. No saved keys are deleted, no tombstone is written,
 		// and the game goes straight back to the menu.
@@ -263,7 +238,6 @@ public partial class playerScript : MonoBehaviour
 			{
 				Everyplay.StopRecording (  );
 			}
-			;
 			Handheld.SetActivityIndicatorStyle ( AndroidActivityIndicatorStyle.Small );
 			Handheld.StartActivityIndicator (  );
 			// Waiting zero seconds yields one frame, so the activity indicator can appear before
@@ -272,7 +246,6 @@ public partial class playerScript : MonoBehaviour
 			Application.LoadLevel ( "BackToMenuLoader" );
 			yield break;
 		}
-		;
 		// These deletions wipe the saved run: level, stats, conditions, skills, worn gear with
 		// durability, bought maxima and gold. The in-memory equipment fields are not touched, and
 		// the tombstone is copied from them below.
@@ -282,7 +255,6 @@ public partial class playerScript : MonoBehaviour
 		{
 			SoundManager.PlayImmediately ( playerDeathAudio ,   false );
 		}
-		;
 		PlayerPrefs.SetInt ( "showingTutorial" ,   0 );
 		PlayerPrefs.DeleteKey ( "health" );
 		PlayerPrefs.DeleteKey ( "mana" );
@@ -322,7 +294,6 @@ public partial class playerScript : MonoBehaviour
 		{
 			Everyplay.SetMetadata ( "event" ,   "Fight To The Death" );
 		}
-		;
 		StartCoroutine ( doMoment (  ) );
 		// The death token is spawned above the board. It is stored in the map only after the short
 		// wait, on the cell from playerPos truncated to int.
@@ -348,17 +319,14 @@ public partial class playerScript : MonoBehaviour
 		{
 			tombSkill1 = ( this.GetComponent ( typeof(cardScript) ) as cardScript ).uiCard [ 0 ].cardIndexNum;
 		}
-		;
 		if ( lootScript.uiCard [ 1 ].activeSelf )
 		{
 			tombSkill2 = ( this.GetComponent ( typeof(cardScript) ) as cardScript ).uiCard [ 1 ].cardIndexNum;
 		}
-		;
 		if ( lootScript.uiCard [ 2 ].activeSelf )
 		{
 			tombSkill3 = ( this.GetComponent ( typeof(cardScript) ) as cardScript ).uiCard [ 2 ].cardIndexNum;
 		}
-		;
 		// In the tutorial, death swaps control to the next backup crusader. Enemies are retargeted
 		// and the player turn resumes, with no save changes to the tombstone and no menu return.
 		if ( setupScript.doTutorial )
@@ -380,7 +348,6 @@ public partial class playerScript : MonoBehaviour
 			{
 				( c.GetComponent ( typeof(AIbase) ) as AIbase ).target = playerToken;
 			}
-			;
 			setPlayerTurn (  );
 		}
 		else
@@ -415,7 +382,6 @@ public partial class playerScript : MonoBehaviour
 				PlayerPrefs.SetInt ( "tombSkill2" ,   tombSkill2 );
 				PlayerPrefs.SetInt ( "tombSkill3" ,   tombSkill3 );
 			}
-			;
 			yield return new WaitForSeconds ( 3 );
 			StartCoroutine ( setBanner ( lootScript.deathBannerGUI ,   1 ) );
 			yield return checkTutorial2D ( "tutorial_death" ,   deathTutorialParent2D ,   new Vector3 ( 482 ,   1692 ,   - 7.5f ) ,   1.5f );
@@ -424,13 +390,11 @@ public partial class playerScript : MonoBehaviour
 			{
 				Everyplay.StopRecording (  );
 			}
-			;
 			Handheld.SetActivityIndicatorStyle ( AndroidActivityIndicatorStyle.Small );
 			Handheld.StartActivityIndicator (  );
 			yield return new WaitForSeconds ( 0 );
 			Application.LoadLevel ( "BackToMenuLoader" );
 		}
-		;
 	}
 
 	/// <summary>
@@ -443,7 +407,6 @@ public partial class playerScript : MonoBehaviour
 		{
 			print ( "Null" );
 		}
-		;
 		bool checkAgain = false;
 		int x = 0;
 		int y = 0;
@@ -452,7 +415,6 @@ public partial class playerScript : MonoBehaviour
 			x = Mathf.RoundToInt ( c.position.x );
 			y = Mathf.RoundToInt ( c.position.z );
 		}
-		;
 		// The player's cell comes from playerPos, whose y holds the board z. This can differ from
 		// the token's transform while it is moving.
 		if ( c && c == playerToken.transform )
@@ -460,7 +422,6 @@ public partial class playerScript : MonoBehaviour
 			x = Mathf.RoundToInt ( playerPos.x );
 			y = Mathf.RoundToInt ( playerPos.y );
 		}
-		;
 		// A trap with expiration 0 is inert and is skipped.
 		if ( randomLvl.map [ x ,   y ].trap != null && randomLvl.map [ x ,   y ].trap.expiration != 0 )
 		{
@@ -470,7 +431,6 @@ public partial class playerScript : MonoBehaviour
 			{
 				yield break;
 			}
-			;
 			// Traps with expiration -10 replace the cell's token with a trap graphic that lasts 5
 			// seconds.
 			if ( randomLvl.map [ x ,   y ].trap.expiration == - 10 )
@@ -479,17 +439,14 @@ public partial class playerScript : MonoBehaviour
 				{
 					Destroy ( randomLvl.map [ x ,   y ].tokenObj ,   0 );
 				}
-				;
 				GameObject tmp = Instantiate ( randomLvl.map [ x ,   y ].trap.graphic ,   new Vector3 ( x ,   0.010f ,   y ) ,   randomLvl.map [ x ,   y ].trap.graphic.transform.rotation ) as GameObject;
 				tmp.transform.parent = setupScript.TrapGroup;
 				Destroy ( tmp ,   5 );
 			}
-			;
 			if ( randomLvl.map [ x ,   y ].trap.soundFX && randomLvl.map [ x ,   y ].trap.graphic )
 			{
 				PlaySoundAtLoc ( randomLvl.map [ x ,   y ].trap.soundFX ,   new Vector3 ( x ,   0 ,   y ) );
 			}
-			;
 			charStatus status = c.GetComponent ( typeof(charStatus) ) as charStatus;
 			trap tmpTrap = randomLvl.map [ x ,   y ].trap;
 			if ( tmpTrap.trapParticleEffect )
@@ -498,67 +455,54 @@ public partial class playerScript : MonoBehaviour
 				ParticleTmp = Instantiate ( ParticleTmp ,   new Vector3 ( c.position.x ,   c.position.y - 0.001f ,   c.position.z ) ,   ParticleTmp.transform.rotation ) as GameObject;
 				Destroy ( ParticleTmp ,   6 );
 			}
-			;
 			if ( tmpTrap.directDamage != 0 )
 			{
 				status.subHealth ( tmpTrap.directDamage );
 			}
-			;
 			if ( tmpTrap.healSelf != 0 )
 			{
 				status.addHealth ( tmpTrap.healSelf );
 			}
-			;
 			if ( tmpTrap.manaBoon != 0 )
 			{
 				status.addMana ( tmpTrap.manaBoon );
 			}
-			;
 			if ( tmpTrap.manaDrain != 0 )
 			{
 				status.subMana ( tmpTrap.manaDrain );
 			}
-			;
 			if ( tmpTrap.extraMoves > 0 )
 			{
 				status.addMoves ( tmpTrap.extraMoves ,   true );
 			}
-			;
 			if ( tmpTrap.noMoves != 0 )
 			{
 				status.setNoMoves ( tmpTrap.noMoves ,   true );
 			}
-			;
 			if ( tmpTrap.conditionBleeding != 0 )
 			{
 				status.setBleeding ( tmpTrap.conditionBleeding ,   true );
 			}
-			;
 			if ( tmpTrap.conditionBlocking != 0 )
 			{
 				status.setBlocking ( tmpTrap.conditionBlocking ,   true );
 			}
-			;
 			if ( tmpTrap.conditionBurning != 0 )
 			{
 				status.setBurning ( tmpTrap.conditionBurning ,   true );
 			}
-			;
 			if ( tmpTrap.conditionCombatAdvantage != 0 )
 			{
 				status.setCombatAdvantage ( tmpTrap.conditionCombatAdvantage ,   true );
 			}
-			;
 			if ( tmpTrap.conditionPoison != 0 )
 			{
 				status.setPoison ( tmpTrap.conditionPoison ,   true );
 			}
-			;
 			if ( tmpTrap.conditionStun != 0 )
 			{
 				status.setStun ( tmpTrap.conditionStun ,   true );
 			}
-			;
 			if ( tmpTrap.removeAllConditions )
 			{
 				status.stopBleeding (  );
@@ -571,7 +515,6 @@ public partial class playerScript : MonoBehaviour
 				status.stopSkipTurn (  );
 				StartCoroutine ( status.checkTags (  ) );
 			}
-			;
 			// Lasting traps flag the character as standing on a trap when any harmful field sums
 			// above zero. Pure heals, mana boons and extra moves never set it.
 			if ( tmpTrap.expiration == - 10 || tmpTrap.expiration > 1 )
@@ -580,26 +523,21 @@ public partial class playerScript : MonoBehaviour
 				{
 					status.setOnTrap ( 1 );
 				}
-				;
 			}
-			;
 			// Teleport hides every renderer and shadow while the character moves, and doWait is
 			// set during the move.
 			if ( tmpTrap.teleport > 0 )
 			{
 				checkAgain = true;
-				Renderer[] allRenderers = null;
-				allRenderers = c.gameObject.GetComponentsInChildren < Renderer > (  );
+				Renderer[] allRenderers = c.gameObject.GetComponentsInChildren < Renderer > (  );
 				foreach ( Renderer r  in  allRenderers )
 				{
 					r.enabled = false;
-					if ( r.gameObject.GetComponent ( typeof(FS_ShadowSimple) ) as FS_ShadowSimple )
+					if ( r.gameObject.GetComponent ( typeof(FS_ShadowSimple) ) )
 					{
 						( r.gameObject.GetComponent ( typeof(FS_ShadowSimple) ) as FS_ShadowSimple ).enabled = false;
 					}
-					;
 				}
-				;
 				status.doWait = true;
 				int newX = x;
 				int newY = y;
@@ -626,17 +564,14 @@ public partial class playerScript : MonoBehaviour
 						{
 							randX *= - 1;
 						}
-						;
 						randX += Mathf.RoundToInt ( c.position.x );
 						randY = Random.Range ( 1 ,   6 );
 						if ( Random.Range ( 0 ,   2 ) == 0 )
 						{
 							randY *= - 1;
 						}
-						;
 						randY += Mathf.RoundToInt ( c.position.z );
 					}
-					;
 					// A target cell must be free, without AI, revealed and not on the perimeter.
 					if ( randX >= 0 && randY >= 0 && randX < randomLvl.maxWidth && randY < randomLvl.maxHeight && ! randomLvl.map [ randX ,   randY ].isOccupied && ! randomLvl.map [ randX ,   randY ].hasAI && randomLvl.map [ randX ,   randY ].isRevealed && ! randomLvl.map [ randX ,   randY ].isPerimeter )
 					{
@@ -648,28 +583,23 @@ public partial class playerScript : MonoBehaviour
 							// is never counted as AI.
 							randomLvl.map [ randX ,   randY ].hasAI = true;
 						}
-						;
 						randomLvl.map [ randX ,   randY ].isOccupied = true;
 						newX = randX;
 						newY = randY;
 						break;
 					}
-					;
 					crashCounter++;
 				}
-				;
 				if ( tmpTrap.trapParticleEffect )
 				{
 					GameObject ParticleTmp2 = tmpTrap.trapParticleEffect;
 					ParticleTmp2 = Instantiate ( ParticleTmp2 ,   new Vector3 ( newX ,   c.position.y - 0.001f ,   newY ) ,   ParticleTmp2.transform.rotation ) as GameObject;
 					Destroy ( ParticleTmp2 ,   6 );
 				}
-				;
 				if ( randomLvl.map [ Mathf.RoundToInt ( c.gameObject.transform.position.x ) ,   Mathf.RoundToInt ( c.gameObject.transform.position.z ) ].tokenObj )
 				{
 					randomLvl.map [ Mathf.RoundToInt ( c.gameObject.transform.position.x ) ,   Mathf.RoundToInt ( c.gameObject.transform.position.z ) ].tokenObj.SetActive ( true );
 				}
-				;
 				iTween.MoveTo ( c.gameObject ,   new Vector3 ( newX ,   c.position.y ,   newY ) ,   0.55f );
 				yield return new WaitForSeconds ( 0.55f );
 				// The position is set exactly after the tween, so rounding on later map lookups
@@ -680,7 +610,6 @@ public partial class playerScript : MonoBehaviour
 					playerPos.x = newX;
 					playerPos.y = newY;
 				}
-				;
 				foreach ( Renderer r  in  allRenderers )
 				{
 					// Renderers may have been destroyed during the wait, so each one is checked
@@ -689,36 +618,28 @@ public partial class playerScript : MonoBehaviour
 					{
 						r.enabled = true;
 					}
-					;
-					if ( r && r.gameObject.GetComponent ( typeof(FS_ShadowSimple) ) as FS_ShadowSimple )
+					if ( r && r.gameObject.GetComponent ( typeof(FS_ShadowSimple) ) )
 					{
 						( r.gameObject.GetComponent ( typeof(FS_ShadowSimple) ) as FS_ShadowSimple ).enabled = true;
 					}
-					;
 				}
-				;
 			}
-			;
 			if ( c )
 			{
 				yield return new WaitForSeconds ( 0.2f );
 			}
-			;
 		}
-		;
 		// Wait while the character is alive and its tag delay is running. A dead or destroyed
 		// character ends the wait.
-		while ( c && ( ( c.GetComponent ( typeof(charStatus) ) as charStatus ).doingTagDelay && ( c.GetComponent ( typeof(charStatus) ) as charStatus && ( c.GetComponent ( typeof(charStatus) ) as charStatus ).health > 0 ) ) )
+		while ( c && ( ( c.GetComponent ( typeof(charStatus) ) as charStatus ).doingTagDelay && ( c.GetComponent ( typeof(charStatus) ) && ( c.GetComponent ( typeof(charStatus) ) as charStatus ).health > 0 ) ) )
 		{
 			yield return new WaitForSeconds ( 0.25f );
 		}
-		;
 		// After a teleport, add a short pause when the character still exists.
 		if ( checkAgain && c != null )
 		{
 			yield return new WaitForSeconds ( 0.5f );
 		}
-		;
 	}
 
 }

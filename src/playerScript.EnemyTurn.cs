@@ -27,7 +27,7 @@ public partial class playerScript : MonoBehaviour
         }
         // Cards are hidden one by one 0.1 s apart, then a 1 s pause. The count is reset only after
         // all have been started, so this runs at most once per shown hand.
-        if (!(randomLvl.aiCardCount <= 0))
+        if (randomLvl.aiCardCount > 0)
         {
             foreach (Transform card in AICardList)
             {
@@ -84,10 +84,10 @@ public partial class playerScript : MonoBehaviour
                 }
                 // Blocker objects vanish with a particle effect and sound; other area effects use
                 // the shared removal animation.
-                if ((bool)randomLvl.map[Mathf.RoundToInt(aoeObj.position.x), Mathf.RoundToInt(aoeObj.position.z)].aoe.blockerObject)
+                if (randomLvl.map[Mathf.RoundToInt(aoeObj.position.x), Mathf.RoundToInt(aoeObj.position.z)].aoe.blockerObject)
                 {
                     UnityEngine.Object.Destroy((GameObject)UnityEngine.Object.Instantiate(blockerObjRemovalPfx, aoeObj.position, blockerObjRemovalPfx.transform.rotation), 6);
-                    if ((bool)blockerObjRemovalAudio)
+                    if (blockerObjRemovalAudio)
                     {
                         PlaySoundAt(blockerObjRemovalAudio, aoeObj.gameObject);
                     }
@@ -119,7 +119,7 @@ public partial class playerScript : MonoBehaviour
                     // sink visually before the 1.5 s delayed destroy.
                     if (randomLvl.map[tileX, tileY].CorridorID < -9)
                     {
-                        if ((bool)randomLvl.map[tileX, tileY].tokenObj)
+                        if (randomLvl.map[tileX, tileY].tokenObj)
                         {
                             if (randomLvl.map[tileX, tileY].isPerimeter)
                             {
@@ -148,7 +148,7 @@ public partial class playerScript : MonoBehaviour
                         }
                         else if (randomLvl.map[tileX, tileY].CorridorID == -14)
                         {
-                            if ((bool)randomLvl.map[tileX, tileY].trap.graphic)
+                            if (randomLvl.map[tileX, tileY].trap.graphic)
                             {
                                 UnityEngine.Object.Destroy(randomLvl.map[tileX, tileY].trap.graphic, 0);
                             }
@@ -162,7 +162,7 @@ public partial class playerScript : MonoBehaviour
                             fallArgs.Add("y", -10);
                             fallArgs.Add("easetype", "easeInSine");
                             iTween.MoveTo(fallingGraphic, fallArgs);
-                            if ((bool)randomLvl.map[tileX, tileY].tokenObj)
+                            if (randomLvl.map[tileX, tileY].tokenObj)
                             {
                                 UnityEngine.Object.Destroy(randomLvl.map[tileX, tileY].tokenObj, 0);
                             }
@@ -171,7 +171,7 @@ public partial class playerScript : MonoBehaviour
                         }
                         else if (randomLvl.map[tileX, tileY].CorridorID > -13)
                         {
-                            if ((bool)randomLvl.map[tileX, tileY].tokenObj)
+                            if (randomLvl.map[tileX, tileY].tokenObj)
                             {
                                 if (randomLvl.map[tileX, tileY].isPerimeter)
                                 {
@@ -269,18 +269,17 @@ public partial class playerScript : MonoBehaviour
                 yield return new WaitForSeconds(1f);
             }
         }
-        while (randomLvl.map[Mathf.RoundToInt(playerToken.transform.position.x), Mathf.RoundToInt(playerToken.transform.position.z)].trap != null && (int)randomLvl.map[Mathf.RoundToInt(playerToken.transform.position.x), Mathf.RoundToInt(playerToken.transform.position.z)].trap.teleport > 0);
+        while (randomLvl.map[Mathf.RoundToInt(playerToken.transform.position.x), Mathf.RoundToInt(playerToken.transform.position.z)].trap != null && randomLvl.map[Mathf.RoundToInt(playerToken.transform.position.x), Mathf.RoundToInt(playerToken.transform.position.z)].trap.teleport > 0);
 
         // The player's position is recorded before enemies act.
         tmpPlayerPos = playerScript.playerPos;
         myStatus.startTurn();
         GameObject exitFx = null;
         bool enemyMoved = false;
-        Transform[] enemies = null;
         int enemyCount = 0;
         // Enemies are copied into an array first, so removals from EnemyGroup while enemies are
         // killed in the loop cannot disturb the iteration.
-        enemies = new Transform[setupScript.EnemyGroup.childCount];
+        Transform[] enemies = new Transform[setupScript.EnemyGroup.childCount];
         foreach (Transform enemyObj in setupScript.EnemyGroup)
         {
             enemies[enemyCount] = enemyObj;
@@ -304,7 +303,7 @@ public partial class playerScript : MonoBehaviour
             if ((Mathf.Abs(Mathf.RoundToInt(enemy.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) > 10 || Mathf.Abs(Mathf.RoundToInt(enemy.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) > 10 || ((charStatus)enemy.GetComponent(typeof(charStatus))).allegiance != AllegianceType.Evil && ((charStatus)enemy.GetComponent(typeof(charStatus))).allegiance != AllegianceType.Good) && (Mathf.Abs(Mathf.RoundToInt(enemy.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) > 5 || Mathf.Abs(Mathf.RoundToInt(enemy.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) > 5 || ((charStatus)enemy.GetComponent(typeof(charStatus))).moleSharkTimer >= 4))
             {
                 StartCoroutine_Auto(((charStatus)enemy.GetComponent(typeof(charStatus))).startTurn(false, false));
-                if ((bool)enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).allegiance == AllegianceType.Swedish)
+                if (enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).allegiance == AllegianceType.Swedish)
                 {
                     // A Swedish-allegiance enemy in a passive turn dies if its tile's CorridorID
                     // is below -1; otherwise it shows the rest effect.
@@ -331,7 +330,7 @@ public partial class playerScript : MonoBehaviour
                     yield return new WaitForSeconds(0.25f);
                 }
                 ((charStatus)enemy.GetComponent(typeof(charStatus))).doRegens();
-                if ((bool)enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).hasSkipTurn < 1)
+                if (enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).hasSkipTurn < 1)
                 {
                     StartCoroutine_Auto(((AIbase)enemy.GetComponent(typeof(AIbase))).doTurn());
                     if (((charStatus)enemy.GetComponent(typeof(charStatus))).hasNoMoves < 1)
@@ -339,7 +338,7 @@ public partial class playerScript : MonoBehaviour
                         // The move flag is read just after doTurn starts. A skill-using enemy that
                         // did not move gets a 2 s pause later so its hit can play out.
                         enemyMoved = ((AIbase)enemy.GetComponent(typeof(AIbase))).doMove;
-                        while ((bool)enemy && (((AIbase)enemy.GetComponent(typeof(AIbase))).doMove || ((charStatus)enemy.GetComponent(typeof(charStatus))).hasExtraMoves > 0))
+                        while (enemy && (((AIbase)enemy.GetComponent(typeof(AIbase))).doMove || ((charStatus)enemy.GetComponent(typeof(charStatus))).hasExtraMoves > 0))
                         {
                             yield return new WaitForSeconds(0.1f);
                         }
@@ -355,14 +354,14 @@ public partial class playerScript : MonoBehaviour
                         break;
                     }
                     yield return StartCoroutine_Auto(applyAOE(enemy));
-                    while ((bool)enemy && !((charStatus)enemy.GetComponent(typeof(charStatus))).fountainDone)
+                    while (enemy && !((charStatus)enemy.GetComponent(typeof(charStatus))).fountainDone)
                     {
                         yield return new WaitForSeconds(0.5f);
                     }
                 }
-                while ((bool)enemy && randomLvl.map[Mathf.RoundToInt(enemy.position.x), Mathf.RoundToInt(enemy.position.z)].trap != null && (int)randomLvl.map[Mathf.RoundToInt(enemy.position.x), Mathf.RoundToInt(enemy.position.z)].trap.teleport > 0);
+                while (enemy && randomLvl.map[Mathf.RoundToInt(enemy.position.x), Mathf.RoundToInt(enemy.position.z)].trap != null && randomLvl.map[Mathf.RoundToInt(enemy.position.x), Mathf.RoundToInt(enemy.position.z)].trap.teleport > 0);
 
-                if ((bool)enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).health < 1)
+                if (enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).health < 1)
                 {
                     killEnemy(enemy);
                     yield return new WaitForSeconds(0.25f);
@@ -374,7 +373,7 @@ public partial class playerScript : MonoBehaviour
                     killPlayer();
                     break;
                 }
-                if (!enemyMoved && (bool)enemy && ((AIbase)enemy.GetComponent(typeof(AIbase))).skillUsed > -1 && ((AIbase)enemy.GetComponent(typeof(AIbase))).skillHit)
+                if (!enemyMoved && enemy && ((AIbase)enemy.GetComponent(typeof(AIbase))).skillUsed > -1 && ((AIbase)enemy.GetComponent(typeof(AIbase))).skillHit)
                 {
                     yield return new WaitForSeconds(2f);
                 }
@@ -382,7 +381,7 @@ public partial class playerScript : MonoBehaviour
 
             // Living enemies write position and health into their continueIndex slot of npcObj (x,
             // z, health in x, y, w), saved each enemy unless in credits.
-            if ((bool)enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).health > 0)
+            if (enemy && ((charStatus)enemy.GetComponent(typeof(charStatus))).health > 0)
             {
                 ((charStatus)enemy.GetComponent(typeof(charStatus))).endTurn();
                 randomLvl.npcObj[((AIbase)enemy.GetComponent(typeof(AIbase))).continueIndex].x = enemy.position.x;
@@ -420,18 +419,18 @@ public partial class playerScript : MonoBehaviour
             // A negative moleSharkTimer runs the exit sequence. The cell is freed, the moleShark
             // model sinks and is parked off-map, and every status on the enemy is cleared before
             // its tags are rechecked.
-            if ((bool)enemy && (bool)(charStatus)enemy.GetComponent(typeof(charStatus)) && ((charStatus)enemy.GetComponent(typeof(charStatus))).moleSharkTimer < 0)
+            if (enemy && enemy.GetComponent(typeof(charStatus)) && ((charStatus)enemy.GetComponent(typeof(charStatus))).moleSharkTimer < 0)
             {
                 yield return new WaitForSeconds(1.25f);
                 randomLvl.map[Mathf.RoundToInt(enemy.position.x), Mathf.RoundToInt(enemy.position.z)].isOccupied = false;
                 randomLvl.map[Mathf.RoundToInt(enemy.position.x), Mathf.RoundToInt(enemy.position.z)].hasAI = false;
                 iTween.MoveTo(setupScript.moleShark, iTween.Hash("y", -1, "time", 0.35f, "easeType", "easeInExpo"));
-                if ((bool)setupScript.moleSharkExitFX)
+                if (setupScript.moleSharkExitFX)
                 {
                     exitFx = (GameObject)UnityEngine.Object.Instantiate(setupScript.moleSharkExitFX, new Vector3(enemy.position.x, -0.001f, enemy.position.z), setupScript.moleSharkExitFX.transform.rotation);
                     UnityEngine.Object.Destroy(exitFx, 6);
                 }
-                if ((bool)setupScript.moleSharkExitAudio)
+                if (setupScript.moleSharkExitAudio)
                 {
                     PlaySoundAtLoc(setupScript.moleSharkExitAudio, setupScript.moleShark.transform.position);
                 }

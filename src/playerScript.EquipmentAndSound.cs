@@ -121,10 +121,9 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 	{
 		yield return new UnityEngine.WaitForSeconds(1.25f);
 		
-		UnityEngine.GameObject equipIcon = null;
 		// Spawned far off-screen so it is not seen at the prefab position before being parented
 		// and placed on the enemy card.
-		equipIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(equipIconPrefab, new UnityEngine.Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
+		UnityEngine.GameObject equipIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(equipIconPrefab, new UnityEngine.Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
 		
 		int durEquip = 100;
 		
@@ -163,8 +162,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		// stacked over the first, nudged 0.1 toward the camera so it draws on top.
 		if(durEquip < 1)
 		{
-			UnityEngine.GameObject equipIcon2 = null;
-			equipIcon2 = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(equipIconPrefab, new UnityEngine.Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
+			UnityEngine.GameObject equipIcon2 = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(equipIconPrefab, new UnityEngine.Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
 			equipIcon2.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_broken", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
 			equipIcon2.transform.parent = equipIcon.transform;
 			equipIcon2.transform.localPosition = new UnityEngine.Vector3(0, 0, -0.1f);
@@ -366,11 +364,11 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		UnityEngine.AudioSource aud = null;
 		if(gO.GetComponent<UnityEngine.AudioSource>() == null)
 		{
-			aud = (UnityEngine.AudioSource)gO.AddComponent<UnityEngine.AudioSource>();
+			aud = gO.AddComponent<UnityEngine.AudioSource>();
 		}
 		else
 		{
-			aud = (UnityEngine.AudioSource)gO.GetComponent<UnityEngine.AudioSource>();
+			aud = gO.GetComponent<UnityEngine.AudioSource>();
 			isTempAudio = false;
 		}
 		
@@ -415,7 +413,4 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		fx.transform.parent = go.transform;
 		UnityEngine.GameObject.Destroy(fx, 4);
 	}
-	
-	public virtual void Main()
-	{}
 }

@@ -5,11 +5,11 @@ using UnityScript.Lang;
 public partial class playerScript : MonoBehaviour
 {
 	[Serializable]
-	internal sealed class ch : Boo.Lang.GenericGenerator<bool>
+	internal sealed class LootTutorialRoutine : Boo.Lang.GenericGenerator<bool>
 	{
 		internal playerScript owner;
 
-		public ch(playerScript self_)
+		public LootTutorialRoutine(playerScript self_)
 		{
 			owner = self_;
 		}
@@ -53,13 +53,13 @@ public partial class playerScript : MonoBehaviour
 	}
 
 	[Serializable]
-	internal sealed class cj : Boo.Lang.GenericGenerator<object>
+	internal sealed class SetMarkersRoutine : Boo.Lang.GenericGenerator<object>
 	{
 		internal bool wait;
 
 		internal playerScript owner;
 
-		public cj(bool wait, playerScript self_)
+		public SetMarkersRoutine(bool wait, playerScript self_)
 		{
 			this.wait = wait;
 			owner = self_;
@@ -174,10 +174,9 @@ public partial class playerScript : MonoBehaviour
 					leftX = default(int);
 					downY = default(int);
 					doorIndex = 0;
-					moveDistance = 1;
 					// A Magic card moves only one square; otherwise the quick-move distance
 					// applies, including when no card is selected (currentCard -1).
-					moveDistance = ((owner.currentCard <= -1 || ((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType != skillType.Magic) ? owner.setQuickMoveDistance() : 1);
+					moveDistance = ((owner.currentCard <= -1 || ((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType != skillType.Magic) ? owner.setQuickMoveDistance() : 1);
 					return placeMarkers();
 				}
 				owner.StartCoroutine_Auto(owner.enemyTurn());
@@ -294,7 +293,7 @@ public partial class playerScript : MonoBehaviour
 							// The ray also stops on a tile next to an entrance, next to a token on
 							// layer 2 or above without a trap, or on a trap, so movement halts at
 							// doors, objects and traps.
-							if ((randomLvl.map[rightX, tileY].isEnterance || randomLvl.map[leftX, tileY].isEnterance || randomLvl.map[tileX, upY].isEnterance || randomLvl.map[tileX, downY].isEnterance || ((bool)randomLvl.map[rightX, tileY].tokenObj && randomLvl.map[rightX, tileY].tokenObj.layer > 1 && randomLvl.map[rightX, tileY].trap == null) || ((bool)randomLvl.map[leftX, tileY].tokenObj && randomLvl.map[leftX, tileY].tokenObj.layer > 1 && randomLvl.map[leftX, tileY].trap == null) || ((bool)randomLvl.map[tileX, upY].tokenObj && randomLvl.map[tileX, upY].tokenObj.layer > 1 && randomLvl.map[tileX, upY].trap == null) || ((bool)randomLvl.map[tileX, downY].tokenObj && randomLvl.map[tileX, downY].tokenObj.layer > 1 && randomLvl.map[tileX, downY].trap == null) || randomLvl.map[tileX, tileY].trap != null) && !randomLvl.map[tileX, tileY].isPerimeter && !randomLvl.map[tileX, tileY].isOccupied && randomLvl.map[tileX, tileY].isRevealed)
+							if ((randomLvl.map[rightX, tileY].isEnterance || randomLvl.map[leftX, tileY].isEnterance || randomLvl.map[tileX, upY].isEnterance || randomLvl.map[tileX, downY].isEnterance || (randomLvl.map[rightX, tileY].tokenObj && randomLvl.map[rightX, tileY].tokenObj.layer > 1 && randomLvl.map[rightX, tileY].trap == null) || (randomLvl.map[leftX, tileY].tokenObj && randomLvl.map[leftX, tileY].tokenObj.layer > 1 && randomLvl.map[leftX, tileY].trap == null) || (randomLvl.map[tileX, upY].tokenObj && randomLvl.map[tileX, upY].tokenObj.layer > 1 && randomLvl.map[tileX, upY].trap == null) || (randomLvl.map[tileX, downY].tokenObj && randomLvl.map[tileX, downY].tokenObj.layer > 1 && randomLvl.map[tileX, downY].trap == null) || randomLvl.map[tileX, tileY].trap != null) && !randomLvl.map[tileX, tileY].isPerimeter && !randomLvl.map[tileX, tileY].isOccupied && randomLvl.map[tileX, tileY].isRevealed)
 							{
 								break;
 							}
@@ -311,16 +310,16 @@ public partial class playerScript : MonoBehaviour
 								doorIndex++;
 							}
 						}
-						else if ((bool)randomLvl.map[tileX, tileY].tokenObj)
+						else if (randomLvl.map[tileX, tileY].tokenObj)
 						{
 							if (step <= 1)
 							{
 								// Layers 10-11 and 13-16 are always loot; layer 12 counts only
 								// when the selected card does not use corpses, since such a card
 								// targets it instead.
-								if (randomLvl.map[tileX, tileY].tokenObj.layer >= 10 && randomLvl.map[tileX, tileY].tokenObj.layer <= 11 || (randomLvl.map[tileX, tileY].tokenObj.layer >= 13 && randomLvl.map[tileX, tileY].tokenObj.layer <= 16) || (randomLvl.map[tileX, tileY].tokenObj.layer == 12 && (owner.currentCard == -1 || !((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useCorpse)))
+								if (randomLvl.map[tileX, tileY].tokenObj.layer >= 10 && randomLvl.map[tileX, tileY].tokenObj.layer <= 11 || (randomLvl.map[tileX, tileY].tokenObj.layer >= 13 && randomLvl.map[tileX, tileY].tokenObj.layer <= 16) || (randomLvl.map[tileX, tileY].tokenObj.layer == 12 && (owner.currentCard == -1 || !((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useCorpse)))
 								{
-									if (owner.currentCard == -1 || !((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useChest)
+									if (owner.currentCard == -1 || !((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useChest)
 									{
 										if (!randomLvl.map[tileX, tileY].hasAI)
 										{
@@ -331,7 +330,7 @@ public partial class playerScript : MonoBehaviour
 								}
 							}
 						}
-						else if ((UnityEngine.Object)owner.setupScript.shopKeepObj != (UnityEngine.Object)null && owner.setupScript.shopKeepObj.transform.position.x == (float)tileX && owner.setupScript.shopKeepObj.transform.position.z == (float)tileY)
+						else if (owner.setupScript.shopKeepObj != null && owner.setupScript.shopKeepObj.transform.position.x == tileX && owner.setupScript.shopKeepObj.transform.position.z == tileY)
 						{
 							if (step <= 1)
 							{
@@ -357,7 +356,7 @@ public partial class playerScript : MonoBehaviour
 					// Skill types not listed keep range 0, so only targets on the player's own
 					// tile can pass the range check.
 					attackRange = 0;
-					cardSkill = ((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType;
+					cardSkill = ((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType;
 					if (cardSkill == skillType.Melee)
 					{
 						attackRange = 1;
@@ -375,15 +374,14 @@ public partial class playerScript : MonoBehaviour
 						// Potions target only the player's own tile; attackRange stays 0.
 						owner.selfMarker.transform.position = new Vector3(playerScript.playerPos.x, 0.02f, playerScript.playerPos.y);
 					}
-					if (((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType == skillType.Melee || ((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType == skillType.Range || ((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useCorpse || ((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useChest)
+					if (((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType == skillType.Melee || ((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType == skillType.Range || ((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useCorpse || ((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useChest)
 					{
-						targets = null;
 						targetIndex = -1;
 						// Up to 25 targets are collected; each loop breaks once index 24 is
 						// filled.
 						targets = new Vector2[25];
 						target = null;
-						if (((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useCorpse)
+						if (((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useCorpse)
 						{
 							corpseIndex = 0;
 							corpses = GameObject.FindGameObjectsWithTag("deathToken");
@@ -406,7 +404,7 @@ public partial class playerScript : MonoBehaviour
 								corpseIndex++;
 							}
 						}
-						else if (((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useChest)
+						else if (((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.useChest)
 						{
 							chestIndex = 0;
 							chests = GameObject.FindGameObjectsWithTag("chest");
@@ -434,7 +432,7 @@ public partial class playerScript : MonoBehaviour
 								target = (Transform)enemyEnumerator.Current;
 								// onEvilOnly excludes targets tagged Good and onGoodOnly excludes
 								// those tagged Evil; untagged targets pass both.
-								if (!(target.position.y >= 80f) && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange && (!((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onEvilOnly || !(((Component)target).gameObject.tag == "Good")) && (!((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onGoodOnly || !(((Component)target).gameObject.tag == "Evil")))
+								if (!(target.position.y >= 80f) && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange && (!((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onEvilOnly || !(target.gameObject.tag == "Good")) && (!((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onGoodOnly || !(target.gameObject.tag == "Evil")))
 								{
 									targetIndex++;
 									targets[targetIndex] = new Vector2(target.position.x, target.position.z);
@@ -468,7 +466,7 @@ public partial class playerScript : MonoBehaviour
 							}
 						}
 					}
-					else if (((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType == skillType.Magic)
+					else if (((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.skillType == skillType.Magic)
 					{
 						index = 0;
 						// The magic area spans player-5 to player+5 inclusive: maxX and maxY are
@@ -505,7 +503,7 @@ public partial class playerScript : MonoBehaviour
 								// not teleport to the tile and have no blocking area effect. The
 								// tile must belong to a corridor id of 0 or more and be in line of
 								// sight.
-								if (!randomLvl.map[tileX, tileY].isPerimeter && randomLvl.map[tileX, tileY].isRevealed && (tileX != Mathf.RoundToInt(playerScript.playerPos.x) || tileY != Mathf.RoundToInt(playerScript.playerPos.y)) && !(bool)randomLvl.map[tileX, tileY].tokenObj && (tileX < Mathf.RoundToInt(playerScript.playerPos.x) - 1 || tileX > Mathf.RoundToInt(playerScript.playerPos.x) + 1 || tileY < Mathf.RoundToInt(playerScript.playerPos.y) - 1 || tileY > Mathf.RoundToInt(playerScript.playerPos.y) + 1 || randomLvl.map[tileX, tileY].isOccupied) && (((!((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.spawnAlly && !((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.spawnEnemy && ((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.teleport != teleportWhereType.TargetTile && (((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.areaOfEffect == null || !((cardScript)((Component)owner).GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.areaOfEffect.blockerObject)) || !randomLvl.map[tileX, tileY].isOccupied) && randomLvl.map[tileX, tileY].CorridorID > -1 && owner.isLineOfSight(playerScript.playerPos, new Vector2(tileX, tileY))))
+								if (!randomLvl.map[tileX, tileY].isPerimeter && randomLvl.map[tileX, tileY].isRevealed && (tileX != Mathf.RoundToInt(playerScript.playerPos.x) || tileY != Mathf.RoundToInt(playerScript.playerPos.y)) && !randomLvl.map[tileX, tileY].tokenObj && (tileX < Mathf.RoundToInt(playerScript.playerPos.x) - 1 || tileX > Mathf.RoundToInt(playerScript.playerPos.x) + 1 || tileY < Mathf.RoundToInt(playerScript.playerPos.y) - 1 || tileY > Mathf.RoundToInt(playerScript.playerPos.y) + 1 || randomLvl.map[tileX, tileY].isOccupied) && (((!((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.spawnAlly && !((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.spawnEnemy && ((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.teleport != teleportWhereType.TargetTile && (((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.areaOfEffect == null || !((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.areaOfEffect.blockerObject)) || !randomLvl.map[tileX, tileY].isOccupied) && randomLvl.map[tileX, tileY].CorridorID > -1 && owner.isLineOfSight(playerScript.playerPos, new Vector2(tileX, tileY))))
 								{
 									// index counts placed magic markers and must stay within
 									// enemyMarkerArray's length.

@@ -13,8 +13,8 @@ public partial class playerScript : MonoBehaviour
     {
         // The delay grows with Chebyshev distance from the player, plus a random offset of -0.05
         // to +0.04 s. For example, a distance of 3 gives 0.25 to 0.34 s.
-        int xDis = (int) Mathf.Abs((float) x - playerPos.x);
-        int yDis = (int) Mathf.Abs((float) y - playerPos.y);
+        int xDis = (int) Mathf.Abs(x - playerPos.x);
+        int yDis = (int) Mathf.Abs(y - playerPos.y);
         // The flag is set before any wait, so a second reveal pass that reaches this tile skips
         // it.
         randomLvl.map[x, y].isRevealed = true;
@@ -79,37 +79,37 @@ public partial class playerScript : MonoBehaviour
             // First pass: for each column i from x down to 0, it reveals rows at z + playerPos.y -
             // x - i and z + playerPos.y + x - i. Rows outside 0..maxHeight-1 are skipped, and
             // tiles already revealed are not placed again.
-            if ((float) z + playerPos.y - (float) x - (float) i >= 0f &&
-                (float) z + playerPos.y - (float) x - (float) i <= (float) randomLvl.maxHeight - 1f &&
-                !randomLvl.map[i, (int) ((float) z + playerPos.y - (float) x - (float) i)].isRevealed)
-                yield return StartCoroutine(placeTile(i, (int) ((float) z + playerPos.y - (float) x - (float) i)));
-            if ((float) z + playerPos.y + (float) x - (float) i >= 0f &&
-                (float) z + playerPos.y + (float) x - (float) i <= (float) randomLvl.maxHeight - 1f &&
-                !randomLvl.map[i, (int) ((float) z + playerPos.y + (float) x - (float) i)].isRevealed)
-                yield return StartCoroutine(placeTile(i, (int) ((float) z + playerPos.y + (float) x - (float) i)));
+            if (z + playerPos.y - x - i >= 0f &&
+                z + playerPos.y - x - i <= randomLvl.maxHeight - 1f &&
+                !randomLvl.map[i, (int) (z + playerPos.y - x - i)].isRevealed)
+                yield return StartCoroutine(placeTile(i, (int) (z + playerPos.y - x - i)));
+            if (z + playerPos.y + x - i >= 0f &&
+                z + playerPos.y + x - i <= randomLvl.maxHeight - 1f &&
+                !randomLvl.map[i, (int) (z + playerPos.y + x - i)].isRevealed)
+                yield return StartCoroutine(placeTile(i, (int) (z + playerPos.y + x - i)));
         }
         for (int i = x; i >= 0; i--)
         {
             // Second pass: the column is i + playerPos.x -/+ z and is checked against maxWidth,
             // and the row z + playerPos.y - i against maxHeight.
-            if ((float) i + playerPos.x - (float) z >= 0f &&
-                (float) i + playerPos.x - (float) z <= (float) randomLvl.maxWidth - 1f &&
-                (float) z + playerPos.y - (float) i >= 0f &&
-                (float) z + playerPos.y - (float) i <= (float) randomLvl.maxHeight - 1f &&
-                !randomLvl.map[(int) ((float) i + playerPos.x - (float) z), (int) ((float) z + playerPos.y - (float) i)].
+            if (i + playerPos.x - z >= 0f &&
+                i + playerPos.x - z <= randomLvl.maxWidth - 1f &&
+                z + playerPos.y - i >= 0f &&
+                z + playerPos.y - i <= randomLvl.maxHeight - 1f &&
+                !randomLvl.map[(int) (i + playerPos.x - z), (int) (z + playerPos.y - i)].
                     isRevealed)
                 yield return
                     StartCoroutine(
-                        placeTile((int) ((float) i + playerPos.x - (float) z), (int) ((float) z + playerPos.y - (float) i)));
-            if ((float) i + playerPos.x + (float) z >= 0f &&
-                (float) i + playerPos.x + (float) z <= (float) randomLvl.maxWidth - 1f &&
-                (float) z + playerPos.y - (float) i >= 0f &&
-                (float) z + playerPos.y - (float) i <= (float) randomLvl.maxHeight - 1f &&
-                !randomLvl.map[(int) ((float) i + playerPos.x + (float) z), (int) ((float) z + playerPos.y - (float) i)].
+                        placeTile((int) (i + playerPos.x - z), (int) (z + playerPos.y - i)));
+            if (i + playerPos.x + z >= 0f &&
+                i + playerPos.x + z <= randomLvl.maxWidth - 1f &&
+                z + playerPos.y - i >= 0f &&
+                z + playerPos.y - i <= randomLvl.maxHeight - 1f &&
+                !randomLvl.map[(int) (i + playerPos.x + z), (int) (z + playerPos.y - i)].
                     isRevealed)
                 yield return
                     StartCoroutine(
-                        placeTile((int) ((float) i + playerPos.x + (float) z), (int) ((float) z + playerPos.y - (float) i)));
+                        placeTile((int) (i + playerPos.x + z), (int) (z + playerPos.y - i)));
         }
     }
 
@@ -338,7 +338,7 @@ public partial class playerScript : MonoBehaviour
 
     public virtual IEnumerator onEnterPortal()
     {
-        int curLvl = new int();
+        int curLvl = 0;
         // The level advances only when a save key exists. Otherwise curLvl stays 0 and the
         // between-level loader runs.
         if (PlayerPrefs.HasKey("currentLevel"))

@@ -62,7 +62,7 @@ public partial class playerScript : MonoBehaviour
                         randomLvl.isRevealed[y * randomLvl.maxWidth + x] = true;
                         // Tokens are queued for placement by the caller rather than dropped here;
                         // placeTokenArray has 40 slots and tokenIndex is not bounds-checked.
-                        if ((bool)randomLvl.map[x, y].tokenObj)
+                        if (randomLvl.map[x, y].tokenObj)
                         {
                             self.placeTokenArray[self.tokenIndex] = randomLvl.map[x, y].tokenObj;
                             self.tokenIndex = self.tokenIndex + 1;
@@ -266,7 +266,7 @@ public partial class playerScript : MonoBehaviour
                 if (evilCount > 2) self.roomMobMoment = true;
                 // negTrait 1 triggers the coward reaction only when the area contained an AI
                 // token.
-                if (self.negTrait == 1 && (bool)lastAiToken)
+                if (self.negTrait == 1 && lastAiToken)
                 {
                     self.negativeTraitHit();
                     self.doCowardPush(lastAiToken);
@@ -413,7 +413,6 @@ public partial class playerScript : MonoBehaviour
                         YieldDefault(1);
                         return false;
                     case 2:
-                        icon = null;
                         // Spawned far off-screen, then parented onto the card, so it never flashes
                         // at the origin.
                         icon = (GameObject)UnityEngine.Object.Instantiate(self.equipIconPrefab, new Vector3(-1000, -1000, -1000), self.equipIconPrefab.transform.rotation);
@@ -454,7 +453,6 @@ public partial class playerScript : MonoBehaviour
                         // -0.1 is toward the camera).
                         if (durability < 1)
                         {
-                            brokenIcon = null;
                             brokenIcon = (GameObject)UnityEngine.Object.Instantiate(self.equipIconPrefab, new Vector3(-1000, -1000, -1000), self.equipIconPrefab.transform.rotation);
                             ((SpriteRenderer)brokenIcon.GetComponent(typeof(SpriteRenderer))).sprite = Resources.Load("src/GUI/armorIcon_broken", typeof(Sprite)) as Sprite;
                             brokenIcon.transform.parent = icon.transform;
@@ -462,7 +460,7 @@ public partial class playerScript : MonoBehaviour
                         }
 
                         // The card's equipIcon is only replaced when one already exists.
-                        if ((bool)self.setupScript.lastAiCard && (bool)((AIcard)self.setupScript.lastAiCard.GetComponent(typeof(AIcard))) && (bool)((AIcard)self.setupScript.lastAiCard.GetComponent(typeof(AIcard))).equipIcon) ((AIcard)self.setupScript.lastAiCard.GetComponent(typeof(AIcard))).equipIcon = icon;
+                        if (self.setupScript.lastAiCard && self.setupScript.lastAiCard.GetComponent(typeof(AIcard)) && ((AIcard)self.setupScript.lastAiCard.GetComponent(typeof(AIcard))).equipIcon) ((AIcard)self.setupScript.lastAiCard.GetComponent(typeof(AIcard))).equipIcon = icon;
                         icon.transform.parent = self.setupScript.lastAiCard;
                         icon.transform.localPosition = new Vector3(160, -250, -0.5f);
                         iTween.ScaleFrom(icon, new Boo.Lang.Hash { { "time", 0.5f }, { "scale", new Vector3(0, 0, 0) }, { "easetype", "easeOutElastic" } });
@@ -470,12 +468,12 @@ public partial class playerScript : MonoBehaviour
                         // into the scale-in before its sound.
                         if (durability >= 1)
                         {
-                            if ((bool)self.armorIconHitAudio) self.PlaySoundInterface(self.armorIconHitAudio);
+                            if (self.armorIconHitAudio) self.PlaySoundInterface(self.armorIconHitAudio);
                             YieldDefault(1);
                             return false;
                         }
 
-                        if ((bool)self.armorIconBrokenAudio)
+                        if (self.armorIconBrokenAudio)
                         {
                             return Yield(3, new WaitForSeconds(0.25f));
                         }

@@ -339,7 +339,7 @@ public partial class playerScript : MonoBehaviour
             startingMaxHealthBonus+=10;
         }
         
-        debugText=(TextMesh)((randomLvl)GetComponent(typeof(randomLvl))).debugText;
+        debugText=((randomLvl)GetComponent(typeof(randomLvl))).debugText;
         
         //Also, if you GOTO END page, you can continue right where you were without losing fatigue
         if(PlayerPrefs.HasKey("continueGame")==true)
@@ -431,12 +431,10 @@ public partial class playerScript : MonoBehaviour
     //Used by setupLvl to set the card bools to clickable and back
     public virtual void setEnemyInfoCard(bool isClickable)
     {
-        Transform child;
-        foreach(Transform child2 in setupScript.EnemyGroup)
+        foreach(Transform child in setupScript.EnemyGroup)
         {
-            child=(Transform)child2;
             // Only children that have a BoxCollider are toggled. Others are skipped.
-            if((BoxCollider)child.gameObject.GetComponent(typeof(BoxCollider))) ((BoxCollider)child.gameObject.GetComponent(typeof(BoxCollider))).enabled=isClickable;
+            if(child.gameObject.GetComponent(typeof(BoxCollider))) ((BoxCollider)child.gameObject.GetComponent(typeof(BoxCollider))).enabled=isClickable;
         }        
     }
     
