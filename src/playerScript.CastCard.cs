@@ -169,16 +169,16 @@ public partial class playerScript : MonoBehaviour {
 					}
 				}
 				
-				int skillParticleAbsorbed = 0;
+				int armorAbsorbed = 0;
 				
 				if(target == playerToken) {
 					int diceCheck2 = Random.Range(1, 7);
 					// Armor absorption applies only when the player is hit. It is subtracted after
 					// the crit, and the result is floored at zero below, so absorption never
 					// heals.
-					skillParticleAbsorbed = damageArmor(diceCheck2);
+					armorAbsorbed = damageArmor(diceCheck2);
 				}
-				bonusDamageValue -= skillParticleAbsorbed;
+				bonusDamageValue -= armorAbsorbed;
 				
 				if(bonusDamageValue < 0) bonusDamageValue = 0;
 				
