@@ -87,7 +87,7 @@ public class AIbase : MonoBehaviour
 			{
 				// Target search: the nearest living foe by Manhattan distance. Units above y 80
 				// are treated as off the board. Scanning stops early at distance 1 or 0.
-				int enemyDist = new int();
+				int enemyDist = 0;
 				GameObject enemyGO = null;
 				string filter = "Good";
 				// MoleShark units hunt any other member of EnemyGroup and switch to the player
@@ -117,8 +117,7 @@ public class AIbase : MonoBehaviour
 					IEnumerator enmEnum = UnityRuntimeServices.GetEnumerator(((setupLvl)codeObj.GetComponent(typeof(setupLvl))).EnemyGroup);
 					while (enmEnum.MoveNext())
 					{
-						Transform pChar;
-						pChar = (enmEnum.Current as Transform);
+						Transform pChar = enmEnum.Current as Transform;
 						if (pChar != myTrans)
 							if (pChar.position.y < 80 && ((charStatus)pChar.gameObject.GetComponent(typeof(charStatus))).health > 0)
 							{
@@ -203,12 +202,9 @@ public class AIbase : MonoBehaviour
 			if (target)
 				targetPos = new Vector2(target.transform.position.x, target.transform.position.z);
 
-			int distTargetPosX;
-			distTargetPosX = new int();
-			int distTargetPosY;
-			distTargetPosY = new int();
-			int skillRange;
-			skillRange = new int();
+			int distTargetPosX = 0;
+			int distTargetPosY = 0;
+			int skillRange = 0;
 			while (true)
 			{
 				distTargetPosX = Mathf.Abs(Mathf.RoundToInt(curPos.x) - Mathf.RoundToInt(targetPos.x));
@@ -308,8 +304,8 @@ public class AIbase : MonoBehaviour
 					// there is none.
 					if (skills[skillUsed].skillIndex == 93)
 					{
-						if (getMinionLoc())
-							StartCoroutine(pScript.castCard(getMinionLoc().transform.position, getMinionLoc(), myTrans.gameObject, skills[skillUsed].skillIndex));
+						if (getFirstMinion())
+							StartCoroutine(pScript.castCard(getFirstMinion().transform.position, getFirstMinion(), myTrans.gameObject, skills[skillUsed].skillIndex));
 					}
 					else if (skillRange == 0)
 						yield return StartCoroutine(pScript.castCard(myTrans.position + new Vector3(0, 0.02f, 0), myTrans.gameObject, myTrans.gameObject, skills[skillUsed].skillIndex));
@@ -340,11 +336,11 @@ public class AIbase : MonoBehaviour
 					if (pScript.lastSkillHit || skillRange == 0)
 					{
 						Vector3 position = WorldToNormalizedViewportPoint(Camera.main, myTrans.position + new Vector3(0, 1.4f, 0));
-						GameObject myCard2 = (GameObject)Instantiate(myStatus.setupScript.aiCard, NormalizedViewportToWorldPoint(myStatus.setupScript.orthoCam, position), myStatus.setupScript.aiCard.transform.rotation);
-						((AIcard)myCard2.GetComponent(typeof(AIcard))).cardUI.setCard(card);
-						myCard2.transform.parent = randomLvl.aiCardHolder.transform;
-						((AIcard)myCard2.GetComponent(typeof(AIcard))).setPosition(myCard2.transform.localPosition, myTrans);
-						myStatus.setupScript.lastAiCard = myCard2.transform;
+						GameObject shownCard = (GameObject)Instantiate(myStatus.setupScript.aiCard, NormalizedViewportToWorldPoint(myStatus.setupScript.orthoCam, position), myStatus.setupScript.aiCard.transform.rotation);
+						((AIcard)shownCard.GetComponent(typeof(AIcard))).cardUI.setCard(card);
+						shownCard.transform.parent = randomLvl.aiCardHolder.transform;
+						((AIcard)shownCard.GetComponent(typeof(AIcard))).setPosition(shownCard.transform.localPosition, myTrans);
+						myStatus.setupScript.lastAiCard = shownCard.transform;
 						if (PlayerPrefs.HasKey("tutorial_enlargeCards"))
 							yield return pScript.checkTutorial2D("tutorial_enemyCards", pScript.enemyCardTutorialParent2D, new Vector3(0, 0, -7.5f), 2.5f);
 					}
@@ -376,10 +372,8 @@ public class AIbase : MonoBehaviour
 							closedList.Clear();
 							while (!pathTarget)
 							{
-								int x;
-								x = new int();
-								int y;
-								y = new int();
+								int x = 0;
+								int y = 0;
 								// Scan order is flipped at random so that among equal-cost tiles
 								// the first one added differs between turns, varying the chosen
 								// path. Diagonals cost the same 10 as straight steps, which
@@ -482,9 +476,9 @@ public class AIbase : MonoBehaviour
 								pScript.PlaySoundAt(pScript.tokenMoveAudio, gameObject);
 							if (Mathf.RoundToInt(curPos.x) != Mathf.RoundToInt(myTrans.position.x) || Mathf.RoundToInt(curPos.y) != Mathf.RoundToInt(myTrans.position.z))
 								doMovement();
-							for (int i3 = 0; i3 < randomLvl.maxWidth; i3++)
-								for (int i2 = 0; i2 < randomLvl.maxHeight; i2++)
-									randomLvl.map[i3, i2].clearAI();
+							for (int mapX = 0; mapX < randomLvl.maxWidth; mapX++)
+								for (int mapY = 0; mapY < randomLvl.maxHeight; mapY++)
+									randomLvl.map[mapX, mapY].clearAI();
 						}
 						if (minionFollow)
 							target = null;
@@ -549,10 +543,8 @@ public class AIbase : MonoBehaviour
 		var tloc = Vector3.zero;
 		if (myTrans)
 		{
-			int trx;
-			trx = new int();
-			int trz;
-			trz = new int();
+			int trx = 0;
+			int trz = 0;
 			for (int i = 0; i < 100; i++)
 			{
 				if (UnityEngine.Random.Range(0, 2) == 0)
@@ -584,7 +576,7 @@ public class AIbase : MonoBehaviour
 									break;
 								}
 			}
-			if (tloc != Vector3.zero || !(randomLvl.map[trx, trz].RoomID - 1 > -1))
+			if (tloc != Vector3.zero || randomLvl.map[trx, trz].RoomID - 1 < 0)
 				return tloc;
 			return getRandomTileLoc(randomLvl.map[trx, trz].RoomID - 1);
 		}
@@ -601,14 +593,12 @@ public class AIbase : MonoBehaviour
 		if (randRoom < 0)
 			return getStepToRandomTile();
 		var tloc = Vector3.zero;
-		int rx;
-		rx = new int();
-		int ry;
-		ry = new int();
+		int rx = 0;
+		int ry = 0;
 		for (int i = 0; i < 100; i++)
 		{
-			// Random.Range with float bounds includes the max, so after rounding x spans room.x to
-			// room.x + width - 1. For example, x 4 and width 3 give tiles 4 to 6.
+			// Random.Range with int bounds excludes the max, so x spans room.x to room.x + width - 2.
+			// For example, x 4 and width 3 give tiles 4 and 5.
 			rx = Mathf.RoundToInt(UnityEngine.Random.Range(randomLvl.rooms[randRoom].x, randomLvl.rooms[randRoom].x + randomLvl.rooms[randRoom].width - 1));
 			ry = Mathf.RoundToInt(UnityEngine.Random.Range(randomLvl.rooms[randRoom].y, randomLvl.rooms[randRoom].y + randomLvl.rooms[randRoom].height - 1));
 			if (!randomLvl.map[rx, ry].isOccupied)
@@ -624,7 +614,7 @@ public class AIbase : MonoBehaviour
 		return tloc;
 	}
 
-	GameObject getMinionLoc()
+	GameObject getFirstMinion()
 	{
 		if (((charStatus)GetComponent(typeof(charStatus))).spawnMinion[0] != null)
 			return ((charStatus)GetComponent(typeof(charStatus))).spawnMinion[0];
@@ -637,7 +627,6 @@ public class AIbase : MonoBehaviour
 
 	public virtual void setNodeValues(Vector2 current, Vector2 check, int cost)
 	{
-		bool expected = true;
 		// The target tile ends the search even if it is occupied; the blocking checks below run
 		// after this, so a unit standing on the target never hides it from the path.
 		if (check == targetPos)
@@ -670,7 +659,7 @@ public class AIbase : MonoBehaviour
 		{
 			int heuristic = Mathf.Abs(Mathf.RoundToInt(check.x) - Mathf.RoundToInt(targetPos.x)) + Mathf.Abs(Mathf.RoundToInt(check.y) - Mathf.RoundToInt(targetPos.y));
 			randomLvl.map[Mathf.RoundToInt(check.x), Mathf.RoundToInt(check.y)].h_heuristicValue = heuristic;
-			if (openList.Contains(check) == expected)
+			if (openList.Contains(check))
 			{
 				int newCost = randomLvl.map[Mathf.RoundToInt(current.x), Mathf.RoundToInt(current.y)].g_movementCost + cost;
 				if (newCost < randomLvl.map[Mathf.RoundToInt(check.x), Mathf.RoundToInt(check.y)].g_movementCost)
@@ -697,12 +686,12 @@ public class AIbase : MonoBehaviour
 	/// </summary>
 	public virtual Vector2 getSmallestFValueInOpenList()
 	{
-		int smallest = 0x7fffffff;
+		int smallest = int.MaxValue;
 		Vector2 smallestNode = Vector2.zero;
 		var nodeEnum = openList.GetEnumerator();
 		while (nodeEnum.MoveNext())
 		{
-			Vector2 current = (Vector2)nodeEnum.Current;
+			Vector2 current = nodeEnum.Current;
 			if (randomLvl.map[Mathf.RoundToInt(current.x), Mathf.RoundToInt(current.y)].f_totalCost < smallest)
 			{
 				smallest = randomLvl.map[Mathf.RoundToInt(current.x), Mathf.RoundToInt(current.y)].f_totalCost;

@@ -547,7 +547,7 @@ public class charStatus : MonoBehaviour
 	
 	public  void  applyTag (int a)
 	{
-		bool doIt = false;
+		bool tagExists = false;
 		
 		int x = 0;
 		// Tags are matched by prefab name plus Unity's "(Clone)" suffix, so renaming a tag prefab
@@ -557,18 +557,18 @@ public class charStatus : MonoBehaviour
 		{
 			if(conditionTag[x])
 			{
-				if(a == 1 && conditionTag[x].name == "tag_Bleed(Clone)"){doIt = true;break;}
-				if(a == 2 && conditionTag[x].name == "tag_Block(Clone)"){doIt = true;break;}
-				if(a == 3 && conditionTag[x].name == "tag_Burn(Clone)"){doIt = true;break;}
-				if(a == 4 && conditionTag[x].name == "tag_CombatAdvantage(Clone)"){doIt = true;break;}
-				if(a == 5 && conditionTag[x].name == "tag_Poison(Clone)"){doIt = true;break;}
-				if(a == 6 && conditionTag[x].name == "tag_SkipTurn(Clone)"){doIt = true;break;}
-				if(a == 7 && conditionTag[x].name == "tag_Stun(Clone)"){doIt = true;break;}
-				if(a == 8 && conditionTag[x].name == "tag_NoMove(Clone)"){doIt = true;break;}
+				if(a == 1 && conditionTag[x].name == "tag_Bleed(Clone)"){tagExists = true;break;}
+				if(a == 2 && conditionTag[x].name == "tag_Block(Clone)"){tagExists = true;break;}
+				if(a == 3 && conditionTag[x].name == "tag_Burn(Clone)"){tagExists = true;break;}
+				if(a == 4 && conditionTag[x].name == "tag_CombatAdvantage(Clone)"){tagExists = true;break;}
+				if(a == 5 && conditionTag[x].name == "tag_Poison(Clone)"){tagExists = true;break;}
+				if(a == 6 && conditionTag[x].name == "tag_SkipTurn(Clone)"){tagExists = true;break;}
+				if(a == 7 && conditionTag[x].name == "tag_Stun(Clone)"){tagExists = true;break;}
+				if(a == 8 && conditionTag[x].name == "tag_NoMove(Clone)"){tagExists = true;break;}
 			}
 		}
 		
-		if(!doIt)
+		if(!tagExists)
 		{
 			// There are only three tag slots. When all three are taken, the counter is still set
 			// but no icon appears.
@@ -614,9 +614,9 @@ public class charStatus : MonoBehaviour
 	
 	public  IEnumerator tagDelay (bool a)
 	{
-		// This condition reduces to a || !doingTagDelay. A fresh call is ignored while a chain is
-		// already running, but a continuation always proceeds.
-		if(a || (!a && !doingTagDelay))
+		// A fresh call is ignored while a chain is already running, but a continuation always
+		// proceeds.
+		if(a || !doingTagDelay)
 		{
 			doingTagDelay = true;
 			for(int x = 0; x < conditionTag.GetUpperBound(0) + 1; x++)
@@ -800,7 +800,7 @@ public class charStatus : MonoBehaviour
 			//SKIPPING TURN/CAN'T MOVE TIMER?	GET BETTER
 			if(hasSkipTurn > 0) hasSkipTurn--;
 			if(hasNoMoves > 0) hasNoMoves--;
-			//STUNNED ENEMIES GET BETTER AND THINK FASTER
+			//STUNNED PLAYER GETS BETTER AND THINKS FASTER
 			if(hasStunned > 0 && myTrans == playerToken) hasStunned--;
 		}
 		
@@ -924,8 +924,6 @@ public class charStatus : MonoBehaviour
 	
 	public  void  showFountain ()
 	{
-		GameObject tmpFount = null;
-		
 		var fountDisplay = fountainArray[0].ToString();
 		Color c = Color.white;
 		// Type codes -10 to -60 replace the number with a word. -1 and -2 colour mana loss and
@@ -948,7 +946,7 @@ public class charStatus : MonoBehaviour
 		if(fountainTypeArray[0] < -9 && fountainTypeArray[0] > -55) tmpScale = 0.25f;
 		else if(fountainTypeArray[0] < -55) tmpScale = 0.5f;//crit
 		
-		tmpFount = Instantiate(tFountain, new Vector3(myTrans.position.x,myTrans.position.y + 1.2f,myTrans.position.z), tFountain.transform.rotation) as GameObject;
+		GameObject tmpFount = Instantiate(tFountain, new Vector3(myTrans.position.x,myTrans.position.y + 1.2f,myTrans.position.z), tFountain.transform.rotation) as GameObject;
 		tmpFount.transform.localScale = new Vector3(tmpScale,tmpScale,tmpScale);
 		((textFountain)tmpFount.GetComponent(typeof(textFountain))).setText(fountDisplay,c,tmpScale);
 		

@@ -181,7 +181,6 @@ public class randomLvl : MonoBehaviour
 
             }
         }
-        return;
     }
 
     public void buildTutorial()
@@ -292,10 +291,10 @@ public class randomLvl : MonoBehaviour
 
     public void buildWorld()
     {
-        bool doingBuild = false;
+        bool buildDone = false;
         // Keeps generating whole layouts until one passes testFlood. A failed layout is wiped back
         // to fresh tiles and rooms with counters at 1 before the next attempt.
-        while (!doingBuild)
+        while (!buildDone)
         {
             for (int i = 0; i < maxWidth; i++)
             {
@@ -336,7 +335,7 @@ public class randomLvl : MonoBehaviour
             {
                 drawMap();
                 setupScript.setupWorld();
-                doingBuild = true;
+                buildDone = true;
             }
             else
             {
@@ -368,7 +367,7 @@ public class randomLvl : MonoBehaviour
         //repeat until all space is flooded
         //then check all for not flooded space
         //fill non flooded space, walls are tested as are used to determine if they should be considered flooded
-        Vector2 playerPositionX = playerScript.playerPos;
+        Vector2 playerPosition = playerScript.playerPos;
         // Sweeps the whole grid repeatedly until a pass floods nothing new. The start tile is
         // flooded unconditionally. Other tiles flood only if they are room, corridor or entrance
         // and touch a flooded tile in any of the 8 directions, diagonals included.
@@ -381,7 +380,7 @@ public class randomLvl : MonoBehaviour
                 {
                     if (!map[x, y].isFlooded)
                     {
-                        if ((x == Mathf.RoundToInt(playerPositionX.x)) && (y == Mathf.RoundToInt(playerPositionX.y)))
+                        if ((x == Mathf.RoundToInt(playerPosition.x)) && (y == Mathf.RoundToInt(playerPosition.y)))
                         {
                             map[x, y].isFlooded = true;
                             floodSelect = true;
@@ -540,12 +539,10 @@ public class randomLvl : MonoBehaviour
         {
             return false;
         }
-        int width = 0;
-        int height = 0;
         // With the halved sizes 1 and 3, width is Random.Range(1, 4) * 2 + 1, which gives 3, 5 or
         // 7. Height uses Random.Range(3, 4), so it is always 7.
-        width = Random.Range(minRoomSize, maxRoomSize + 1) * 2 + 1;
-        height = Random.Range(minRoomSize + 2, maxRoomSize + 1) * 2 + 1;
+        int width = Random.Range(minRoomSize, maxRoomSize + 1) * 2 + 1;
+        int height = Random.Range(minRoomSize + 2, maxRoomSize + 1) * 2 + 1;
         // The strict bound leaves at least one column and row past the room for its perimeter
         // ring. Since x and y are odd and at least 1, the ring at x - 1 and y - 1 stays at index 0
         // or above.
@@ -679,7 +676,6 @@ public class randomLvl : MonoBehaviour
                 }
             }
         }
-        return;
     }
 
     public void createCorridor(int x, int y, int lastDir)
@@ -828,7 +824,7 @@ public class randomLvl : MonoBehaviour
     /// </summary>
     public void trimCorridors()
     {
-        int trimmed = 0;
+        int closedSides = 0;
         bool trim = false;
         // Border tiles are skipped, so the neighbour checks never leave the grid.
         for (int i = 1; i < (maxWidth - 1); i++)
@@ -837,27 +833,27 @@ public class randomLvl : MonoBehaviour
             {
                 // The count is reset for every tile. A count carried over from a previous tile
                 // would trim tiles wrongly.
-                trimmed = 0;
+                closedSides = 0;
                 if (map[i, j].isCorridor)
                 {
                     //test corridor surrounding tiles, a corridor can have 1 adgacent corridor, else is trimmed
                     if ((!map[i - 1, j].isCorridor) && (!map[i - 1, j].isEnterance))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
                     if ((!map[i + 1, j].isCorridor) && (!map[i + 1, j].isEnterance))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
                     if ((!map[i, j - 1].isCorridor) && (!map[i, j - 1].isEnterance))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
                     if ((!map[i, j + 1].isCorridor) && (!map[i, j + 1].isEnterance))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
-                    if (trimmed > 2)
+                    if (closedSides > 2)
                     {
                         map[i, j].clear();
                         trim = true;
@@ -868,21 +864,21 @@ public class randomLvl : MonoBehaviour
                     //test enterance surrounding tiles, a enterance can have 1 adgacent corridor/room, else is trimmed
                     if ((!map[i - 1, j].isCorridor) && (!map[i - 1, j].isRoom))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
                     if ((!map[i + 1, j].isCorridor) && (!map[i + 1, j].isRoom))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
                     if ((!map[i, j - 1].isCorridor) && (!map[i, j - 1].isRoom))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
                     if ((!map[i, j + 1].isCorridor) && (!map[i, j + 1].isRoom))
                     {
-                        trimmed++;
+                        closedSides++;
                     }
-                    if (trimmed > 2)
+                    if (closedSides > 2)
                     {
                         map[i, j].isEnterance = false;
                     }
@@ -1006,9 +1002,9 @@ public class randomLvl : MonoBehaviour
                     {
                         //floor
                         int pick = 90 * Random.Range(0, 3);
-                        Vector3 thePos = obj.transform.eulerAngles;
-                        thePos.y = pick;
-                        obj.transform.eulerAngles = thePos;
+                        Vector3 angles = obj.transform.eulerAngles;
+                        angles.y = pick;
+                        obj.transform.eulerAngles = angles;
                     }
                     obj.transform.parent = tileGroup.transform;
                 }
@@ -1034,9 +1030,9 @@ public class randomLvl : MonoBehaviour
                     // Re-position objects if needed - they cloned with a new rotation 
                     //floor
                     int pick = 90 * Random.Range(0, 3);
-                    Vector3 thePos = obj.transform.eulerAngles;
-                    thePos.y = pick;
-                    obj.transform.eulerAngles = thePos;
+                    Vector3 angles = obj.transform.eulerAngles;
+                    angles.y = pick;
+                    obj.transform.eulerAngles = angles;
                     obj.transform.parent = tileGroup.transform;
                     //perimiter
                     if (map[x, y].isPerimeter)
@@ -1052,9 +1048,9 @@ public class randomLvl : MonoBehaviour
                         if (map[x, y - 1].isPerimeter)
                         {
                             pick = 90;
-                            thePos = perObj.transform.eulerAngles;
-                            thePos.y = pick;
-                            perObj.transform.eulerAngles = thePos;
+                            angles = perObj.transform.eulerAngles;
+                            angles.y = pick;
+                            perObj.transform.eulerAngles = angles;
                         }
                         perObj.transform.parent = doorGroup.transform;
                     }
@@ -1081,9 +1077,9 @@ public class randomLvl : MonoBehaviour
                     if (setupScript.currentLevel > 0)
                     {
                         int pick = 90 * Random.Range(0, 3);
-                        Vector3 thePos = obj.transform.eulerAngles;
-                        thePos.y = pick;
-                        obj.transform.eulerAngles = thePos;
+                        Vector3 angles = obj.transform.eulerAngles;
+                        angles.y = pick;
+                        obj.transform.eulerAngles = angles;
                     }
                     map[x, y].tileObj = obj;
                     obj.transform.parent = wallGroup.transform;

@@ -71,7 +71,6 @@ public class setupLvl : MonoBehaviour {
 	{
 		isContinue = true;
 		playerScript fetchPlayer = ((playerScript)(this.GetComponent(typeof(playerScript))));
-		GameObject playerFET = fetchPlayer.playerToken;
 		Vector2 playerPosFET = playerScript.playerPos;
 		Transform cameraFET = Camera.main.transform;
 		cameraFET.position = new Vector3(playerPosFET.x, cameraFET.position.y, playerPosFET.y);
@@ -83,7 +82,7 @@ public class setupLvl : MonoBehaviour {
 		float enemyHeightRS = 100;
 		int xcellRS = 0;
 		int ycellRS = 0;
-		int enemyRaceRS = 0;
+		int savedHealthRS = 0;
 		int hasBossRS = 0;
 		// tokenObj holds one int per cell, at index y * maxWidth + x. For example, with maxWidth
 		// 40, cell (3, 2) is index 83. Codes: 1 to 48 are a decoration species + 1, 50 and up are
@@ -96,13 +95,13 @@ public class setupLvl : MonoBehaviour {
 		}else{
 			// Each npcObj entry is (cell x, cell y, kind, w). Kind is a minion index below 70, 70
 			// + a miniboss index, 90 for the boss or 99 for the shopkeeper. The w value is 100
-			// when the entry is written here. A value below 100 is passed to setHealth, and 0 or
-			// less skips the entry.
+			// when a new level writes the entry, and the saved health after that. A value below
+			// 100 is passed to setHealth, and 0 or less skips the entry.
 			randomLvl.npcObj = PlayerPrefsX.GetQuaternionArray("npcObj");
 			// Index 0 is skipped because new-level setup starts writing at enemyCount = 1.
 			for ( int k = 1; k < randomLvl.npcObj.Length; k++) {
-				enemyRaceRS = Mathf.RoundToInt(randomLvl.npcObj[k].w);
-				if(enemyRaceRS > 0){
+				savedHealthRS = Mathf.RoundToInt(randomLvl.npcObj[k].w);
+				if(savedHealthRS > 0){
 					xcellRS = Mathf.RoundToInt(randomLvl.npcObj[k].x);
 					ycellRS = Mathf.RoundToInt(randomLvl.npcObj[k].y);
 					tileArrayIndexRS = Mathf.RoundToInt(randomLvl.npcObj[k].z);
@@ -144,8 +143,8 @@ public class setupLvl : MonoBehaviour {
 					}
 					
 					//update enemy health
-					if(enemyRaceRS < 100)
-						((charStatus)setEnemy.GetComponent(typeof(charStatus))).setHealth(enemyRaceRS);
+					if(savedHealthRS < 100)
+						((charStatus)setEnemy.GetComponent(typeof(charStatus))).setHealth(savedHealthRS);
 					
 					//update enemy position
 					if(randomLvl.map[xcellRS, ycellRS].isRevealed == false)
@@ -287,7 +286,6 @@ public class setupLvl : MonoBehaviour {
 	public virtual void setupWorld ()
 	{
 		playerScript fetchPlayer = ((playerScript)(this.GetComponent(typeof(playerScript))));
-		GameObject playerFET = fetchPlayer.playerToken;
 		Vector2 playerPosFET = playerScript.playerPos;
 		//set initial camera position
 		Transform cameraFET = Camera.main.transform;
@@ -416,25 +414,25 @@ public class setupLvl : MonoBehaviour {
 		int randomCellY = 0;
 		int notOk = 0;
 		int rndRoom = 0;
-		int heightDefast = 0;
+		int spawnHeight = 0;
 		crashCounter = 0;
 		
 		while(notOk < 1){
 			// Random.Range with ints excludes its upper bound, so this picks a room from 1 to
 			// roomId - 2.
 			rndRoom = Random.Range(1, randomLvl.roomId - 1);
-			heightDefast = 100;
+			spawnHeight = 100;
 			randomCellX = Random.Range(randomLvl.rooms[rndRoom].x, randomLvl.rooms[rndRoom].x + randomLvl.rooms[rndRoom].width - 1);
 			randomCellY = Random.Range(randomLvl.rooms[rndRoom].y, randomLvl.rooms[rndRoom].y + randomLvl.rooms[rndRoom].height - 1);
 			if(!randomLvl.map[randomCellX,randomCellY].isOccupied){			
 				// RoomID 1 is treated as the start room. Objects there are placed at height 0 and
 				// revealed at once, and everywhere else they wait at height 100 until revealed.
 				if(randomLvl.map[randomCellX,randomCellY].RoomID == 1){
-					heightDefast = 0;
+					spawnHeight = 0;
 					randomLvl.map[randomCellX,randomCellY].isRevealed = true;
 				}
 				setEnemyOBJ = alter;
-				setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
+				setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, spawnHeight, randomCellY), setEnemyOBJ.transform.rotation);
 				randomLvl.tokenObj[randomCellY * randomLvl.maxWidth + randomCellX] = 91;			
 				randomLvl.map[randomCellX,randomCellY].tokenObj = setEnemyOBJ;				
 				setEnemyOBJ.transform.parent = TreasureGroup.transform;
@@ -454,7 +452,7 @@ public class setupLvl : MonoBehaviour {
 		int randomCellY = 0;
 		int notOk = 0;
 		int rndRoom = 0;
-		int heightDefast = 0;
+		int spawnHeight = 0;
 		crashCounter = 0;
 		while(notOk < 1){
 			rndRoom = Random.Range(1, randomLvl.roomId - 1);
@@ -462,15 +460,15 @@ public class setupLvl : MonoBehaviour {
 			randomCellY = Random.Range(randomLvl.rooms[rndRoom].y, randomLvl.rooms[rndRoom].y + randomLvl.rooms[rndRoom].height - 1);
 			if(!randomLvl.map[randomCellX,randomCellY].isOccupied){			
 				if(randomLvl.map[randomCellX,randomCellY].RoomID == 1){
-					heightDefast = 0;
+					spawnHeight = 0;
 					randomLvl.map[randomCellX,randomCellY].isRevealed = true;
 				}else{
-					heightDefast = 100;	
+					spawnHeight = 100;	
 				}
 				setEnemyOBJ = shopKeep;
 				// The w value of 100 marks full health, and kind 99 marks the shopkeeper when the
 				// level is rebuilt.
-				shopKeepObj = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
+				shopKeepObj = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, spawnHeight, randomCellY), setEnemyOBJ.transform.rotation);
 				randomLvl.npcObj[enemyCount] = new Quaternion(randomCellX, randomCellY, 99, 100);
 				if(PlayerPrefs.HasKey("isCredits") == false)
 					PlayerPrefsX.SetQuaternionArray("npcObj",  randomLvl.npcObj);
@@ -500,25 +498,24 @@ public class setupLvl : MonoBehaviour {
 		GameObject setEnemyOBJ = null;
 		int randomCellX = 0;
 		int randomCellY = 0;
-		// This local variable hides the enemyCount field, and here counts test prefabs.
-		int enemyCount = testEnemies.Length;
-		int rndRoom = 0;
-		int heightDefast = 0;
+		int testEnemyCount = testEnemies.Length;
+		int testEnemyIndex = 0;
+		int spawnHeight = 0;
 		crashCounter = 0;
 		
 		for (int k = 0; k < randomLvl.roomId - 1; k++) {
-			rndRoom = 0;
-			while(rndRoom < enemyCount){
-				heightDefast = 100;
+			testEnemyIndex = 0;
+			while(testEnemyIndex < testEnemyCount){
+				spawnHeight = 100;
 				randomCellX = Random.Range(randomLvl.rooms[k].x, randomLvl.rooms[k].x + randomLvl.rooms[k].width - 1);
 				randomCellY = Random.Range(randomLvl.rooms[k].y, randomLvl.rooms[k].y + randomLvl.rooms[k].height - 1);
 				if(!randomLvl.map[randomCellX,randomCellY].isOccupied){			
 					if(randomLvl.map[randomCellX,randomCellY].RoomID == 1){
-						heightDefast = 0;
+						spawnHeight = 0;
 						randomLvl.map[randomCellX,randomCellY].isRevealed = true;
 					}			
-					setEnemyOBJ = testEnemies[rndRoom];
-					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
+					setEnemyOBJ = testEnemies[testEnemyIndex];
+					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, spawnHeight, randomCellY), setEnemyOBJ.transform.rotation);
 					setEnemyOBJ.AddComponent( typeof( BoxCollider) );
 					((BoxCollider)setEnemyOBJ.GetComponent(typeof(BoxCollider))).size = new Vector3(1, 0.5f, 1);
 					
@@ -527,7 +524,7 @@ public class setupLvl : MonoBehaviour {
 					setEnemyOBJ.transform.parent = EnemyGroup.transform;
 					randomLvl.map[randomCellX,randomCellY].isOccupied = true;	
 					randomLvl.map[randomCellX,randomCellY].hasAI = true;
-					rndRoom++;
+					testEnemyIndex++;
 				}
 				crashCounter++;
 				if(crashCounter > 100)
@@ -548,7 +545,7 @@ public class setupLvl : MonoBehaviour {
 		int randomCellY = 0;	
 		int notOk = 0;
 		int rndRoom = 0;
-		int heightDefast = 0;
+		int spawnHeight = 0;
 		crashCounter = 0;
 		bool bossPass = false;
 		
@@ -557,17 +554,17 @@ public class setupLvl : MonoBehaviour {
 			notOk = 0;
 			while(notOk < 1){
 				rndRoom = Random.Range(1, randomLvl.roomId - 1);
-				heightDefast = 100;
+				spawnHeight = 100;
 				randomCellX = Random.Range(randomLvl.rooms[rndRoom].x, randomLvl.rooms[rndRoom].x + randomLvl.rooms[rndRoom].width - 1);
 				randomCellY = Random.Range(randomLvl.rooms[rndRoom].y, randomLvl.rooms[rndRoom].y + randomLvl.rooms[rndRoom].height - 1);
 				if(!randomLvl.map[randomCellX,randomCellY].isOccupied){			
 					if(randomLvl.map[randomCellX,randomCellY].RoomID == 1){
-						heightDefast = 0;
+						spawnHeight = 0;
 						randomLvl.map[randomCellX,randomCellY].isRevealed = true;
 					}		
 					setEnemyOBJ = levelTemplates[currentLevel].Boss;
 			
-					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
+					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, spawnHeight, randomCellY), setEnemyOBJ.transform.rotation);
 					setEnemyOBJ.AddComponent( typeof( BoxCollider) );
 					((BoxCollider)setEnemyOBJ.GetComponent(typeof(BoxCollider))).size = new Vector3(1, 0.5f, 1);
 					randomLvl.npcObj[enemyCount] = new Quaternion(randomCellX, randomCellY, 90, 100);
@@ -597,17 +594,17 @@ public class setupLvl : MonoBehaviour {
 			// out, each remaining miniboss gets only one try.
 			while(notOk == j){
 				rndRoom = Random.Range(1, randomLvl.roomId - 1);
-				heightDefast = 100;
+				spawnHeight = 100;
 				randomCellX = Random.Range(randomLvl.rooms[rndRoom].x, randomLvl.rooms[rndRoom].x + randomLvl.rooms[rndRoom].width - 1);
 				randomCellY = Random.Range(randomLvl.rooms[rndRoom].y, randomLvl.rooms[rndRoom].y + randomLvl.rooms[rndRoom].height - 1);
 				if(!randomLvl.map[randomCellX,randomCellY].isOccupied){			
 					if(randomLvl.map[randomCellX,randomCellY].RoomID == 1){
-						heightDefast = 0;
+						spawnHeight = 0;
 						randomLvl.map[randomCellX,randomCellY].isRevealed = true;
 					}
 					setEnemyOBJ = levelTemplates[currentLevel].miniBosses[j];
 					
-					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
+					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, spawnHeight, randomCellY), setEnemyOBJ.transform.rotation);
 					setEnemyOBJ.AddComponent( typeof( BoxCollider) );
 					((BoxCollider)setEnemyOBJ.GetComponent(typeof(BoxCollider))).size = new Vector3(1, 0.5f, 1);
 					randomLvl.npcObj[enemyCount] = new Quaternion(randomCellX, randomCellY, 70 + j, 100);
@@ -632,37 +629,37 @@ public class setupLvl : MonoBehaviour {
 		}
 		
 		crashCounter = 0;
-		int dNum2 = 0;
+		int minionCount = 0;
 		int notOk2 = 0;
 		int enemyRace = 0;
 		for (int i = 0; i < randomLvl.roomId - 1; i++) {
 			notOk2 = 0;
 			// Most rooms get 1 to 5 minions. On level 1, room 0 gets exactly 1 and the other rooms
 			// 1 or 2. On other levels, room 0 gets 1 or 2.
-			dNum2 = Random.Range(1, 6);
+			minionCount = Random.Range(1, 6);
 			if(currentLevel == 1){
 				if(i == 0){
-					dNum2 = 1;
+					minionCount = 1;
 				}else{
-					dNum2 = Random.Range(1, 3);
+					minionCount = Random.Range(1, 3);
 				}
 			}else{
 				if(i == 0)
-					dNum2 = Random.Range(1, 3);
+					minionCount = Random.Range(1, 3);
 			}
-			while(notOk2 < dNum2){
-				heightDefast = 100;
+			while(notOk2 < minionCount){
+				spawnHeight = 100;
 				randomCellX = Random.Range(randomLvl.rooms[i].x, randomLvl.rooms[i].x + randomLvl.rooms[i].width - 1);
 				randomCellY = Random.Range(randomLvl.rooms[i].y, randomLvl.rooms[i].y + randomLvl.rooms[i].height - 1);
 				if(!randomLvl.map[randomCellX,randomCellY].isOccupied){			
 					// A minion is also shown at height 0 if its cell was revealed earlier.
 					if(randomLvl.map[randomCellX,randomCellY].RoomID == 1 || randomLvl.map[randomCellX,randomCellY].isRevealed == true){
-						heightDefast = 0;
+						spawnHeight = 0;
 						randomLvl.map[randomCellX,randomCellY].isRevealed = true;
 					}
 					enemyRace = Random.Range(0, levelTemplates[currentLevel].minions.Length);
 					setEnemyOBJ = levelTemplates[currentLevel].minions[enemyRace];
-					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
+					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, spawnHeight, randomCellY), setEnemyOBJ.transform.rotation);
 					setEnemyOBJ.AddComponent( typeof( BoxCollider) );
 					((BoxCollider)setEnemyOBJ.GetComponent(typeof(BoxCollider))).size = new Vector3(1, 0.5f, 1);
 					randomLvl.npcObj[enemyCount] = new Quaternion(randomCellX, randomCellY, enemyRace, 100);
@@ -697,24 +694,24 @@ public class setupLvl : MonoBehaviour {
 		int randomCellY = 0;
 		int notOk = 0;
 		int rndRoom = 0;
-		int heightDefast = 0;
+		int spawnHeight = 0;
 		crashCounter = 0;
 		
 		if(levelTemplates[currentLevel].Boss){
 			notOk = 0;
 			while(notOk == 0){
 				rndRoom = Random.Range(0, randomLvl.roomId - 1);
-				heightDefast = 100;
+				spawnHeight = 100;
 				randomCellX = Random.Range(randomLvl.rooms[rndRoom].x, randomLvl.rooms[rndRoom].x + randomLvl.rooms[rndRoom].width - 1);
 				randomCellY = Random.Range(randomLvl.rooms[rndRoom].y, randomLvl.rooms[rndRoom].y + randomLvl.rooms[rndRoom].height - 1);
 				if(!randomLvl.map[randomCellX,randomCellY].isOccupied){			
 					if(randomLvl.map[randomCellX,randomCellY].RoomID == 1){
-						heightDefast = 0;
+						spawnHeight = 0;
 						randomLvl.map[randomCellX,randomCellY].isRevealed = true;
 					}		
 					setEnemyOBJ = playerDeathToken;
 			
-					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, heightDefast, randomCellY), setEnemyOBJ.transform.rotation);
+					setEnemyOBJ = (GameObject) Instantiate(setEnemyOBJ, new Vector3(randomCellX, spawnHeight, randomCellY), setEnemyOBJ.transform.rotation);
 					randomLvl.tokenObj[randomCellY * randomLvl.maxWidth + randomCellX] = 93;			
 					Object.Destroy(setEnemyOBJ.GetComponent("placeTiles"));
 					randomLvl.map[randomCellX,randomCellY].tokenObj = setEnemyOBJ;				

@@ -129,8 +129,8 @@ public class startMenu : MonoBehaviour
 		PlayerPrefs.DeleteKey("isCredits");
 		
 		//version update / reset
-		bool isFreshInstall = true;
-		if (isFreshInstall)
+		bool isNewVersion = true;
+		if (isNewVersion)
 		{
 			if(!PlayerPrefs.HasKey("currentVersion"))
 				PlayerPrefs.SetString("currentVersion", "0");
@@ -138,7 +138,7 @@ public class startMenu : MonoBehaviour
 			if (PlayerPrefs.GetString("currentVersion") != "0.7.8.2")
 				PlayerPrefs.SetString("currentVersion", "0.7.8.2");
 			else
-				isFreshInstall = false;
+				isNewVersion = false;
 		}
 		
 		// The phone/tablet result is worked out once and kept in PlayerPrefs, so later launches
@@ -177,7 +177,7 @@ public class startMenu : MonoBehaviour
 		// the scene gives it and never needs unlocking.
 		for (int i = 1; i < positiveTraits.Length; i++)
 		{
-			if (isFreshInstall)
+			if (isNewVersion)
 				PlayerPrefs.DeleteKey("posTrait" + i);
 			
 			if(!PlayerPrefs.HasKey("posTrait" + i))
@@ -191,7 +191,7 @@ public class startMenu : MonoBehaviour
 		
 		for (int i = 1; i < negativeTraits.Length; i++)
 		{
-			if (isFreshInstall)
+			if (isNewVersion)
 				PlayerPrefs.DeleteKey("negTrait" + i);
 			
 			if(!PlayerPrefs.HasKey("negTrait" + i))
@@ -1148,8 +1148,7 @@ public class startMenu : MonoBehaviour
 	
 	public virtual void twitterPressed ()
 	{
-		float startTime = 0;
-		startTime = Time.timeSinceLevelLoad;
+		float startTime = Time.timeSinceLevelLoad;
 		
 		//	Open Twitter App
 		Application.OpenURL ("twitter:///user?screen_name=sample_composer");
@@ -1163,8 +1162,7 @@ public class startMenu : MonoBehaviour
 	
 	public virtual void twitterSolreniaPressed ()
 	{
-		float startTime = 0;
-		startTime = Time.timeSinceLevelLoad;
+		float startTime = Time.timeSinceLevelLoad;
 		
 		//	Open Twitter App
 		Application.OpenURL ("twitter:///user?screen_name=sample_designer");
@@ -1178,8 +1176,7 @@ public class startMenu : MonoBehaviour
 	
 	public virtual void twitterWelvalioPressed ()
 	{
-		float startTime = 0;
-		startTime = Time.timeSinceLevelLoad;
+		float startTime = Time.timeSinceLevelLoad;
 		
 		//	Open Twitter App
 		Application.OpenURL ("twitter:///user?screen_name=sample_artist");
