@@ -112,8 +112,8 @@ public class lootInvGUIs : MonoBehaviour
 		{
 			this.optionsFaceCamBtn.gameObject.SetActive(false);
 		}
-		// A value of 0 under "isTablet" selects the smaller layout. A missing key keeps the
-		// default sizes.
+		// A value of 0 under "isTablet" selects the phone layout: a smaller options panel and a
+		// larger top menu. A missing key keeps the default sizes.
 		if ((PlayerPrefs.HasKey("isTablet")) && (PlayerPrefs.GetInt("isTablet") == 0))
 		{
 			this.optionsGUI.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
@@ -148,8 +148,8 @@ public class lootInvGUIs : MonoBehaviour
 			{
 				this.optionsMuteMusicText.text = "MUSIC OFF";
 				this.optionsMuteMusicBtn.spriteId = this.optionsMuteMusicBtn.GetSpriteIdByName("cardButton");
-				// UnPause comes before Pause, presumably so Pause acts from a known state. Both
-				// values leave the music muted.
+				// UnPause comes before Pause, presumably so Pause acts from a known state. Any value
+				// other than 0 leaves the music muted.
 				SoundManager.UnPause();
 				SoundManager.Pause();
 			}
@@ -577,10 +577,10 @@ public class lootInvGUIs : MonoBehaviour
 		// a gem, 2 is health and 3 is mana.
 		if (this.cScript.uiLootCard.card.level == 4)
 		{
-			float zValue_vfx = 1.1f;
-			Vector3 localPos_vfx = this.darkBG.transform.localPosition;
-			localPos_vfx.z = zValue_vfx;
-			this.darkBG.transform.localPosition = localPos_vfx;
+			float zValue = 1.1f;
+			Vector3 localPos = this.darkBG.transform.localPosition;
+			localPos.z = zValue;
+			this.darkBG.transform.localPosition = localPos;
 			this.card1BtnText.text = "燃烧";
 			this.card2BtnText.text = "燃烧";
 			this.card3BtnText.text = "燃烧";
@@ -640,8 +640,8 @@ public class lootInvGUIs : MonoBehaviour
 			this.closeLootWindow();
 			// The card is put back at the local origin after its fly-to-gem tween, so the next
 			// loot card appears centred.
-			this.lootCard.transform.localPosition = ((this.lootCard.transform.localPosition = new Vector3(((int)(0)), ((float)(this.lootCard.transform.localPosition.y)), this.lootCard.transform.localPosition.z)));
-			this.lootCard.transform.localPosition = ((this.lootCard.transform.localPosition = new Vector3(((float)(this.lootCard.transform.localPosition.x)), ((int)(0)), this.lootCard.transform.localPosition.z)));
+			this.lootCard.transform.localPosition = new Vector3(0, this.lootCard.transform.localPosition.y, this.lootCard.transform.localPosition.z);
+			this.lootCard.transform.localPosition = new Vector3(this.lootCard.transform.localPosition.x, 0, this.lootCard.transform.localPosition.z);
 		}
 		else
 		{
@@ -668,9 +668,9 @@ public class lootInvGUIs : MonoBehaviour
 				}
 				if (this.manaPotionFX != null)
 				{
-					GameObject tmpMana = manaPotionFX;
-					tmpMana = (GameObject)Instantiate(tmpMana, this.pScript.playerToken.transform.position, tmpMana.transform.rotation);
-					Destroy(tmpMana, 6);
+					GameObject potionEffect = manaPotionFX;
+					potionEffect = (GameObject)Instantiate(potionEffect, this.pScript.playerToken.transform.position, potionEffect.transform.rotation);
+					Destroy(potionEffect, 6);
 				}
 			}
 			this.closeLootWindow();
@@ -744,7 +744,7 @@ public class lootInvGUIs : MonoBehaviour
 	
 	public virtual IEnumerator cardBtnPressed(int a)
 	{
-		bool doTutorial = false;
+		bool placedInEmptySlot = false;
 		this.card1Btn.SetActive(false);
 		this.card2Btn.SetActive(false);
 		this.card3Btn.SetActive(false);
@@ -763,7 +763,7 @@ public class lootInvGUIs : MonoBehaviour
 				// discard and add sounds 1 s apart and then waits 1 s.
 				if (!this.uiCard[a].activeSelf)
 				{
-					doTutorial = true;
+					placedInEmptySlot = true;
 				}
 				else
 				{
@@ -791,7 +791,7 @@ public class lootInvGUIs : MonoBehaviour
 				yield return new WaitForSeconds(1f);
 				this.StartCoroutine(this.uiScript.dealCard(a));
 			}
-			if (doTutorial == true)
+			if (placedInEmptySlot)
 			{
 				yield return new WaitForSeconds(0.5f);
 			}
@@ -831,8 +831,7 @@ public class lootInvGUIs : MonoBehaviour
 			// inventory panel is then placed at invEquipXPos, beside the loot panel at
 			// lootEquipXPos.
 			this.isEquipOpenAnim = false;
-			int temp_xPos = this.invEquipXPos;
-			this.invGUI.transform.localPosition = ((this.invGUI.transform.localPosition = new Vector3(((int)(temp_xPos)), ((float)(this.invGUI.transform.localPosition.y)), this.invGUI.transform.localPosition.z)));
+			this.invGUI.transform.localPosition = new Vector3(this.invEquipXPos, this.invGUI.transform.localPosition.y, this.invGUI.transform.localPosition.z);
 			this.invGUI.SetActive(true);
 			if (this.cScript.uiLootCard.card.cardType == cardType.Armor_Belt)
 			{
@@ -950,21 +949,21 @@ public class lootInvGUIs : MonoBehaviour
 			// At 5 per second the card flies to the inventory icon in about 0.2 s. It shrinks from
 			// 0.5 to 0.2 scale and ends 50 units above the icon.
 			this.tParam = this.tParam + (Time.deltaTime * 5f);
-			float temp_xPos = Mathf.Lerp(this.lootCardStartPos.x, this.showInvIcon.transform.position.x, this.tParam);
+			float lerpValue = Mathf.Lerp(this.lootCardStartPos.x, this.showInvIcon.transform.position.x, this.tParam);
 			Vector3 tempPos = this.lootCard.transform.position;
-			tempPos.x = temp_xPos;
+			tempPos.x = lerpValue;
 			this.lootCard.transform.position = tempPos;
-			temp_xPos = Mathf.Lerp(this.lootCardStartPos.y, this.showInvIcon.transform.position.y + 50, this.tParam);
+			lerpValue = Mathf.Lerp(this.lootCardStartPos.y, this.showInvIcon.transform.position.y + 50, this.tParam);
 			tempPos = this.lootCard.transform.position;
-			tempPos.y = temp_xPos;
+			tempPos.y = lerpValue;
 			this.lootCard.transform.position = tempPos;
-			temp_xPos = Mathf.Lerp(0.5f, 0.2f, this.tParam);
+			lerpValue = Mathf.Lerp(0.5f, 0.2f, this.tParam);
 			Vector3 tempScale = this.lootCard.transform.localScale;
-			tempScale.x = temp_xPos;
+			tempScale.x = lerpValue;
 			this.lootCard.transform.localScale = tempScale;
-			temp_xPos = Mathf.Lerp(0.5f, 0.2f, this.tParam);
+			lerpValue = Mathf.Lerp(0.5f, 0.2f, this.tParam);
 			tempScale = this.lootCard.transform.localScale;
-			tempScale.y = temp_xPos;
+			tempScale.y = lerpValue;
 			this.lootCard.transform.localScale = tempScale;
 		}
 		else
@@ -1183,11 +1182,11 @@ public class lootInvGUIs : MonoBehaviour
 		localPos.z = zValue;
 		this.darkBG.transform.localPosition = localPos;
 		this.darkBG.SetActive(true);
-		this.lootGUI.transform.localPosition = ((this.lootGUI.transform.localPosition = new Vector3(((int)(0)), ((float)(this.lootGUI.transform.localPosition.y)), this.lootGUI.transform.localPosition.z)));
+		this.lootGUI.transform.localPosition = new Vector3(0, this.lootGUI.transform.localPosition.y, this.lootGUI.transform.localPosition.z);
 		this.lootButtonText.text = "拿取";
 		this.lootBtn.SetActive(true);
-		this.lootCard.transform.localPosition = ((this.lootCard.transform.localPosition = new Vector3(((int)(0)), ((float)(this.lootCard.transform.localPosition.y)), this.lootCard.transform.localPosition.z)));
-		this.lootCard.transform.localPosition = ((this.lootCard.transform.localPosition = new Vector3(((float)(this.lootCard.transform.localPosition.x)), ((int)(0)), this.lootCard.transform.localPosition.z)));
+		this.lootCard.transform.localPosition = new Vector3(0, this.lootCard.transform.localPosition.y, this.lootCard.transform.localPosition.z);
+		this.lootCard.transform.localPosition = new Vector3(this.lootCard.transform.localPosition.x, 0, this.lootCard.transform.localPosition.z);
 		float tempX = 0.5f;
 		Vector3 tempScale = lootCard.transform.localScale;
 		tempScale.x = tempX;
@@ -1200,8 +1199,7 @@ public class lootInvGUIs : MonoBehaviour
 		this.lootGUI.SetActive(true);
 		this.discardBtn.SetActive(true);
 		this.lootCloseBtn.SetActive(true);
-		int tempXPos = 100;
-		this.invCard.transform.localPosition = ((this.invCard.transform.localPosition = new Vector3(((int)(tempXPos)), ((float)(this.invCard.transform.localPosition.y)), this.invCard.transform.localPosition.z)));
+		this.invCard.transform.localPosition = new Vector3(100, this.invCard.transform.localPosition.y, this.invCard.transform.localPosition.z);
 		Resources.UnloadUnusedAssets();
 	}
 	
@@ -1253,7 +1251,7 @@ public class lootInvGUIs : MonoBehaviour
 		{
 			this.pScript.topMenu.SetActive(true);
 			// Zeroing the total here makes the next closeLootWindow call take this branch too,
-			// until newCardFound sets a new batch.
+			// until a new batch of loot is found.
 			this.totalLootCardsFound = 0;
 			this.lootCardCounter.gameObject.SetActive(false);
 			this.darkBG.SetActive(false);
@@ -1278,9 +1276,8 @@ public class lootInvGUIs : MonoBehaviour
 			localPos.z = zValue;
 			this.darkBG.transform.localPosition = localPos;
 			this.darkBG.SetActive(true);
-			this.invGUI.transform.localPosition = ((this.invGUI.transform.localPosition = new Vector3(((int)(0)), ((float)(this.invGUI.transform.localPosition.y)), this.invGUI.transform.localPosition.z)));
-			int tempXPos = 100;
-			this.invCard.transform.localPosition = ((this.invCard.transform.localPosition = new Vector3(((int)(tempXPos)), ((float)(this.invCard.transform.localPosition.y)), this.invCard.transform.localPosition.z)));
+			this.invGUI.transform.localPosition = new Vector3(0, this.invGUI.transform.localPosition.y, this.invGUI.transform.localPosition.z);
+			this.invCard.transform.localPosition = new Vector3(100, this.invCard.transform.localPosition.y, this.invCard.transform.localPosition.z);
 			this.invButtonText.text = "关闭";
 			this.invGUI.SetActive(true);
 			this.btnWeaponPressed();

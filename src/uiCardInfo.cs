@@ -95,15 +95,15 @@ public class uiCardInfo
 			// The first character of the art name picks the Resources folder: "e" and "m" load
 			// from the enemies folder, and "s", "l", "a", "w" and "c" load from the card art
 			// folder. Any other first letter leaves sprite null, which clears the art renderer.
-			string s = c.art.Substring(0,1);
+			string artPrefix = c.art.Substring(0,1);
 			Sprite sprite=null;
-			if(s=="s") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
-			else if(s=="e") sprite =  Resources.Load("src/cardArtEnemies/"+ c.art, typeof(Sprite)) as Sprite;
-			else if(s=="m") sprite =  Resources.Load("src/cardArtEnemies/"+ c.art, typeof(Sprite)) as Sprite;
-			else if(s=="l") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
-			else if(s=="a") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
-			else if(s=="w") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
-			else if(s=="c") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
+			if(artPrefix=="s") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
+			else if(artPrefix=="e") sprite =  Resources.Load("src/cardArtEnemies/"+ c.art, typeof(Sprite)) as Sprite;
+			else if(artPrefix=="m") sprite =  Resources.Load("src/cardArtEnemies/"+ c.art, typeof(Sprite)) as Sprite;
+			else if(artPrefix=="l") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
+			else if(artPrefix=="a") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
+			else if(artPrefix=="w") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
+			else if(artPrefix=="c") sprite =  Resources.Load("src/cardArt/"+ c.art, typeof(Sprite)) as Sprite;
 			((SpriteRenderer)art.GetComponent( typeof( SpriteRenderer ) )).sprite = sprite;
 		}
 		
@@ -178,45 +178,45 @@ public class uiCardInfo
 		}
 		
 		
-		// Card types not handled below leave sprite2 null, which clears the background sprite.
-		Sprite sprite2 = null;
+		// Card types not handled below leave backgroundSprite null, which clears the background sprite.
+		Sprite backgroundSprite = null;
 		if (c.cardType == cardType.Skill) //main skill
 		{
 			// States 1 and 2 keep the second level circle visible. States 3 to 5 hide it. State 5
 			// reuses the Torn4 frame and adds only the broken icon.
 			if (durability == 1)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn1", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn1", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
 			else if (durability == 2)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn2", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn2", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
 			else if (durability == 3)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn3", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn3", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else if (durability == 4)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else if (durability == 5)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( true );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_2x", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_2x", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
@@ -230,37 +230,37 @@ public class uiCardInfo
 		{
 			if (durability == 1)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn1", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn1", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
 			else if (durability == 2)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn2", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn2", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
 			else if (durability == 3)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn3", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn3", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else if (durability == 4)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else if (durability == 5)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( true );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_2x", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateWeaponCards_2x", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
@@ -271,7 +271,7 @@ public class uiCardInfo
 		else if (c.cardType == cardType.Loot)
 		{
 			if (brokenIcon) brokenIcon.SetActive( false );
-			sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateLootCards_2x", typeof( Sprite ) ) as Sprite;
+			backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateLootCards_2x", typeof( Sprite ) ) as Sprite;
 			desc.transform.localPosition = new Vector3( -190.9f, desc.transform.localPosition.y, desc.transform.localPosition.z );
 			art.transform.localPosition = new Vector3( -0.08f, art.transform.localPosition.y, art.transform.localPosition.z );
 			// Loot and trait cards blank the level text here as well as hiding its object above.
@@ -285,37 +285,37 @@ public class uiCardInfo
 			//armor
 			if (durability == 1)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn1", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn1", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
 			else if (durability == 2)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn2", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn2", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
 			else if (durability == 3)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn3", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn3", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else if (durability == 4)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else if (durability == 5)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( true );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_2x", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateArmorCards_2x", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
@@ -327,7 +327,7 @@ public class uiCardInfo
 		{
 			//trait bonus
 			if (brokenIcon) brokenIcon.SetActive( false );
-			sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateClassBonus_2x", typeof( Sprite ) ) as Sprite;
+			backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateClassBonus_2x", typeof( Sprite ) ) as Sprite;
 			desc.transform.localPosition = new Vector3( -190.9f, desc.transform.localPosition.y, desc.transform.localPosition.z );
 			art.transform.localPosition = new Vector3( -0.08f, art.transform.localPosition.y, art.transform.localPosition.z );
 			cardLevel.text = string.Empty;
@@ -336,13 +336,13 @@ public class uiCardInfo
 		{
 			//trait flaw
 			if (brokenIcon) brokenIcon.SetActive( false );
-			sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateClassFlaw_2x", typeof( Sprite ) ) as Sprite;
+			backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateClassFlaw_2x", typeof( Sprite ) ) as Sprite;
 			desc.transform.localPosition = new Vector3( -190.9f, desc.transform.localPosition.y, desc.transform.localPosition.z );
 			art.transform.localPosition = new Vector3( -0.08f, art.transform.localPosition.y, art.transform.localPosition.z );
 			cardLevel.text = string.Empty;
 		}
 		
-		background.GetComponent< SpriteRenderer >().sprite = sprite2;
+		background.GetComponent< SpriteRenderer >().sprite = backgroundSprite;
 		
 		// Only skill and weapon cards show a type icon. A skill type not listed here keeps
 		// whichever icon sprite was set before.
@@ -657,49 +657,49 @@ public class uiCardInfo
 	public virtual void applyWear()
 	{
 		card.applyWear();
-		int durability = getCardDurabilityState( card.durability );
+		int durabilityState = getCardDurabilityState( card.durability );
 		if (card.cardType == cardType.Skill)
 		{
-			Sprite sprite2 = null;//main only
-			if (durability == 1)
+			Sprite backgroundSprite = null;//main only
+			if (durabilityState == 1)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn1", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn1", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
-			else if (durability == 2)
+			else if (durabilityState == 2)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn2", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn2", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
-			else if (durability == 3)
+			else if (durabilityState == 3)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn3", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn3", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
-			else if (durability == 4)
+			else if (durabilityState == 4)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
-			else if (durability == 5)
+			else if (durabilityState == 5)
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_Torn4", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( true );
 				this.levelIcon2.gameObject.SetActive( false );
 			}
 			else
 			{
-				sprite2 = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_2x", typeof( Sprite ) ) as Sprite;
+				backgroundSprite = Resources.Load( "src/cardGUI_Sprites/TemplateMainCards_2x", typeof( Sprite ) ) as Sprite;
 				if (brokenIcon) brokenIcon.SetActive( false );
 				this.levelIcon2.gameObject.SetActive( true );
 			}
 			// This sets the same frames and icon visibility as the skill branch of setCard, with
 			// no text or layout changes.
-			this.background.GetComponent< SpriteRenderer >().sprite = sprite2;
+			this.background.GetComponent< SpriteRenderer >().sprite = backgroundSprite;
 		}
 	}
 	//0 = full durability

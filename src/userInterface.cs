@@ -12,7 +12,7 @@ public class userInterface : MonoBehaviour
     private pCard dragObject;
     private Vector3[] dragLoc;
     private Vector2 dragPos;
-    private Vector2 dragPos2;
+    private Vector2 sliderDragStartPos;
     private int dragIndex;
     private bool isCardSelected;
     public int requiredTapCount = 1;
@@ -81,7 +81,7 @@ public class userInterface : MonoBehaviour
     
     private int dragFingerIndex = -1;
     private GameObject dragObj;
-    private float dragObjStartPosXa;
+    private float dragObjStartWorldX;
     private float dragObjStartPosX;
     
     private bool isTablet = true;
@@ -322,7 +322,7 @@ public class userInterface : MonoBehaviour
 				    	for(int c=0; c<3; c++)	if(obj == card[c].obj)	cardIndex = c;
 				    	// The card button plays the chosen card. A blessed card is refused only
 				    	// when the button shows that exact label text.
-				    	if(!cScript.uiCard[cardIndex].isBlessed || !(placeCardBtnText.text == "祝福")){
+				    	if(!cScript.uiCard[cardIndex].isBlessed || placeCardBtnText.text != "祝福"){
 				    		// Input is locked for the whole play and restored three seconds later
 				    		// by resumeCardZoom.
 				    		pScript.isPlayersTurn = false;
@@ -360,7 +360,7 @@ public class userInterface : MonoBehaviour
 					}
 			    }
 			    else{
-				    // Tapping a card other than the selected one sends all three cards back to
+				    // Tapping anything other than the selected card sends all three cards back to
 				    // their slots.
 				    if(pScript.currentCard == -1   ||   obj != card[pScript.currentCard].obj){
 				    	card[0].doUpdatePos = true;
@@ -495,7 +495,7 @@ public class userInterface : MonoBehaviour
 					
 					else if(obj.transform.name == "ShadowPlain"){
 						// A tap marker is spawned only inside the 0 to 30 range on x and z and on
-						// revealed tiles. Its position is rounded to the nearest map index, and
+						// revealed tiles. The map check rounds its position to the nearest cell, and
 						// the marker is destroyed after 3 seconds.
 						Vector3 tapPos = getTapPos(fingerPos);
 						if(!(tapPos.x < 0) &&
@@ -539,8 +539,8 @@ public class userInterface : MonoBehaviour
 		    		Mathf.RoundToInt(optionMenuSliderContent.transform.localPosition.x) == -4600)
 		    	{
 			    	dragObj = optionMenuSliderContent;
-					dragPos2 = startPos;
-					dragObjStartPosXa = dragObj.transform.position.x;
+					sliderDragStartPos = startPos;
+					dragObjStartWorldX = dragObj.transform.position.x;
 					dragObjStartPosX = dragObj.transform.localPosition.x;
 					dragFingerIndex = fingerIndex;
 				}
@@ -567,7 +567,7 @@ public class userInterface : MonoBehaviour
 		if(pScript.isPlayersTurn && !pScript.isExtraMoveTurn && fingerIndex == dragFingerIndex){
 			if(dragObj && dragObj.name == "OptionsContent")
 			{
-				float newX = dragObjStartPosXa + fingerPos.x - dragPos2.x;
+				float newX = dragObjStartWorldX + fingerPos.x - sliderDragStartPos.x;
 	            Vector3 pos = dragObj.transform.position;
 	            pos.x = newX;
 	            dragObj.transform.position = pos;
@@ -800,11 +800,11 @@ public class userInterface : MonoBehaviour
 		// xOffset is recomputed every frame so the hand follows the anchor if it moves.
 		xOffset = centerScreenAnchor.transform.position.x - 40;
 		
-		bool updateBool = false;
+		bool cardsMoving = false;
 		Vector3 newPos;
 		for(int a=0; a<3; a++){
 			if(card[a].doUpdatePos){
-				updateBool = true;
+				cardsMoving = true;
 				// Each card eases toward its slot. Slot 0 is at -2*halfDist and slot 2 at
 				// +2*halfDist from xOffset, so with halfDist 125 the slots sit at -250, 0 and +250
 				// from the anchor minus 40.
@@ -821,8 +821,8 @@ public class userInterface : MonoBehaviour
 				
 				card[a].obj.transform.position = Vector3.Lerp(card[a].obj.transform.position, newPos, Time.deltaTime * 10);
 				// The lerp never quite reaches its target, so once the card is within 0.1 on both
-				// axes it is snapped into place. Its z is restored and the flag is cleared, which
-				// also ends the frame's blocking of zoom animation.
+				// axes it is snapped into place. Its z is restored and the flag is cleared, so a
+				// zoom may run from the next frame on.
 				if(	(card[a].obj.transform.position.x - newPos.x) < 0.1f &&
 					(card[a].obj.transform.position.x - newPos.x) > -0.1f &&
 					(card[a].obj.transform.position.y - newPos.y) < 0.1f &&
@@ -892,7 +892,7 @@ public class userInterface : MonoBehaviour
 		
 		// Zooming waits until no hand card is still sliding to its slot, because both write the
 		// same card transforms.
-		if(!updateBool && cardToScale != null){
+		if(!cardsMoving && cardToScale != null){
 			if(doScaleUp){
 			
 				// Tablets zoom to scale 1 at the anchor. Other devices zoom to scale 1.5, 164
