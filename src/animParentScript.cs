@@ -12,11 +12,10 @@ public class animParentScript : MonoBehaviour {
 		// isDone makes this run once, on the first frame the animation is no longer playing.
 		if ( !animation.isPlaying && !isDone ) {
 			isDone = true;
-			Transform[] parts = null;
 			int i = 0;
 			// The children are copied into an array first, because changing their parents while
 			// enumerating the transform would alter the collection being walked.
-			parts = new Transform[transform.childCount];
+			Transform[] parts = new Transform[transform.childCount];
 			foreach ( Transform c in transform) {
 				parts[i] = c;
 				i++;

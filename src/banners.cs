@@ -20,9 +20,6 @@ public class banners : UnityEngine.MonoBehaviour {
 	public virtual System.Collections.IEnumerator  Initialize () {
 		this.initialized = true;
 		yield return new UnityEngine.WaitForSeconds(5);
-		(this.gameObject as UnityEngine.GameObject).SetActive(false);
-	}
-	
-	public virtual void  Main (){
+		this.gameObject.SetActive(false);
 	}
 }

@@ -134,8 +134,4 @@ public class endLevelScript : MonoBehaviour
             randomLvl.map[Mathf.RoundToInt(this.transform.position.x), Mathf.RoundToInt(this.transform.position.z)].tokenObj = null;
         }
     }
-
-    public virtual void Main()
-    {
-    }
 }

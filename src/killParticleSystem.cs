@@ -14,8 +14,4 @@ public class killParticleSystem : MonoBehaviour
             UnityEngine.Object.Destroy(this.gameObject);
         }
     }
-
-    public virtual void Main()
-    {
-    }
 }

@@ -72,7 +72,7 @@ public class loadLevel : MonoBehaviour {
 	/// With no saved level, curLvl keeps 0 and gets the first region's button position.
 	/// </summary>
 	public void reload()
-	{ {
+	{
 		if(PlayerPrefs.HasKey("currentLevel"))
 			curLvl				= PlayerPrefs.GetInt("currentLevel");
 		else
@@ -88,7 +88,7 @@ public class loadLevel : MonoBehaviour {
 
 		if(curLvl == 2)			loc[0].animation.Play();
 		// At 4, 7, 10, 13, 16 and 19 a region has just been finished: playAnim is the index of
-		// that region, which opens with an animation.
+		// that region, whose path to the next region doDelay animates before opening it.
 		if(curLvl == 4){		playAnim = 0;	if(closeUpAreaAudio)	audioSrc.PlayOneShot(closeUpAreaAudio, 1.0f);	}
 		else if(curLvl == 7){	playAnim = 1;	if(closeUpAreaAudio)	audioSrc.PlayOneShot(closeUpAreaAudio, 1.0f);	}
 		else if(curLvl == 10){	playAnim = 2;	if(closeUpAreaAudio)	audioSrc.PlayOneShot(closeUpAreaAudio, 1.0f);	}
@@ -113,8 +113,6 @@ public class loadLevel : MonoBehaviour {
 				locDone[i].SetActive(true);
 			}
 		}
-	}
-
 	}
 	
 	public IEnumerator doDelay()

@@ -31,17 +31,17 @@ public class speechBubbleScript : MonoBehaviour
 		this.mainCamera = Camera.main;
 		this.orthCamera = (tk2dCamera)GameObject.Find("tk2dCamera").GetComponent(typeof(tk2dCamera));
 		// Starts at zero scale so the elastic tween in Start pops it in from nothing.
-		this.myTrans.localScale = new Vector3((float)0, (float)0, (float)0);
+		this.myTrans.localScale = new Vector3(0, 0, 0);
 		// When the main camera looks toward negative z, screen left and right swap, so the offsets
 		// are mirrored to keep the bubble on the same visible side.
-		if (!(this.mainCamera.transform.forward.z >= 0))
+		if (this.mainCamera.transform.forward.z < 0)
 		{
 			this.posOffset.x = this.posOffset.x * -1;
 			this.posOffsetL.x = this.posOffsetL.x * -1;
 		}
 		// Flips to the left offset only when a distinct left offset exists and the right-side
 		// position would land past x 600 on the 2D camera.
-		if (!this.isOn2DCamera && this.posOffset != this.posOffsetL && !(this.NormalizedViewportToWorldPoint(this.orthCamera, this.WorldToNormalizedViewportPoint(this.mainCamera, this.casterTrans.position + this.posOffset)).x <= (float)600))
+		if (!this.isOn2DCamera && this.posOffset != this.posOffsetL && this.NormalizedViewportToWorldPoint(this.orthCamera, this.WorldToNormalizedViewportPoint(this.mainCamera, this.casterTrans.position + this.posOffset)).x > 600)
 		{
 			this.posOffset = this.posOffsetL;
 			// Negative x scale mirrors the bubble so it points back at the caster from the left
@@ -57,7 +57,7 @@ public class speechBubbleScript : MonoBehaviour
 			}));
 			// Text gets the opposite x flip so it still reads the right way inside the mirrored
 			// bubble.
-			this.textTrans.localScale = new Vector3((float)-1, (float)1, (float)1);
+			this.textTrans.localScale = new Vector3(-1, 1, 1);
 		}
 		else
 		{
@@ -86,16 +86,15 @@ public class speechBubbleScript : MonoBehaviour
 		{
 			if (this.isOn2DCamera)
 			{
-				this.myTrans.position = this.casterTrans.position + this.posOffset + new Vector3((float)0, (float)0, (float)0);
+				this.myTrans.position = this.casterTrans.position + this.posOffset + new Vector3(0, 0, 0);
 			}
 			else
 			{
 				this.myTrans.position = this.NormalizedViewportToWorldPoint(this.orthCamera, this.WorldToNormalizedViewportPoint(this.mainCamera, this.casterTrans.position + this.posOffset));
 				// Fixed depth on the 2D camera, overwriting the depth the viewport mapping gives.
-				float num = 10.1f;
-				Vector3 position3 = this.myTrans.position;
-				position3.z = num;
-				this.myTrans.position = position3;
+				Vector3 position = this.myTrans.position;
+				position.z = 10.1f;
+				this.myTrans.position = position;
 			}
 		}
 		if (this.isTut && PlayerPrefs.GetInt("showingTutorial") == 0)
@@ -109,7 +108,7 @@ public class speechBubbleScript : MonoBehaviour
 		iTween.ScaleTo(this.myTrans.gameObject, iTween.Hash(new object[]
 		{
 			"scale",
-			new Vector3((float)0, (float)0, (float)0),
+			new Vector3(0, 0, 0),
 			"time",
 			0.25f,
 			"easeType",
@@ -125,7 +124,7 @@ public class speechBubbleScript : MonoBehaviour
 		this.posOffset = offset;
 		this.posOffsetL = offset;
 		this.isOn2DCamera = is2D;
-		this.layerHeight = (float)layer;
+		this.layerHeight = layer;
 	}
 
 	public virtual void startup(bool isTutorial, Transform caster, Vector3 offset, int layer)
@@ -134,7 +133,7 @@ public class speechBubbleScript : MonoBehaviour
 		this.posOffset = offset;
 		this.posOffsetL = offset;
 		this.isTut = isTutorial;
-		this.layerHeight = (float)layer;
+		this.layerHeight = layer;
 	}
 
 	public virtual void startup(Transform caster, Vector3 offset, int layer)
@@ -142,7 +141,7 @@ public class speechBubbleScript : MonoBehaviour
 		this.casterTrans = caster;
 		this.posOffset = offset;
 		this.posOffsetL = offset;
-		this.layerHeight = (float)layer;
+		this.layerHeight = layer;
 	}
 	
 	public virtual void startup(Transform caster, Vector3 offsetLeft, Vector3 offsetRight, int layer)
@@ -150,7 +149,7 @@ public class speechBubbleScript : MonoBehaviour
 		this.casterTrans = caster;
 		this.posOffset = offsetRight;
 		this.posOffsetL = offsetLeft;
-		this.layerHeight = (float)layer;
+		this.layerHeight = layer;
 	}
 	
 	public virtual Vector3 WorldToNormalizedViewportPoint(Camera camera, Vector3 point)

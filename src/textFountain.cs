@@ -42,24 +42,24 @@ public class textFountain : MonoBehaviour
 	{
 		// Copies the camera rotation so the text always faces the viewer.
 		this.myTrans.rotation = this.myCam.rotation;
-		if (!(this.sizeParam1 >= 1))
+		if (this.sizeParam1 < 1)
 		{
 			// At 8 per second each scale phase lasts about 0.125 seconds.
 			this.sizeParam1 += Time.deltaTime * 8;
-			this.myTrans.localScale = Vector3.Lerp(new Vector3((float)0, (float)0, (float)0), this.popSize, this.sizeParam1);
+			this.myTrans.localScale = Vector3.Lerp(new Vector3(0, 0, 0), this.popSize, this.sizeParam1);
 		}
-		else if (!(this.sizeParam2 >= 1))
+		else if (this.sizeParam2 < 1)
 		{
 			this.sizeParam2 += Time.deltaTime * 8;
 			this.myTrans.localScale = Vector3.Lerp(this.popSize, new Vector3(1f, 1f, 1f) * this.size, this.sizeParam2);
 		}
-		else if (!(this.moveParam >= 1))
+		else if (this.moveParam < 1)
 		{
 			// At 0.4 per second the rise and fade take about 2.5 seconds.
 			this.moveParam += Time.deltaTime * 0.4f;
-			float num = Mathf.Lerp(this.startPos, this.endPos, this.moveParam);
+			float y = Mathf.Lerp(this.startPos, this.endPos, this.moveParam);
 			Vector3 position = this.myTrans.position;
-			position.y = num;
+			position.y = y;
 			this.myTrans.position = position;
 			float alpha = 1 - this.moveParam;
 			Color color = this.number.renderer.material.color;

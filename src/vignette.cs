@@ -13,7 +13,7 @@ public class vignette : MonoBehaviour {
 		if ( vigSprite == null ) { return; }
 		
 		// Screen.height/2 is integer division before the float arithmetic. Example: a height of
-		// 1024 gives (512 - 247) / 512 ≈ 0.518. Heights of 494 or less give zero or a negative y
+		// 1024 gives (512 - 247) / 512 ≈ 0.518. Heights of 495 or less give zero or a negative y
 		// scale.
 		float mod = ( Screen.height/2 - 247f ) / 512f;
 		Vector3 s = this.transform.localScale;
