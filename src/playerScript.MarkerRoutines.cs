@@ -392,7 +392,7 @@ public partial class playerScript : MonoBehaviour
 								// Objects at height 80 or more are treated as off the board. Range
 								// is a square (Chebyshev) check: with range 5 from (10,10), (15,5)
 								// qualifies.
-								if (!(target.position.y >= 80f) && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange)
+								if (target.position.y < 80f && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange)
 								{
 									targetIndex++;
 									targets[targetIndex] = new Vector2(target.position.x, target.position.z);
@@ -412,7 +412,7 @@ public partial class playerScript : MonoBehaviour
 							while (chestIndex < chestCount)
 							{
 								target = chests[chestIndex].transform;
-								if (!(target.position.y >= 80f) && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange)
+								if (target.position.y < 80f && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange)
 								{
 									targetIndex++;
 									targets[targetIndex] = new Vector2(target.position.x, target.position.z);
@@ -432,7 +432,7 @@ public partial class playerScript : MonoBehaviour
 								target = (Transform)enemyEnumerator.Current;
 								// onEvilOnly excludes targets tagged Good and onGoodOnly excludes
 								// those tagged Evil; untagged targets pass both.
-								if (!(target.position.y >= 80f) && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange && (!((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onEvilOnly || !(target.gameObject.tag == "Good")) && (!((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onGoodOnly || !(target.gameObject.tag == "Evil")))
+								if (target.position.y < 80f && Mathf.Abs(Mathf.RoundToInt(target.position.x) - Mathf.RoundToInt(playerScript.playerPos.x)) <= attackRange && Mathf.Abs(Mathf.RoundToInt(target.position.z) - Mathf.RoundToInt(playerScript.playerPos.y)) <= attackRange && (!((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onEvilOnly || target.gameObject.tag != "Good") && (!((cardScript)owner.GetComponent(typeof(cardScript))).uiCard[owner.currentCard].card.onGoodOnly || target.gameObject.tag != "Evil"))
 								{
 									targetIndex++;
 									targets[targetIndex] = new Vector2(target.position.x, target.position.z);
