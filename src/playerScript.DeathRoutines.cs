@@ -7,25 +7,25 @@ public partial class playerScript : MonoBehaviour
     /// removal. Each enumeration builds a fresh Enumerator with the same arguments.
     /// </summary>
     [System.Serializable]
-    internal sealed class KillEnemyRoutine : Boo.Lang.GenericGenerator<UnityEngine.WaitForSeconds>
+    internal sealed class KillEnemyRoutine : Boo.Lang.GenericGenerator<WaitForSeconds>
     {
-        internal UnityEngine.Transform character;
+        internal Transform character;
         internal float wait;
         internal playerScript self;
 
-        public KillEnemyRoutine(UnityEngine.Transform c, float wait, playerScript self_)
+        public KillEnemyRoutine(Transform c, float wait, playerScript self_)
         {
             this.character = c;
             this.wait = wait;
             this.self = self_;
         }
 
-        public override System.Collections.Generic.IEnumerator<UnityEngine.WaitForSeconds> GetEnumerator() => new Enumerator(this.character, this.wait, this.self);
+        public override System.Collections.Generic.IEnumerator<WaitForSeconds> GetEnumerator() => new Enumerator(this.character, this.wait, this.self);
 
         [System.Serializable]
-        internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<UnityEngine.WaitForSeconds>, System.Collections.IEnumerator
+        internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<WaitForSeconds>, System.Collections.IEnumerator
         {
-            internal UnityEngine.GameObject spawned;
+            internal GameObject spawned;
             internal bool needsPortal;
             internal bool levelCleared;
             internal int portalX;
@@ -33,11 +33,11 @@ public partial class playerScript : MonoBehaviour
             internal int roomIndex;
             internal int bossX;
             internal int bossY;
-            internal UnityEngine.Transform character;
+            internal Transform character;
             internal float wait;
             internal playerScript self;
 
-            public Enumerator(UnityEngine.Transform c, float wait, playerScript self_)
+            public Enumerator(Transform c, float wait, playerScript self_)
             {
                 character = c;
                 this.wait = wait;
@@ -250,7 +250,7 @@ public partial class playerScript : MonoBehaviour
         [System.Serializable]
         internal sealed class Enumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
         {
-            internal UnityEngine.GameObject deathToken;
+            internal GameObject deathToken;
             internal Transform enemy;
             internal System.Collections.IEnumerator enemies;
             internal bool isReset;

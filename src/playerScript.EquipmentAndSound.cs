@@ -1,7 +1,8 @@
+using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public partial class playerScript : UnityEngine.MonoBehaviour
+public partial class playerScript : MonoBehaviour
 {
 	/// <summary>
 	/// i picks the slot (1 belt, 2 chest, 3 hands, 4 head, 5 feet, 6 pants). An empty slot (index
@@ -25,7 +26,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 				
 				newDur = equipmentBelt_Durability;
 				// Saved on every hit so wear carries over between sessions.
-				UnityEngine.PlayerPrefs.SetInt("belt_durability", equipmentBelt_Durability);
+				PlayerPrefs.SetInt("belt_durability", equipmentBelt_Durability);
 				tmpCard = cScript.equip_BeltCardLevels[equipmentBelt];
 			}
 		}
@@ -38,7 +39,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 				equipmentChest_Durability -= 10;
 				
 				newDur = equipmentChest_Durability;
-				UnityEngine.PlayerPrefs.SetInt("chest_durability", equipmentChest_Durability);
+				PlayerPrefs.SetInt("chest_durability", equipmentChest_Durability);
 				tmpCard = cScript.equip_ChestCardLevels[equipmentChest];
 			}
 		}
@@ -51,7 +52,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 				equipmentHands_Durability -= 10;
 				
 				newDur = equipmentHands_Durability;
-				UnityEngine.PlayerPrefs.SetInt("hands_durability", equipmentHands_Durability);
+				PlayerPrefs.SetInt("hands_durability", equipmentHands_Durability);
 				tmpCard = cScript.equip_HandsCardLevels[equipmentHands];
 			}
 		}
@@ -64,7 +65,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 				equipmentHead_Durability -= 10;
 				
 				newDur = equipmentHead_Durability;
-				UnityEngine.PlayerPrefs.SetInt("head_durability", equipmentHead_Durability);
+				PlayerPrefs.SetInt("head_durability", equipmentHead_Durability);
 				tmpCard = cScript.equip_HeadCardLevels[equipmentHead];
 			}
 		}
@@ -77,7 +78,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 				equipmentFeet_Durability -= 10;
 				
 				newDur = equipmentFeet_Durability;
-				UnityEngine.PlayerPrefs.SetInt("feet_durability", equipmentFeet_Durability);
+				PlayerPrefs.SetInt("feet_durability", equipmentFeet_Durability);
 				tmpCard = cScript.equip_FeetCardLevels[equipmentFeet];
 			}
 		}
@@ -91,11 +92,11 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 				
 				
 				newDur = equipmentPants_Durability;
-				UnityEngine.PlayerPrefs.SetInt("pants_durability", equipmentPants_Durability);
+				PlayerPrefs.SetInt("pants_durability", equipmentPants_Durability);
 				tmpCard = cScript.equip_PantsCardLevels[equipmentPants];
 			}
 		}
-		else UnityEngine.MonoBehaviour.print("No Armor Damaged");
+		else print("No Armor Damaged");
 
 		// The icon is shown 1.25 s later by the coroutine, which rereads the slot's durability
 		// then rather than using newDur, so another hit inside that wait shows the newer value.
@@ -110,7 +111,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 	public virtual void damageWeapon()
 	{
 		equipmentWeapon_Durability -= 5;
-		UnityEngine.PlayerPrefs.SetInt("weapon_durability", equipmentWeapon_Durability);
+		PlayerPrefs.SetInt("weapon_durability", equipmentWeapon_Durability);
 	}
 	
 	/// <summary>
@@ -119,42 +120,42 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator delayEquipCard(cardInfo tmpCard, int dur)
 	{
-		yield return new UnityEngine.WaitForSeconds(1.25f);
+		yield return new WaitForSeconds(1.25f);
 		
 		// Spawned far off-screen so it is not seen at the prefab position before being parented
 		// and placed on the enemy card.
-		UnityEngine.GameObject equipIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(equipIconPrefab, new UnityEngine.Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
+		GameObject equipIcon = (GameObject)Instantiate(equipIconPrefab, new Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
 		
 		int durEquip = 100;
 		
 		if(tmpCard.cardType == cardType.Armor_Belt)
 		{
-			equipIcon.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_belt", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
+			equipIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load("src/GUI/armorIcon_belt", typeof(Sprite)) as Sprite;
 			durEquip = equipmentBelt_Durability;
 		}
 		else if(tmpCard.cardType == cardType.Armor_Chest)
 		{
-			equipIcon.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_chest", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
+			equipIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load("src/GUI/armorIcon_chest", typeof(Sprite)) as Sprite;
 			durEquip = equipmentChest_Durability;
 		}
 		else if(tmpCard.cardType == cardType.Armor_Feet)
 		{
-			equipIcon.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_feet", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
+			equipIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load("src/GUI/armorIcon_feet", typeof(Sprite)) as Sprite;
 			durEquip = equipmentFeet_Durability;
 		}
 		else if(tmpCard.cardType == cardType.Armor_Hands)
 		{
-			equipIcon.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_hands", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
+			equipIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load("src/GUI/armorIcon_hands", typeof(Sprite)) as Sprite;
 			durEquip = equipmentHands_Durability;
 		}
 		else if(tmpCard.cardType == cardType.Armor_Head)
 		{
-			equipIcon.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_head", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
+			equipIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load("src/GUI/armorIcon_head", typeof(Sprite)) as Sprite;
 			durEquip = equipmentHead_Durability;
 		}
 		else if(tmpCard.cardType == cardType.Armor_Pants)
 		{
-			equipIcon.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_pants", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
+			equipIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load("src/GUI/armorIcon_pants", typeof(Sprite)) as Sprite;
 			durEquip = equipmentPants_Durability;
 		}
 		
@@ -162,10 +163,10 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		// stacked over the first, nudged 0.1 toward the camera so it draws on top.
 		if(durEquip < 1)
 		{
-			UnityEngine.GameObject equipIcon2 = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(equipIconPrefab, new UnityEngine.Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
-			equipIcon2.GetComponent<UnityEngine.SpriteRenderer>().sprite = UnityEngine.Resources.Load("src/GUI/armorIcon_broken", typeof(UnityEngine.Sprite)) as UnityEngine.Sprite;
+			GameObject equipIcon2 = (GameObject)Instantiate(equipIconPrefab, new Vector3(-1000, -1000, -1000), equipIconPrefab.transform.rotation);
+			equipIcon2.GetComponent<SpriteRenderer>().sprite = Resources.Load("src/GUI/armorIcon_broken", typeof(Sprite)) as Sprite;
 			equipIcon2.transform.parent = equipIcon.transform;
-			equipIcon2.transform.localPosition = new UnityEngine.Vector3(0, 0, -0.1f);
+			equipIcon2.transform.localPosition = new Vector3(0, 0, -0.1f);
 		}
 			
 
@@ -177,10 +178,10 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		// Placed in the enemy card's local space, so the 160, -250 offset depends on that card's
 		// scale.
 		equipIcon.transform.parent = setupScript.lastAiCard;
-		equipIcon.transform.localPosition = new UnityEngine.Vector3(160, -250, -0.5f);
+		equipIcon.transform.localPosition = new Vector3(160, -250, -0.5f);
 		
 		// ScaleFrom grows the icon from zero to its prefab scale over 0.5 s.
-		iTween.ScaleFrom(equipIcon, new Hashtable() { { "time", 0.5f }, { "scale", new UnityEngine.Vector3(0,0,0) }, { "easetype", "easeOutElastic" } });
+		iTween.ScaleFrom(equipIcon, new Hashtable() { { "time", 0.5f }, { "scale", new Vector3(0,0,0) }, { "easetype", "easeOutElastic" } });
 		
 		// The break sound waits 0.25 s, letting the pop-in play first; the plain hit sound plays
 		// at once. Either sound is skipped when its clip is unset.
@@ -188,7 +189,7 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		{
 			if(armorIconBrokenAudio)
 			{
-				yield return new UnityEngine.WaitForSeconds(0.25f);
+				yield return new WaitForSeconds(0.25f);
 				PlaySoundInterface(armorIconBrokenAudio);
 			}
 		}
@@ -204,9 +205,9 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		((userInterface)GetComponent(typeof(userInterface))).resetNoCardsSelected();
 		
 		// Cards pop in from 0.56 scale as they are blessed.
-		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[0].obj, new UnityEngine.Vector3(0.56f, 0.56f, 0.56f), 0.5f);
-		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[1].obj, new UnityEngine.Vector3(0.56f, 0.56f, 0.56f), 0.5f);
-		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[2].obj, new UnityEngine.Vector3(0.56f, 0.56f, 0.56f), 0.5f);
+		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[0].obj, new Vector3(0.56f, 0.56f, 0.56f), 0.5f);
+		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[1].obj, new Vector3(0.56f, 0.56f, 0.56f), 0.5f);
+		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[2].obj, new Vector3(0.56f, 0.56f, 0.56f), 0.5f);
 		
 		myStatus.getBlessing();
 		shineHolyLight(playerToken.transform);
@@ -219,22 +220,22 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		equipmentPants_Durability = 100;
 		equipmentWeapon_Durability = 100;
 		
-		UnityEngine.PlayerPrefs.SetInt("belt_durability", equipmentBelt_Durability);
-		UnityEngine.PlayerPrefs.SetInt("chest_durability", equipmentChest_Durability);
-		UnityEngine.PlayerPrefs.SetInt("hands_durability", equipmentHands_Durability);
-		UnityEngine.PlayerPrefs.SetInt("head_durability", equipmentHead_Durability);
-		UnityEngine.PlayerPrefs.SetInt("feet_durability", equipmentFeet_Durability);
-		UnityEngine.PlayerPrefs.SetInt("pants_durability", equipmentPants_Durability);
-		UnityEngine.PlayerPrefs.SetInt("weapon_durability", equipmentWeapon_Durability);
+		PlayerPrefs.SetInt("belt_durability", equipmentBelt_Durability);
+		PlayerPrefs.SetInt("chest_durability", equipmentChest_Durability);
+		PlayerPrefs.SetInt("hands_durability", equipmentHands_Durability);
+		PlayerPrefs.SetInt("head_durability", equipmentHead_Durability);
+		PlayerPrefs.SetInt("feet_durability", equipmentFeet_Durability);
+		PlayerPrefs.SetInt("pants_durability", equipmentPants_Durability);
+		PlayerPrefs.SetInt("weapon_durability", equipmentWeapon_Durability);
 		
 
 		((cardScript)GetComponent(typeof(cardScript))).uiCard[0].blessCard();
 		((cardScript)GetComponent(typeof(cardScript))).uiCard[1].blessCard();
 		((cardScript)GetComponent(typeof(cardScript))).uiCard[2].blessCard();
 		
-		UnityEngine.PlayerPrefs.SetInt("skill1_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[0].card.durability);
-		UnityEngine.PlayerPrefs.SetInt("skill2_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[1].card.durability);
-		UnityEngine.PlayerPrefs.SetInt("skill3_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[2].card.durability);
+		PlayerPrefs.SetInt("skill1_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[0].card.durability);
+		PlayerPrefs.SetInt("skill2_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[1].card.durability);
+		PlayerPrefs.SetInt("skill3_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[2].card.durability);
 	}
 	
 	
@@ -256,30 +257,30 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		equipmentPants_Durability = 100;
 		equipmentWeapon_Durability = 100;
 		
-		UnityEngine.PlayerPrefs.SetInt("belt_durability", equipmentBelt_Durability);
-		UnityEngine.PlayerPrefs.SetInt("chest_durability", equipmentChest_Durability);
-		UnityEngine.PlayerPrefs.SetInt("hands_durability", equipmentHands_Durability);
-		UnityEngine.PlayerPrefs.SetInt("head_durability", equipmentHead_Durability);
-		UnityEngine.PlayerPrefs.SetInt("feet_durability", equipmentFeet_Durability);
-		UnityEngine.PlayerPrefs.SetInt("pants_durability", equipmentPants_Durability);
-		UnityEngine.PlayerPrefs.SetInt("weapon_durability", equipmentWeapon_Durability);
+		PlayerPrefs.SetInt("belt_durability", equipmentBelt_Durability);
+		PlayerPrefs.SetInt("chest_durability", equipmentChest_Durability);
+		PlayerPrefs.SetInt("hands_durability", equipmentHands_Durability);
+		PlayerPrefs.SetInt("head_durability", equipmentHead_Durability);
+		PlayerPrefs.SetInt("feet_durability", equipmentFeet_Durability);
+		PlayerPrefs.SetInt("pants_durability", equipmentPants_Durability);
+		PlayerPrefs.SetInt("weapon_durability", equipmentWeapon_Durability);
 		
-		yield return new UnityEngine.WaitForSeconds(1.0f);
+		yield return new WaitForSeconds(1.0f);
 		
-		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[0].obj, new UnityEngine.Vector3(0.56f, 0.56f, 0.56f), 0.5f);
+		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[0].obj, new Vector3(0.56f, 0.56f, 0.56f), 0.5f);
 		((cardScript)GetComponent(typeof(cardScript))).uiCard[0].blessCard();
-		UnityEngine.PlayerPrefs.SetInt("skill1_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[0].card.durability);
-		yield return new UnityEngine.WaitForSeconds(0.5f);
+		PlayerPrefs.SetInt("skill1_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[0].card.durability);
+		yield return new WaitForSeconds(0.5f);
 		
-		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[1].obj, new UnityEngine.Vector3(0.56f, 0.56f, 0.56f), 0.5f);
+		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[1].obj, new Vector3(0.56f, 0.56f, 0.56f), 0.5f);
 		((cardScript)GetComponent(typeof(cardScript))).uiCard[1].blessCard();
-		UnityEngine.PlayerPrefs.SetInt("skill2_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[1].card.durability);
-		yield return new UnityEngine.WaitForSeconds(0.5f);
+		PlayerPrefs.SetInt("skill2_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[1].card.durability);
+		yield return new WaitForSeconds(0.5f);
 		
-		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[2].obj, new UnityEngine.Vector3(0.56f, 0.56f, 0.56f), 0.5f);
+		iTween.ScaleFrom( ((userInterface)GetComponent(typeof(userInterface))).card[2].obj, new Vector3(0.56f, 0.56f, 0.56f), 0.5f);
 		((cardScript)GetComponent(typeof(cardScript))).uiCard[2].blessCard();
-		UnityEngine.PlayerPrefs.SetInt("skill3_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[2].card.durability);
-		yield return new UnityEngine.WaitForSeconds(0.5f);
+		PlayerPrefs.SetInt("skill3_durability", ((cardScript)GetComponent(typeof(cardScript))).uiCard[2].card.durability);
+		yield return new WaitForSeconds(0.5f);
 		
 		myStatus.getBlessing();
 	}
@@ -287,18 +288,18 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 	/// <summary>
 	/// The effect follows t and is removed after 6 s whether or not it has finished.
 	/// </summary>
-	public virtual void doBossEffect(UnityEngine.Transform t)
+	public virtual void doBossEffect(Transform t)
 	{
-		UnityEngine.GameObject fx = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(bossFX, t.position, bossFX.transform.rotation);
+		GameObject fx = (GameObject)Instantiate(bossFX, t.position, bossFX.transform.rotation);
 		fx.transform.parent = t;
-		UnityEngine.GameObject.Destroy(fx, 6);
+		Destroy(fx, 6);
 	}
 
-	public virtual void shineHolyLight(UnityEngine.Transform t)
+	public virtual void shineHolyLight(Transform t)
 	{
-		UnityEngine.GameObject fx = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(blessingFX, t.position, blessingFX.transform.rotation);
+		GameObject fx = (GameObject)Instantiate(blessingFX, t.position, blessingFX.transform.rotation);
 		fx.transform.parent = t;
-		UnityEngine.GameObject.Destroy(fx, 6);
+		Destroy(fx, 6);
 	}
 
 	/// <summary>
@@ -308,67 +309,67 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual void removeCurrentPlayerStatus()
 	{
-		UnityEngine.PlayerPrefs.SetInt("skill1", 100);
-		UnityEngine.PlayerPrefs.SetInt("skill2", 100);
-		UnityEngine.PlayerPrefs.SetInt("skill3", 100);
+		PlayerPrefs.SetInt("skill1", 100);
+		PlayerPrefs.SetInt("skill2", 100);
+		PlayerPrefs.SetInt("skill3", 100);
 
-		UnityEngine.PlayerPrefs.SetInt("belt", -1);
-		UnityEngine.PlayerPrefs.SetInt("chest", -1);
-		UnityEngine.PlayerPrefs.SetInt("hands", -1);
-		UnityEngine.PlayerPrefs.SetInt("head", -1);
-		UnityEngine.PlayerPrefs.SetInt("feet", -1);
-		UnityEngine.PlayerPrefs.SetInt("pants", -1);
-		UnityEngine.PlayerPrefs.SetInt("weapon", -1);
+		PlayerPrefs.SetInt("belt", -1);
+		PlayerPrefs.SetInt("chest", -1);
+		PlayerPrefs.SetInt("hands", -1);
+		PlayerPrefs.SetInt("head", -1);
+		PlayerPrefs.SetInt("feet", -1);
+		PlayerPrefs.SetInt("pants", -1);
+		PlayerPrefs.SetInt("weapon", -1);
 		
-		UnityEngine.PlayerPrefs.SetInt("belt_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("chest_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("hands_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("head_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("feet_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("pants_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("weapon_durability", 100);
+		PlayerPrefs.SetInt("belt_durability", 100);
+		PlayerPrefs.SetInt("chest_durability", 100);
+		PlayerPrefs.SetInt("hands_durability", 100);
+		PlayerPrefs.SetInt("head_durability", 100);
+		PlayerPrefs.SetInt("feet_durability", 100);
+		PlayerPrefs.SetInt("pants_durability", 100);
+		PlayerPrefs.SetInt("weapon_durability", 100);
 		
 
-		UnityEngine.PlayerPrefs.SetInt("skill1_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("skill2_durability", 100);
-		UnityEngine.PlayerPrefs.SetInt("skill3_durability", 100);
+		PlayerPrefs.SetInt("skill1_durability", 100);
+		PlayerPrefs.SetInt("skill2_durability", 100);
+		PlayerPrefs.SetInt("skill3_durability", 100);
 	}
 
-	public virtual void PlaySoundAtLoc(UnityEngine.AudioClip sound, UnityEngine.Vector3 loc)
+	public virtual void PlaySoundAtLoc(AudioClip sound, Vector3 loc)
 	{
 		// A throwaway object carries the sound and is destroyed 0.15 s after the clip ends.
-		UnityEngine.GameObject go = new UnityEngine.GameObject("Temporary Sound Obj");
+		GameObject go = new GameObject("Temporary Sound Obj");
 		go.transform.position = loc;
 		PlaySoundAt(sound, go);
-		UnityEngine.MonoBehaviour.Destroy(go, sound.length + 0.15f);
+		Destroy(go, sound.length + 0.15f);
 	}
 
-	public virtual void PlaySoundInterface(UnityEngine.AudioClip sound)
+	public virtual void PlaySoundInterface(AudioClip sound)
 	{
-		UnityEngine.GameObject go = new UnityEngine.GameObject("Temporary Sound Obj");
-		UnityEngine.Vector3 loc = UnityEngine.Camera.main.transform.position;
+		GameObject go = new GameObject("Temporary Sound Obj");
+		Vector3 loc = Camera.main.transform.position;
 		
 		go.transform.position = loc;
 		// Parented to the main camera so interface sounds stay at the listener and do not fade
 		// with distance. Needs a camera tagged MainCamera.
-		go.transform.parent = UnityEngine.Camera.main.transform;
+		go.transform.parent = Camera.main.transform;
 		PlaySoundAt(sound, go);
-		UnityEngine.MonoBehaviour.Destroy(go, sound.length + 0.15f);
+		Destroy(go, sound.length + 0.15f);
 	}
 
-	public virtual void PlaySoundAt(UnityEngine.AudioClip sound, UnityEngine.GameObject gO)
+	public virtual void PlaySoundAt(AudioClip sound, GameObject gO)
 	{
 		// An AudioSource added here is destroyed 0.1 s after the clip; one already on the object
 		// is reused and kept, though its settings are overwritten.
 		bool isTempAudio = true;
-		UnityEngine.AudioSource aud = null;
-		if(gO.GetComponent<UnityEngine.AudioSource>() == null)
+		AudioSource aud = null;
+		if(gO.GetComponent<AudioSource>() == null)
 		{
-			aud = gO.AddComponent<UnityEngine.AudioSource>();
+			aud = gO.AddComponent<AudioSource>();
 		}
 		else
 		{
-			aud = gO.GetComponent<UnityEngine.AudioSource>();
+			aud = gO.GetComponent<AudioSource>();
 			isTempAudio = false;
 		}
 		
@@ -378,9 +379,9 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		aud.minDistance = 5.0f;
 		aud.maxDistance = 20.0f;
 		// Linear rolloff fades the sound out from 5 to 20 units.
-		aud.rolloffMode = UnityEngine.AudioRolloffMode.Linear;
+		aud.rolloffMode = AudioRolloffMode.Linear;
 		aud.Play();
-		if(isTempAudio) UnityEngine.MonoBehaviour.Destroy(aud, sound.length + 0.1f);
+		if(isTempAudio) Destroy(aud, sound.length + 0.1f);
 	}
 	
 	public virtual void positiveTraitHit()
@@ -388,16 +389,16 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		StartCoroutine(positiveTraitHit(playerToken));
 	}
 	
-	public virtual IEnumerator positiveTraitHit(UnityEngine.GameObject go)
+	public virtual IEnumerator positiveTraitHit(GameObject go)
 	{
 		// Yielding the returned value makes the trait effect wait until the traits tutorial step
 		// has finished.
 		yield return checkTutorial("tutorial_traits");
 		
-		UnityEngine.GameObject fx = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(positiveTraitFX, go.transform.position, positiveTraitFX.transform.rotation);
+		GameObject fx = (GameObject)Instantiate(positiveTraitFX, go.transform.position, positiveTraitFX.transform.rotation);
 		fx.transform.parent = go.transform;
 		// Trait effects last 4 s, shorter than the 6 s blessing and boss effects.
-		UnityEngine.GameObject.Destroy(fx, 4);
+		Destroy(fx, 4);
 	}
 	
 	public virtual void negativeTraitHit()
@@ -405,12 +406,12 @@ public partial class playerScript : UnityEngine.MonoBehaviour
 		StartCoroutine(negativeTraitHit(playerToken));
 	}
 	
-	public virtual IEnumerator negativeTraitHit(UnityEngine.GameObject go)
+	public virtual IEnumerator negativeTraitHit(GameObject go)
 	{
 		yield return checkTutorial("tutorial_traits");
 		
-		UnityEngine.GameObject fx = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(negativeTraitFX, go.transform.position, negativeTraitFX.transform.rotation);
+		GameObject fx = (GameObject)Instantiate(negativeTraitFX, go.transform.position, negativeTraitFX.transform.rotation);
 		fx.transform.parent = go.transform;
-		UnityEngine.GameObject.Destroy(fx, 4);
+		Destroy(fx, 4);
 	}
 }
